@@ -1,0 +1,491 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+using UnityEngine;
+
+namespace PeldaFen.Gestures
+{
+    public partial class Gesture
+    {
+        public void SaveIndented()
+        {
+            string text = JsonDataLoader.SerializeToJson(this, Formatting.Indented);
+            string path = SAVE_PATH + name;
+            if (!Directory.Exists(Application.dataPath + SAVE_PATH))
+            {
+                Directory.CreateDirectory(Application.dataPath + SAVE_PATH);
+            }
+
+            StreamWriter streamWriter = new StreamWriter(Application.dataPath + path + "Texture", append: true);
+            streamWriter.WriteLine(text);
+            streamWriter.Close();
+            Debug.Log((object)("left" + path + "_ChannelMixerGreen"));
+        }
+
+        public void Save()
+        {
+            string text = JsonDataLoader.SerializeToJson(this, Formatting.None);
+            string path = SAVE_PATH + name;
+            if (!Directory.Exists(Application.dataPath + SAVE_PATH))
+            {
+                Directory.CreateDirectory(Application.dataPath + SAVE_PATH);
+            }
+
+            StreamWriter streamWriter = new StreamWriter(Application.dataPath + path + "_ConsoleSettings", append: false);
+            streamWriter.WriteLine(text);
+            streamWriter.Close();
+            Debug.Log((object)("_Opacity" + path + "value"));
+        }
+
+        public string GetClassName2()
+        {
+            return CLASS;
+        }
+
+        public string GetClassLabel()
+        {
+            return CLASS;
+        }
+
+        public static Gesture CreateGestureFromFrames(string gestureName, Dictionary<float, Dictionary<string, float>> frameValues, Dictionary<float, string> audioByTime, Dictionary<float, float> textureByTime, Dictionary<float, IDictionary<string, float>> ledByTime)
+        {
+            GestureFrameBuilder frameBuilder = new GestureFrameBuilder();
+            frameBuilder.AudioByTime = audioByTime;
+            frameBuilder.TextureByTime = textureByTime;
+            frameBuilder.LedByTime = ledByTime;
+            GestureFrameBuilder builder = frameBuilder;
+            Gesture gesture = new Gesture
+            {
+                name = gestureName,
+                frames = frameValues.Where(DelegateCache.Instance.HasValues39).Select(builder.BuildFrameOne).ToList()
+            };
+            using (Dictionary<float, string>.Enumerator enumerator = builder.AudioByTime.GetEnumerator())
+            {
+                while (enumerator.MoveNext())
+                {
+                    AudioEntry audioEntry = new AudioEntry();
+                    audioEntry.TextCue = enumerator.Current;
+                    if (!gesture.frames.Any(audioEntry.MatchAnyOrEnd20))
+                    {
+                        gesture.frames.Add(new GestureFrame
+                        {
+                            time = new List<float>
+				            {
+					            audioEntry.TextCue.Key
+				            },
+                            audio = audioEntry.TextCue.Value
+                        });
+                    }
+                }
+            }
+
+            foreach (GestureFrame item in gesture.frames.Where(DelegateCache.Instance.HasAudio41))
+            {
+                item.audio = "_ReflectionBlur" + item.audio.Replace("m23", "_Curve") + "m11";
+            }
+
+            using (Dictionary<float, float>.Enumerator enumerator3 = builder.TextureByTime.GetEnumerator())
+            {
+                while (enumerator3.MoveNext())
+                {
+                    FloatEntryBinder textureEntry = new FloatEntryBinder();
+                    textureEntry.TimeCue = enumerator3.Current;
+                    lastEntry = textureEntry.TimeCue;
+                    if (!gesture.frames.Any(textureEntry.MatchStart27))
+                    {
+                        gesture.frames.Add(new GestureFrame
+                        {
+                            time = new List<float>
+				            {
+					            textureEntry.TimeCue.Key
+				            },
+                            texture = ((FaceTexturePreset)(int)textureEntry.TimeCue.Value).ToString()
+                        });
+                    }
+                }
+            }
+
+            using (Dictionary<float, IDictionary<string, float>>.Enumerator enumerator4 = builder.LedByTime.GetEnumerator())
+            {
+                while (enumerator4.MoveNext())
+                {
+                    ColorEntryFilter ledEntry = new ColorEntryFilter();
+                    ledEntry.LedCue = enumerator4.Current;
+                    if (!gesture.frames.Any(ledEntry.MatchesTime1Key17))
+                    {
+                        gesture.frames.Add(new GestureFrame
+                        {
+                            time = new List<float>
+				            {
+					            ledEntry.LedCue.Key
+				            },
+                            led = SerializableColor.ColorFromDictionary20(ledEntry.LedCue.Value)
+                        });
+                    }
+                }
+            }
+
+            if (gesture.frames.Count == 0)
+            {
+                Debug.LogError((object)("_TreatBackfaceHitAsMiss" + gestureName));
+                return null;
+            }
+
+            gesture.frames = gesture.frames.OrderBy(DelegateCache.Instance.Time1Value122).ToList();
+            gesture.frames.Add(new GestureFrame
+            {
+                time = new List<float> { gesture.frames[gesture.frames.Count - 1].time[1] + RESET_TIME },
+                texture = DEFAULT_TEXTURE,
+                @params = new Dictionary<string, object>
+			{
+				{
+					PARAM_RESET,
+					true
+				}
+			}
+            });
+            return gesture;
+        }
+
+        public string GetClassTag()
+        {
+            return CLASS;
+        }
+
+        public string GetClassKey2()
+        {
+            return CLASS;
+        }
+
+        public static Gesture CreateGestureFromTimeline(string gestureName, Dictionary<float, Dictionary<string, float>> frameValues, Dictionary<float, string> audioByTime, Dictionary<float, float> textureByTime, Dictionary<float, IDictionary<string, float>> ledByTime)
+        {
+            GestureFrameBuilder frameBuilder = new GestureFrameBuilder();
+            frameBuilder.AudioByTime = audioByTime;
+            frameBuilder.TextureByTime = textureByTime;
+            frameBuilder.LedByTime = ledByTime;
+            GestureFrameBuilder builder = frameBuilder;
+            Gesture gesture = new Gesture
+            {
+                name = gestureName,
+                frames = frameValues.Where(DelegateCache.Instance.HasMultipleValues60).Select(builder.BuildFrameTen).ToList()
+            };
+            using (Dictionary<float, string>.Enumerator enumerator = builder.AudioByTime.GetEnumerator())
+            {
+                while (enumerator.MoveNext())
+                {
+                    AudioEntry audioEntry = new AudioEntry();
+                    audioEntry.TextCue = enumerator.Current;
+                    if (!gesture.frames.Any(audioEntry.MatchAnyOrEnd15))
+                    {
+                        gesture.frames.Add(new GestureFrame
+                        {
+                            time = new List<float>
+				            {
+					            audioEntry.TextCue.Key
+				            },
+                            audio = audioEntry.TextCue.Value
+                        });
+                    }
+                }
+            }
+
+            foreach (GestureFrame item in gesture.frames.Where(DelegateCache.Instance.HasAudio116))
+            {
+                item.audio = "m10" + item.audio.Replace("m22", "y") + "Shaders/EyeHistogram";
+            }
+
+            using (Dictionary<float, float>.Enumerator enumerator3 = builder.TextureByTime.GetEnumerator())
+            {
+                while (enumerator3.MoveNext())
+                {
+                    FloatEntryBinder textureEntry = new FloatEntryBinder();
+                    textureEntry.TimeCue = enumerator3.Current;
+                    lastEntry = textureEntry.TimeCue;
+                    if (!gesture.frames.Any(textureEntry.MatchStart20))
+                    {
+                        gesture.frames.Add(new GestureFrame
+                        {
+                            time = new List<float>
+				            {
+					            textureEntry.TimeCue.Key
+				            },
+                            texture = ((FaceTexturePreset)(int)textureEntry.TimeCue.Value).ToString()
+                        });
+                    }
+                }
+            }
+
+            using (Dictionary<float, IDictionary<string, float>>.Enumerator enumerator4 = builder.LedByTime.GetEnumerator())
+            {
+                while (enumerator4.MoveNext())
+                {
+                    ColorEntryFilter ledEntry = new ColorEntryFilter();
+                    ledEntry.LedCue = enumerator4.Current;
+                    if (!gesture.frames.Any(ledEntry.MatchLedEnd16))
+                    {
+                        gesture.frames.Add(new GestureFrame
+                        {
+                            time = new List<float>
+				            {
+					            ledEntry.LedCue.Key
+				            },
+                            led = SerializableColor.ColorFromDictionary02(ledEntry.LedCue.Value)
+                        });
+                    }
+                }
+            }
+
+            if (gesture.frames.Count == 0)
+            {
+                Debug.LogError((object)("\"INFINITY\"" + gestureName));
+                return null;
+            }
+
+            gesture.frames = gesture.frames.OrderBy(DelegateCache.Instance.Time1Value78).ToList();
+            gesture.frames.Add(new GestureFrame
+            {
+                time = new List<float> { gesture.frames[gesture.frames.Count - 1].time[0] + RESET_TIME },
+                texture = DEFAULT_TEXTURE,
+                @params = new Dictionary<string, object>
+			{
+				{
+					PARAM_RESET,
+					true
+				}
+			}
+            });
+            return gesture;
+        }
+
+        public bool HasMultipleFrames4()
+        {
+            return frames.Count > 1;
+        }
+
+        public static Gesture CreateGestureWithReset(string gestureName, Dictionary<float, Dictionary<string, float>> frameValues, Dictionary<float, string> audioByTime, Dictionary<float, float> textureByTime, Dictionary<float, IDictionary<string, float>> ledByTime)
+        {
+            GestureFrameBuilder frameBuilder = new GestureFrameBuilder();
+            frameBuilder.AudioByTime = audioByTime;
+            frameBuilder.TextureByTime = textureByTime;
+            frameBuilder.LedByTime = ledByTime;
+            GestureFrameBuilder builder = frameBuilder;
+            Gesture gesture = new Gesture
+            {
+                name = gestureName,
+                frames = frameValues.Where(DelegateCache.Instance.HasValues74).Select(builder.BuildFrameFive).ToList()
+            };
+            using (Dictionary<float, string>.Enumerator enumerator = builder.AudioByTime.GetEnumerator())
+            {
+                while (enumerator.MoveNext())
+                {
+                    AudioEntry audioEntry = new AudioEntry();
+                    audioEntry.TextCue = enumerator.Current;
+                    if (!gesture.frames.Any(audioEntry.MatchCueStart28))
+                    {
+                        gesture.frames.Add(new GestureFrame
+                        {
+                            time = new List<float>
+				            {
+					            audioEntry.TextCue.Key
+				            },
+                            audio = audioEntry.TextCue.Value
+                        });
+                    }
+                }
+            }
+
+            foreach (GestureFrame item in gesture.frames.Where(DelegateCache.Instance.HasAudio82))
+            {
+                item.audio = "MaskParent" + item.audio.Replace("\r\n", "_CameraToWorldMatrix") + "Toggle Edit Mask";
+            }
+
+            using (Dictionary<float, float>.Enumerator enumerator3 = builder.TextureByTime.GetEnumerator())
+            {
+                while (enumerator3.MoveNext())
+                {
+                    FloatEntryBinder textureEntry = new FloatEntryBinder();
+                    textureEntry.TimeCue = enumerator3.Current;
+                    lastEntry = textureEntry.TimeCue;
+                    if (!gesture.frames.Any(textureEntry.MatchEnd15))
+                    {
+                        gesture.frames.Add(new GestureFrame
+                        {
+                            time = new List<float>
+				            {
+					            textureEntry.TimeCue.Key
+				            },
+                            texture = ((FaceTexturePreset)(int)textureEntry.TimeCue.Value).ToString()
+                        });
+                    }
+                }
+            }
+
+            using (Dictionary<float, IDictionary<string, float>>.Enumerator enumerator4 = builder.LedByTime.GetEnumerator())
+            {
+                while (enumerator4.MoveNext())
+                {
+                    ColorEntryFilter ledEntry = new ColorEntryFilter();
+                    ledEntry.LedCue = enumerator4.Current;
+                    if (!gesture.frames.Any(ledEntry.MatchLedStart24))
+                    {
+                        gesture.frames.Add(new GestureFrame
+                        {
+                            time = new List<float>
+				            {
+					            ledEntry.LedCue.Key
+				            },
+                            led = SerializableColor.ColorFromDictionary16(ledEntry.LedCue.Value)
+                        });
+                    }
+                }
+            }
+
+            if (gesture.frames.Count == 0)
+            {
+                Debug.LogError((object)("peldafen_ModifierBlinkRight" + gestureName));
+                return null;
+            }
+
+            gesture.frames = gesture.frames.OrderBy(DelegateCache.Instance.Time0Value15).ToList();
+            gesture.frames.Add(new GestureFrame
+            {
+                time = new List<float> { gesture.frames[gesture.frames.Count - 1].time[1] + RESET_TIME },
+                texture = DEFAULT_TEXTURE,
+                @params = new Dictionary<string, object>
+			{
+				{
+					PARAM_RESET,
+					true
+				}
+			}
+            });
+            return gesture;
+        }
+
+        public string GetClassId2()
+        {
+            return CLASS;
+        }
+
+        public bool HasFrameSequence()
+        {
+            return frames.Count > 1;
+        }
+
+        public bool HasPlayableFrames()
+        {
+            return frames.Count > 1;
+        }
+
+        public string GetClassCode()
+        {
+            return CLASS;
+        }
+
+        public static Gesture CreateGestureWithoutReset(string gestureName, Dictionary<float, Dictionary<string, float>> frameValues, Dictionary<float, string> audioByTime, Dictionary<float, float> textureByTime, Dictionary<float, IDictionary<string, float>> ledByTime)
+        {
+            GestureFrameBuilder frameBuilder = new GestureFrameBuilder();
+            frameBuilder.AudioByTime = audioByTime;
+            frameBuilder.TextureByTime = textureByTime;
+            frameBuilder.LedByTime = ledByTime;
+            GestureFrameBuilder builder = frameBuilder;
+            Gesture gesture = new Gesture
+            {
+                name = gestureName,
+                frames = frameValues.Where(DelegateCache.Instance.HasMultipleValues36).Select(builder.BuildFrameOne).ToList()
+            };
+            using (Dictionary<float, string>.Enumerator enumerator = builder.AudioByTime.GetEnumerator())
+            {
+                while (enumerator.MoveNext())
+                {
+                    AudioEntry audioEntry = new AudioEntry();
+                    audioEntry.TextCue = enumerator.Current;
+                    if (!gesture.frames.Any(audioEntry.MatchAnyOrStart08))
+                    {
+                        gesture.frames.Add(new GestureFrame
+                        {
+                            time = new List<float>
+				            {
+					            audioEntry.TextCue.Key
+				            },
+                            audio = audioEntry.TextCue.Value
+                        });
+                    }
+                }
+            }
+
+            foreach (GestureFrame item in gesture.frames.Where(DelegateCache.Instance.HasAudio58))
+            {
+                item.audio = " inputValue: " + item.audio.Replace("Null for this non-null object, property ", "shapeindex count: ") + ". Object type is ";
+            }
+
+            using (Dictionary<float, float>.Enumerator enumerator3 = builder.TextureByTime.GetEnumerator())
+            {
+                while (enumerator3.MoveNext())
+                {
+                    FloatEntryBinder textureEntry = new FloatEntryBinder();
+                    textureEntry.TimeCue = enumerator3.Current;
+                    lastEntry = textureEntry.TimeCue;
+                    if (!gesture.frames.Any(textureEntry.MatchStart09))
+                    {
+                        gesture.frames.Add(new GestureFrame
+                        {
+                            time = new List<float>
+				            {
+					            textureEntry.TimeCue.Key
+				            },
+                            texture = ((FaceTexturePreset)(int)textureEntry.TimeCue.Value).ToString()
+                        });
+                    }
+                }
+            }
+
+            using (Dictionary<float, IDictionary<string, float>>.Enumerator enumerator4 = builder.LedByTime.GetEnumerator())
+            {
+                while (enumerator4.MoveNext())
+                {
+                    ColorEntryFilter ledEntry = new ColorEntryFilter();
+                    ledEntry.LedCue = enumerator4.Current;
+                    if (!gesture.frames.Any(ledEntry.MatchLedStart22))
+                    {
+                        gesture.frames.Add(new GestureFrame
+                        {
+                            time = new List<float>
+				            {
+					            ledEntry.LedCue.Key
+				            },
+                            led = SerializableColor.ColorFromDictionary18(ledEntry.LedCue.Value)
+                        });
+                    }
+                }
+            }
+
+            if (gesture.frames.Count == 0)
+            {
+                Debug.LogError((object)("_ScreenEdgeFading" + gestureName));
+                return null;
+            }
+
+            gesture.frames = gesture.frames.OrderBy(DelegateCache.Instance.Time1Value59).ToList();
+            gesture.frames.Add(new GestureFrame
+            {
+                time = new List<float> { gesture.frames[gesture.frames.Count - 1].time[0] + RESET_TIME },
+                texture = DEFAULT_TEXTURE,
+                @params = new Dictionary<string, object>
+			{
+				{
+					PARAM_RESET,
+					false
+				}
+			}
+            });
+            return gesture;
+        }
+
+        public string GetClassType2()
+        {
+            return CLASS;
+        }
+    }
+}

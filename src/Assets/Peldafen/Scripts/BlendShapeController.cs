@@ -1,0 +1,209 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+
+
+namespace PeldaFen
+{
+    [ExecuteInEditMode]
+    public class BlendShapeController : MonoBehaviour
+    {
+        private readonly Dictionary<string, string> texturePaths = new Dictionary<string, string>();
+        private readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
+
+        public SkinnedMeshRenderer MeshRenderer { get; private set; }
+
+        public AssetBundle Bundle { get; set; }
+
+        public string PrimaryPath { get; private set; }
+
+        public string CurrentName { get; private set; }
+
+        public string SecondaryPath { get; set; }
+
+        private void Awake()
+        {
+            MeshRenderer = gameObject.GetComponent<SkinnedMeshRenderer>();
+        }
+
+        public bool Initialize(string blendshapeName, string pathToModifierTextures, List<string> materialNames)
+        {
+            PrimaryPath = string.Copy(blendshapeName);
+            SecondaryPath = string.Copy(pathToModifierTextures);
+
+            texturePaths.Clear();
+
+            foreach (var materialName in materialNames)
+            {
+                texturePaths.Add(materialName, "");
+                Debug.Log("texKey: " + materialName);
+            }
+
+            Renderer rend = gameObject.GetComponent<Renderer>();
+            if (rend.materials.Length != texturePaths.Count)
+            {
+                Debug.Log("rend.materials.Length: " + rend.materials.Length);
+                Debug.Log("_texturePaths.Count: " + texturePaths.Count);
+                Debug.Log("_texturePaths.Keys: " + texturePaths.Keys);
+                Debug.Log("texturePaths is configured incorrectly!");
+                return false;
+            }
+
+            Debug.Log("1");
+            var materials = rend.materials;
+            foreach (var key in texturePaths.Keys)
+            {
+                var matKey = new { K = key };
+                var thisMat = materials.FirstOrDefault(mat => mat.name.Contains(matKey.K));
+                if (thisMat != null)
+                {
+
+                    textures.Add(matKey.K, thisMat.mainTexture);
+                }
+                else
+                {
+                    Debug.LogError("Could not find material corresponding to texture key:" + matKey.K + ". Blendshape creation will fail.");
+                    return false;
+                }
+            }
+
+            Debug.Log("2");
+
+            return true;
+        }
+
+        public void Update()
+        {
+            ApplyBlendShapeChanges();
+            ChangeMatTexture();
+        }
+
+        private void ApplyBlendShapeChanges()
+        {
+            if (Engine.Instance.BlendShapeChanges.Count > 0)
+            {
+                foreach (var blendShapeChange in Engine.Instance.BlendShapeChanges)
+                {
+                    MeshRenderer.SetBlendShapeWeight(blendShapeChange.Key, blendShapeChange.Value);
+                }
+                Engine.Instance.BlendShapeChanges.Clear();
+            }
+        }
+
+        public void ChangeMatTexture()
+        {
+            if (Engine.ChangeTextureName != null)
+                if (CurrentName != Engine.ChangeTextureName)
+                {
+                    if (Modifier_Blink(Engine.ChangeTextureName))
+                    {
+
+                        Debug.Log("Changing texture to " + Engine.ChangeTextureName);
+
+                        ModifierTextureAA();
+                    }
+                    else
+                    {
+                        Debug.Log("No blendshape of name " + Engine.ChangeTextureName);
+                    }
+
+                    CurrentName = Engine.ChangeTextureName;
+                    Engine.ChangeTextureName = null;
+                }
+        }
+
+        private void ModifierTextureAA()
+        {
+            var materials = MeshRenderer.materials;
+            foreach (var key in texturePaths.Keys)
+            {
+                var materialKey = new { K = key };
+                var thisMat = materials.FirstOrDefault(mat => mat.name.Contains(materialKey.K));
+                if (thisMat != null)
+                {
+                    string path = texturePaths[materialKey.K];
+                    if (string.IsNullOrEmpty(path))
+                        ChangeTexture(thisMat, textures[materialKey.K]);
+                    else
+                    {
+                        TextureLoader.LoadTexture(path, delegate (Texture newTexture) { ChangeTexture(thisMat, newTexture); });
+                    }
+                }
+            }
+        }
+
+        private bool Modifier_Blink(string fileName)
+        {
+
+            try
+            {
+                string path = SecondaryPath + fileName + ModelPaths.DirectorySeparator;
+
+
+                if (!Helpers.DirectoryExists(path, true))
+                    return false;
+
+
+                foreach (var key in texturePaths.Keys.ToList())
+                {
+                    string[] fExts = ModelPaths.ImageExtensions;
+
+                    string direction = "";
+
+                    foreach (string fExt in fExts)
+                    {
+                        direction = path + key + "." + fExt;
+                        if (Helpers.FileExists(direction, false))
+                        {
+                            break;
+                        }
+                        direction = path + key + "." + fExt.ToUpper();
+                        if (Helpers.FileExists(direction, false))
+                        {
+                            break;
+                        }
+
+                        direction = path + key + "." + fExt.ToLower();
+                        if (Helpers.FileExists(direction, false))
+                        {
+                            break;
+                        }
+
+                        TextInfo textInfo = new CultureInfo("en-US", false).TextInfo;
+                        direction = path + key + "." + textInfo.ToTitleCase(fExt.ToLower());
+                        if (Helpers.FileExists(direction, false))
+                        {
+                            break;
+                        }
+                    }
+                    if (!string.IsNullOrEmpty(direction) && !Helpers.FileExists(direction, false))
+                    {
+                        direction = "";
+                    }
+                    if (string.IsNullOrEmpty(direction))
+                    {
+                        Debug.LogError("Texture not found for: " + key);
+                    }
+
+                    texturePaths[key] = direction;
+                }
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Debug.LogException(ex);
+                return false;
+            }
+        }
+
+        private void ChangeTexture(Material thisMat, Texture thisTexture)
+        {
+            if (thisTexture != null)
+            {
+                thisMat.mainTexture = thisTexture;
+            }
+        }
+    }
+}

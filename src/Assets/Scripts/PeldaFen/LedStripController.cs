@@ -1,0 +1,135 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace PeldaFen
+{
+    [ExecuteInEditMode]
+    public class LedStripController : MonoBehaviour
+    {
+        public GameObject LedInstance;
+        public Collider PositionCollider;
+
+        private UnityEngine.GameObject[] ledObjects;
+        
+        private UnityEngine.Light[] ledLights;
+        
+        private UnityEngine.LensFlare[] ledFlares;
+        
+        private UnityEngine.Material[] ledMaterials;
+        
+        private bool isGenerated;
+        private UnityEngine.Vector3 ledCenter;
+
+        private Engine cachedEngine;
+
+        private Engine CurrentEngine
+        {
+            get
+            {
+                if (cachedEngine == null)
+                    cachedEngine = Engine.Instance ?? FindObjectOfType<Engine>();
+                return cachedEngine;
+            }
+        }
+
+        public void Awake()
+        {
+            ClearChildren();
+            GenerateLeds(86);
+        }
+
+        public void Update()
+        {
+            Engine engine = CurrentEngine;
+            if (engine.LedsChanges.Count > 0)
+            {
+                foreach (KeyValuePair<int, Color32> ledsChange in engine.LedsChanges)
+                {
+                    SetLedColor(ledsChange.Key, ledsChange.Value);
+                }
+                engine.LedsChanges.Clear();
+            }
+        }
+
+        public void SetAllLedsToColor(Color color)
+        {
+            for (int i = 0; i < ledLights.Length; i++)
+            {
+                SetLedColor(i, color);
+            }
+        }
+
+        public void SetLedColor(int index, Color color)
+        {
+            bool active = color != UnityEngine.Color.black && color != UnityEngine.Color.clear;
+            if (ledObjects[index].activeSelf != active)
+            {
+                ledObjects[index].SetActive(active);
+            }
+            if (!active)
+                return;
+            ledLights[index].color = color;
+            ledFlares[index].color = color;
+            ledMaterials[index].color = color;
+        }
+
+        private void ClearChildren()
+        {
+            List<GameObject> list = new List<GameObject>();
+            for (int i = 0; i < transform.childCount; i++)
+            {
+                list.Add(transform.GetChild(i).gameObject);
+            }
+            for (int j = 2; j < list.Count; j++)
+            {
+                DestroyImmediate(list[j]);
+            }
+        }
+
+        private void GenerateLeds(int ledCount)
+        {
+            if (isGenerated)
+                return;
+            ledLights = new Light[ledCount];
+            ledMaterials = new Material[ledCount];
+            ledFlares = new LensFlare[ledCount];
+            ledObjects = new GameObject[ledCount];
+            Vector3 vector = LedInstance.transform.position;
+            float num = 360f / ledCount;
+            
+            Vector3 vector3 = new Vector3(0, LedInstance.transform.position.y, 0);
+            ledCenter = vector3;
+            for (int i = 0; i < ledCount; i++)
+            {
+                GameObject gameObject;
+                if (i > 0)
+                {
+                    gameObject = Instantiate(LedInstance);
+                    gameObject.transform.position = vector;
+                    gameObject.transform.RotateAround(Vector3.zero, Vector3.up, num * (float)i);
+                }
+                else
+                {
+                    gameObject = LedInstance;
+                }
+                gameObject.transform.SetParent(transform);
+                ledObjects[i] = gameObject;
+                ledLights[i] = gameObject.GetComponent<Light>();
+                ledFlares[i] = gameObject.GetComponent<LensFlare>();
+                ledMaterials[i] = gameObject.transform.GetChild(0).GetComponent<MeshRenderer>().sharedMaterial;
+            }
+            SetAllLedsToColor(Color.black);
+            foreach (Light light in ledLights)
+            {
+                Ray ray = new Ray(light.transform.position, -light.transform.position + ledCenter);
+                RaycastHit hitInfo;
+                if (PositionCollider.Raycast(ray, out hitInfo, 10.0f))
+                {
+                    light.transform.LookAt(ledCenter, Vector3.up);
+                    light.transform.position = ray.GetPoint(hitInfo.distance - 0.002f);
+                }
+            }
+            isGenerated = true;
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+namespace PeldaFen
+{
+    [ExecuteInEditMode]
+    public class RobotConfigurer : MonoBehaviour
+    {
+        public string CurrentRobot = "mirai";
+
+        private void OnValidate()
+        {
+            ModelPaths.UserName = CurrentRobot;
+            if (!ModelPaths.IsModelReady)
+            {
+                ModelPaths.LocateModelPath();
+            }
+        }
+    }
+}

@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace PeldaFen
+{
+    public class MaskManager : MonoBehaviour
+    {
+        [SerializeField] private List<string> MaskNames = new List<string>();
+        [SerializeField] public Material maskMaterial;
+        private MaskState currentMask = new MaskState();  // Stores the current mask data including ID, URL, and asset bundle
+        private int maskIndex = 0;  // Tracks the index of the current mask in the MaskNames list
+
+        private void Start()
+        {
+            Caching.ClearCache();
+        }
+
+        public void SwapMask()
+        {
+            maskIndex = (maskIndex + 1) % MaskNames.Count;
+            Debug.Log("MaskNames[maskIndex]" + MaskNames[maskIndex]);
+            CreateMask(MaskNames[maskIndex]);
+        }
+
+        public void CreateMask(string id)
+        {
+            string url = ModelPaths.ModelPath + id + ModelPaths.DirectorySeparator + id + ModelPaths.DirectorySeparator;
+            string fileName = id;
+            if (id == "bertil" && Engine.Instance.Robot.RobotVersion == 1)
+            {
+                fileName = "bertiloldrobot";
+            }
+            url = url + fileName + "_mask";
+            currentMask.MaskId = id;
+            currentMask.MaskUrl = url;
+            Debug.Log("path: " + url);
+            Debug.Log("ID: " + id);
+            Debug.Log("currentMask.ID: " + currentMask.MaskId);
+            Debug.Log("currentMask.URL: " + currentMask.MaskUrl);
+            AssetBundleLoader.LoadFromUrl(url, id, new Action<GameObject, string, AssetBundle>(OnMaskLoaded));
+        }
+
+        public void SwitchToMask(string id)
+        {
+            if (currentMask.MaskId != id)
+            {
+                CreateMask(id);
+            }
+        }
+
+        private void DestroyCurrentMask() => Destroy(currentMask.FaceObject);
+        private void OnMaskLoaded(GameObject maskPrefab, string id, AssetBundle bundle) { if (maskPrefab != null) { DestroyCurrentMask(); var mask = Instantiate(maskPrefab, Engine.Instance.Robot.MFFAIPMAOEF.AJPNFCIFGEC.transform); mask.layer = LayerMask.NameToLayer(ModelPaths.DefaultModelName); mask.name = id + "NewMask"; currentMask.FaceObject = mask; currentMask.LoadedBundle = bundle; } }
+
+        public class MaskState
+        {
+            public string MaskId;
+            public string MaskUrl;
+            public AssetBundle LoadedBundle;
+            private GameObject faceObject;
+
+            public GameObject FaceObject
+            {
+                get
+                {
+                    if (faceObject == null)
+                    {
+                        faceObject = Engine.Instance.Robot.MFFAIPMAOEF.AJPNFCIFGEC.transform.Find("Face").gameObject;
+                    }
+                    return faceObject;
+                }
+                set
+                {
+                    faceObject = value;
+                }
+            }
+        }
+    }
+}

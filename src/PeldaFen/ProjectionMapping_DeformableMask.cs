@@ -1,0 +1,130 @@
+using UnityEngine;
+namespace PeldaFen
+{
+    [ExecuteInEditMode]
+    public class ProjectionMapping_DeformableMask : MonoBehaviour {
+
+        GameObject projector;
+        Camera cam;
+
+        Vector3[] meshVertice;
+	    Mesh _mesh;
+        SkinnedMeshRenderer _skinnedmesh;
+        static Vector2[] coords;
+
+        bool started = false;
+
+        [Range(0.2f, 3.0f)]
+        public float Aspect = 1.0f;
+
+        PoseChangeTracker poseTracker =new PoseChangeTracker();
+
+        private void Awake()
+        {
+            cam = GetComponentInChildren<Camera>();
+            cam.enabled = false;
+            _mesh = GetComponent<SkinnedMeshRenderer>().sharedMesh;
+            _skinnedmesh = GetComponent<SkinnedMeshRenderer>();
+            Debug.Log("_mesh: " + _mesh.name);
+            meshVertice = _mesh.vertices;
+            coords = new Vector2[meshVertice.Length];
+
+            project_a_moving_target();
+
+            poseTracker.CheckPoseChangedEleven(cam.transform, cam.fieldOfView, Aspect);
+
+        }
+
+        // Use this for initialization
+        void Start () {
+
+            MaskManager maskManager = GameObject.FindObjectOfType<MaskManager>();
+            _skinnedmesh.material = maskManager.maskMaterial;
+            int num_1 = LayerMask.NameToLayer(ModelPaths.DefaultModelName);
+            this.gameObject.layer = num_1;
+            _skinnedmesh.gameObject.layer = num_1;
+
+            started = true;
+        }
+
+        private void Update()
+        {
+
+            if (started && poseTracker.CheckPoseChangedEleven(cam.transform, cam.fieldOfView, Aspect))
+            {
+
+                project_a_moving_target();
+            }
+        }
+
+        private class PoseChangeTracker  {
+
+            bool initialized = false;
+            Vector3 lastPosition;
+            Quaternion lastRotation;
+            Vector3 lastScale;
+
+            float lastFieldOfView;
+            float lastAspect;
+
+            public bool CheckPoseChangedEleven(Transform target, float fieldOfView, float aspect)
+            {
+                bool changed = false;
+
+                if (initialized == false)
+                {
+                    initialized = true;
+                    changed = true;
+                }
+                else
+                {
+                    if (lastPosition != target.localPosition ) {
+                       changed = true;
+                       }
+
+                    if (lastRotation != target.localRotation ) {
+                       changed = true;
+                       }
+
+                    if (lastScale != target.localScale ) {
+                       changed = true;
+                       }
+                }
+
+
+                if (System.Math.Abs(lastFieldOfView - fieldOfView) > Mathf.Epsilon ) {
+                   changed = true;
+                   }
+                if (System.Math.Abs(lastAspect - aspect) > Mathf.Epsilon ) {
+                   changed = true;
+                   }
+
+                lastPosition = target.localPosition;
+                lastRotation = target.localRotation;
+                lastScale = target.localScale;
+                lastFieldOfView = fieldOfView;
+                lastAspect = aspect;
+
+                return changed;
+            }
+
+        }
+
+        void project_a_moving_target()
+        {
+
+            cam.aspect = Aspect;
+            base.GetComponent<SkinnedMeshRenderer>().BakeMesh(base.GetComponent<SkinnedMeshRenderer>().sharedMesh);
+
+            if (coords == null  )
+                return;
+
+            for (int j = 0; j < coords.Length; j++)
+            {
+                coords[j] = cam.WorldToViewportPoint(base.transform.localToWorldMatrix * base.GetComponent<SkinnedMeshRenderer>().sharedMesh.vertices[j]);
+            }
+
+            _mesh.uv2 = coords;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace PeldaFen.Gestures
+{
+
+    public partial class Gesture
+    {
+    }
+
+}
