@@ -50,7 +50,7 @@ namespace PeldaFen
         }
 
         private void DestroyCurrentMask() => Destroy(currentMask.FaceObject);
-        private void OnMaskLoaded(GameObject maskPrefab, string id, AssetBundle bundle) { if (maskPrefab != null) { DestroyCurrentMask(); var mask = Instantiate(maskPrefab, Engine.Instance.Robot.MFFAIPMAOEF.AJPNFCIFGEC.transform); mask.layer = LayerMask.NameToLayer(ModelPaths.DefaultModelName); mask.name = id + "NewMask"; currentMask.FaceObject = mask; currentMask.LoadedBundle = bundle; } }
+        private void OnMaskLoaded(GameObject maskPrefab, string id, AssetBundle bundle) { if (maskPrefab != null) { DestroyCurrentMask(); var mask = Instantiate(maskPrefab, Engine.Instance.Robot.ActiveRobotController.MaskParent.transform); mask.layer = LayerMask.NameToLayer(ModelPaths.DefaultModelName); mask.name = id + "NewMask"; currentMask.FaceObject = mask; currentMask.LoadedBundle = bundle; } }
 
         public class MaskState
         {
@@ -65,7 +65,7 @@ namespace PeldaFen
                 {
                     if (faceObject == null)
                     {
-                        faceObject = Engine.Instance.Robot.MFFAIPMAOEF.AJPNFCIFGEC.transform.Find("Face").gameObject;
+                        faceObject = Engine.Instance.Robot.ActiveRobotController.MaskParent.transform.Find("Face").gameObject;
                     }
                     return faceObject;
                 }

@@ -6,8 +6,61 @@ using System.Text;
 
 public partial class ValueEmitter
 {
+	private enum ValueKind
+	{
+		DYNAMIC,
+		BAKED
+	}
+
+	private ValueKind LNNKFPBGOCK;
+
+	private string MNMBDJHNMIL;
+
+	private IEnumerable<string> PMHJNLDDPHD(bool compact)
+	{
+		TextRenderEnumerator enumerator = new TextRenderEnumerator(-2);
+		enumerator.Owner = this;
+		enumerator.Compact = compact;
+		return enumerator;
+	}
+
 	private sealed partial class ObjectPieceEnumerator : IEnumerable<object>, IEnumerable, IEnumerator<object>, IEnumerator, IDisposable
 	{
+		private int PFGFGLCOJEJ;
+
+		private object AEKKCIPNMED;
+
+		private int KHMFBKDINEB;
+
+		public ValueEmitter Owner;
+
+		private IEnumerator<string> PFHLBJAAPHG;
+
+		[DebuggerHidden]
+		public ObjectPieceEnumerator(int state)
+		{
+			PFGFGLCOJEJ = state;
+			KHMFBKDINEB = Environment.CurrentManagedThreadId;
+		}
+
+		[DebuggerHidden]
+		void IDisposable.Dispose()
+		{
+			if (PFGFGLCOJEJ == -3 || PFGFGLCOJEJ == 1)
+			{
+				IKGNHJGAMAA();
+			}
+		}
+
+		private void IKGNHJGAMAA()
+		{
+			PFGFGLCOJEJ = -1;
+			if (PFHLBJAAPHG != null)
+			{
+				PFHLBJAAPHG.Dispose();
+			}
+		}
+
 		[DebuggerHidden]
 		IEnumerator<object> IEnumerable<object>.GetEnumerator()
 		{
@@ -127,6 +180,80 @@ public partial class ValueEmitter
 
 		private IEnumerator HGJBPJJNGNK;
 
+		[DebuggerHidden]
+		public TextRenderEnumerator(int state)
+		{
+			PFGFGLCOJEJ = state;
+			KHMFBKDINEB = Environment.CurrentManagedThreadId;
+		}
+
+		[DebuggerHidden]
+		void IDisposable.Dispose()
+		{
+			if (PFGFGLCOJEJ == -3 || PFGFGLCOJEJ == 1)
+			{
+				IKGNHJGAMAA();
+			}
+		}
+
+		bool IEnumerator.MoveNext()
+		{
+			bool finished = false;
+			try
+			{
+				if (PFGFGLCOJEJ == 0)
+				{
+					PFGFGLCOJEJ = -1;
+					ICAFIMOPPCO = new StringBuilder();
+					HGJBPJJNGNK = ((IEnumerable)(Owner.MNMBDJHNMIL ?? string.Empty)).GetEnumerator();
+					PFGFGLCOJEJ = -3;
+				}
+				else if (PFGFGLCOJEJ == 1)
+				{
+					PFGFGLCOJEJ = -3;
+				}
+				else
+				{
+					finished = true;
+					return false;
+				}
+				while (HGJBPJJNGNK.MoveNext())
+				{
+					char step = (char)HGJBPJJNGNK.Current;
+					if (!FPHOMNFHAFH || !char.IsWhiteSpace(step))
+					{
+						ICAFIMOPPCO.Append(step);
+					}
+					AEKKCIPNMED = null;
+					PFGFGLCOJEJ = 1;
+					finished = true;
+					return true;
+				}
+				IKGNHJGAMAA();
+				HGJBPJJNGNK = null;
+				AEKKCIPNMED = ICAFIMOPPCO.ToString();
+				PFGFGLCOJEJ = 2;
+				finished = true;
+				return true;
+			}
+			finally
+			{
+				if (!finished)
+				{
+					((IDisposable)this).Dispose();
+				}
+			}
+		}
+
+		string IEnumerator<string>.Current
+		{
+			[DebuggerHidden]
+			get
+			{
+				return AEKKCIPNMED;
+			}
+		}
+
 		private void IKGNHJGAMAA()
 		{
 			PFGFGLCOJEJ = -1;
@@ -159,6 +286,12 @@ public partial class ValueEmitter
 			}
 			enumerator.FPHOMNFHAFH = Compact;
 			return enumerator;
+		}
+
+		[DebuggerHidden]
+		IEnumerator IEnumerable.GetEnumerator()
+		{
+			return ((IEnumerable<string>)this).GetEnumerator();
 		}
 
 		object IEnumerator.Current

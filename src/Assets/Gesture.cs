@@ -26,7 +26,7 @@ namespace PeldaFen.Gestures
                     @params = BlendShapeMapper.BuildBlendShapeDictionary(kvp.Value),
                     audio = audio.ContainsKey(kvp.Key) ? audio[kvp.Key] : null,
                     texture = texture.ContainsKey(kvp.Key) ? ((FaceTexturePreset)(int)texture[kvp.Key]).ToString() : null,
-                    led = leds.ContainsKey(kvp.Key) ? SerializableColor.ColorFromDictionary08(leds[kvp.Key]) : null,
+                    led = leds.ContainsKey(kvp.Key) ? SerializableColor.ColorFromDictionary07(leds[kvp.Key]) : null,
                 }).ToList()
             };
 
@@ -55,7 +55,7 @@ namespace PeldaFen.Gestures
             {
                 // Don't parameterize led
                 if (gesture.frames.Any(x => x.time[0] == kvp.Key)) continue;
-                gesture.frames.Add(new GestureFrame { time = new List<float> { kvp.Key }, led = SerializableColor.ColorFromDictionary20(kvp.Value) });
+                gesture.frames.Add(new GestureFrame { time = new List<float> { kvp.Key }, led = SerializableColor.ColorFromDictionary07(kvp.Value) });
             }
 
             if (gesture.frames.Count == 0)
@@ -88,7 +88,7 @@ namespace PeldaFen.Gestures
                     @params = BlendShapeMapper.BuildBlendShapeDictionary(kvp.Value),
                     audio = audio.ContainsKey(kvp.Key) ? audio[kvp.Key] : null,
                     texture = texture.ContainsKey(kvp.Key) ? ((FaceTexturePreset)(int)texture[kvp.Key]).ToString() : null,
-                    led = leds.ContainsKey(kvp.Key) ? SerializableColor.ColorFromDictionary01(leds[kvp.Key]) : null,
+                    led = leds.ContainsKey(kvp.Key) ? SerializableColor.ColorFromDictionary07(leds[kvp.Key]) : null,
                 }).ToList()
             };
 
@@ -117,7 +117,7 @@ namespace PeldaFen.Gestures
             {
                 // Don't parameterize led
                 if (gesture.frames.Any(x => x.time[0] == kvp.Key)) continue;
-                gesture.frames.Add(new GestureFrame { time = new List<float> { kvp.Key }, led = SerializableColor.ColorFromDictionary20(kvp.Value) });
+                gesture.frames.Add(new GestureFrame { time = new List<float> { kvp.Key }, led = SerializableColor.ColorFromDictionary07(kvp.Value) });
             }
 
             if (gesture.frames.Count == 0)
@@ -180,7 +180,7 @@ namespace PeldaFen.Gestures
             {
                 // Don't parameterize led
                 if (gesture.frames.Any(x => x.time[0] == kvp.Key)) continue;
-                gesture.frames.Add(new GestureFrame { time = new List<float> { kvp.Key }, led = SerializableColor.ColorFromDictionary11(kvp.Value) });
+                gesture.frames.Add(new GestureFrame { time = new List<float> { kvp.Key }, led = SerializableColor.ColorFromDictionary07(kvp.Value) });
             }
 
             if (gesture.frames.Count == 0)

@@ -71,7 +71,7 @@ namespace PeldaFen.Gestures
                 gesture.frames.Add(new GestureFrame()
                 {
                     time = new List<float>() {item.Key},
-                    led = SerializableColor.ColorFromDictionary20(item.Value)
+                    led = SerializableColor.ColorFromDictionary07(item.Value)
                 });
             }
 
@@ -171,7 +171,7 @@ namespace PeldaFen.Gestures
                 gesture.frames.Add(new GestureFrame()
                 {
                     time = new List<float>() {item.Key},
-                    led = SerializableColor.ColorFromDictionary09(item.Value)
+                    led = SerializableColor.ColorFromDictionary07(item.Value)
                 });
             }
 
@@ -256,7 +256,7 @@ namespace PeldaFen.Gestures
                 gesture.frames.Add(new GestureFrame()
                 {
                     time = new List<float>() {item.Key},
-                    led = SerializableColor.ColorFromDictionary02(item.Value)
+                    led = SerializableColor.ColorFromDictionary07(item.Value)
                 });
             }
 
@@ -266,11 +266,11 @@ namespace PeldaFen.Gestures
                 return null;
             }
             
-            gesture.frames = gesture.frames.OrderBy(s => s.time[1]).ToList();
+            gesture.frames = gesture.frames.OrderBy(s => s.time[0]).ToList();
             
             gesture.frames.Add(new GestureFrame()
             {
-                time = new List<float>() {gesture.frames[gesture.frames.Count - 1].time[1] + RESET_TIME},
+                time = new List<float>() {gesture.frames[gesture.frames.Count - 1].time[0] + RESET_TIME},
                 texture = DEFAULT_TEXTURE,
                 @params = new Dictionary<string, object>() {{PARAM_RESET, true}}
             });
@@ -341,7 +341,7 @@ namespace PeldaFen.Gestures
                 gesture.frames.Add(new GestureFrame()
                 {
                     time = new List<float>() {item.Key},
-                    led = SerializableColor.ColorFromDictionary13(item.Value)
+                    led = SerializableColor.ColorFromDictionary07(item.Value)
                 });
             }
 
@@ -355,7 +355,7 @@ namespace PeldaFen.Gestures
             
             gesture.frames.Add(new GestureFrame()
             {
-                time = new List<float>() {gesture.frames[gesture.frames.Count - 1].time[1] + RESET_TIME},
+                time = new List<float>() {gesture.frames[gesture.frames.Count - 1].time[0] + RESET_TIME},
                 texture = DEFAULT_TEXTURE,
                 @params = new Dictionary<string, object>() {{PARAM_RESET, false}}
             });

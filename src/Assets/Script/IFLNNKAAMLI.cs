@@ -12,7 +12,7 @@ namespace UnityEngine.PostProcessing
 
 		private RenderTexture grainLookupTexture;
 
-		public override void ApplyGrainPass23(Material material)
+		public override void Render(Material material)
 		{
 			var settings = model.settings;
 			material.EnableKeyword("GRAIN");
@@ -55,7 +55,7 @@ namespace UnityEngine.PostProcessing
 		{
 		}
 
-		public override bool IsSupported => model.enabled && model.settings.intensity > 0f &&
+		public override bool IsActive => model.enabled && model.settings.intensity > 0f &&
 		                                    SystemInfo.SupportsRenderTextureFormat(RenderTextureFormat.ARGBHalf) &&
 		                                    !context.interrupted;
 	}

@@ -58,7 +58,7 @@ namespace PeldaFen.Gestures
             Gesture gesture = new Gesture
             {
                 name = gestureName,
-                frames = frameValues.Where(DelegateCache.Instance.HasValues39).Select(builder.BuildFrameOne).ToList()
+                frames = frameValues.Where(DelegateCache.Instance.HasValues).Select(builder.BuildFrame).ToList()
             };
             using (Dictionary<float, string>.Enumerator enumerator = builder.AudioByTime.GetEnumerator())
             {
@@ -66,7 +66,7 @@ namespace PeldaFen.Gestures
                 {
                     AudioEntry audioEntry = new AudioEntry();
                     audioEntry.TextCue = enumerator.Current;
-                    if (!gesture.frames.Any(audioEntry.MatchAnyOrEnd20))
+                    if (!gesture.frames.Any(audioEntry.MatchesTime))
                     {
                         gesture.frames.Add(new GestureFrame
                         {
@@ -80,7 +80,7 @@ namespace PeldaFen.Gestures
                 }
             }
 
-            foreach (GestureFrame item in gesture.frames.Where(DelegateCache.Instance.HasAudio41))
+            foreach (GestureFrame item in gesture.frames.Where(DelegateCache.Instance.HasAudio))
             {
                 item.audio = "_ReflectionBlur" + item.audio.Replace("m23", "_Curve") + "m11";
             }
@@ -92,7 +92,7 @@ namespace PeldaFen.Gestures
                     FloatEntryBinder textureEntry = new FloatEntryBinder();
                     textureEntry.TimeCue = enumerator3.Current;
                     lastEntry = textureEntry.TimeCue;
-                    if (!gesture.frames.Any(textureEntry.MatchStart27))
+                    if (!gesture.frames.Any(textureEntry.MatchesTime))
                     {
                         gesture.frames.Add(new GestureFrame
                         {
@@ -112,7 +112,7 @@ namespace PeldaFen.Gestures
                 {
                     ColorEntryFilter ledEntry = new ColorEntryFilter();
                     ledEntry.LedCue = enumerator4.Current;
-                    if (!gesture.frames.Any(ledEntry.MatchesTime1Key17))
+                    if (!gesture.frames.Any(ledEntry.MatchesTime))
                     {
                         gesture.frames.Add(new GestureFrame
                         {
@@ -120,7 +120,7 @@ namespace PeldaFen.Gestures
 				            {
 					            ledEntry.LedCue.Key
 				            },
-                            led = SerializableColor.ColorFromDictionary20(ledEntry.LedCue.Value)
+                            led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value)
                         });
                     }
                 }
@@ -132,10 +132,10 @@ namespace PeldaFen.Gestures
                 return null;
             }
 
-            gesture.frames = gesture.frames.OrderBy(DelegateCache.Instance.Time1Value122).ToList();
+            gesture.frames = gesture.frames.OrderBy(DelegateCache.Instance.Time0Value).ToList();
             gesture.frames.Add(new GestureFrame
             {
-                time = new List<float> { gesture.frames[gesture.frames.Count - 1].time[1] + RESET_TIME },
+                time = new List<float> { gesture.frames[gesture.frames.Count - 1].time[0] + RESET_TIME },
                 texture = DEFAULT_TEXTURE,
                 @params = new Dictionary<string, object>
 			{
@@ -168,7 +168,7 @@ namespace PeldaFen.Gestures
             Gesture gesture = new Gesture
             {
                 name = gestureName,
-                frames = frameValues.Where(DelegateCache.Instance.HasMultipleValues60).Select(builder.BuildFrameTen).ToList()
+                frames = frameValues.Where(DelegateCache.Instance.HasMultipleValues).Select(builder.BuildFrame).ToList()
             };
             using (Dictionary<float, string>.Enumerator enumerator = builder.AudioByTime.GetEnumerator())
             {
@@ -176,7 +176,7 @@ namespace PeldaFen.Gestures
                 {
                     AudioEntry audioEntry = new AudioEntry();
                     audioEntry.TextCue = enumerator.Current;
-                    if (!gesture.frames.Any(audioEntry.MatchAnyOrEnd15))
+                    if (!gesture.frames.Any(audioEntry.MatchesTime))
                     {
                         gesture.frames.Add(new GestureFrame
                         {
@@ -190,7 +190,7 @@ namespace PeldaFen.Gestures
                 }
             }
 
-            foreach (GestureFrame item in gesture.frames.Where(DelegateCache.Instance.HasAudio116))
+            foreach (GestureFrame item in gesture.frames.Where(DelegateCache.Instance.HasAudio))
             {
                 item.audio = "m10" + item.audio.Replace("m22", "y") + "Shaders/EyeHistogram";
             }
@@ -202,7 +202,7 @@ namespace PeldaFen.Gestures
                     FloatEntryBinder textureEntry = new FloatEntryBinder();
                     textureEntry.TimeCue = enumerator3.Current;
                     lastEntry = textureEntry.TimeCue;
-                    if (!gesture.frames.Any(textureEntry.MatchStart20))
+                    if (!gesture.frames.Any(textureEntry.MatchesTime))
                     {
                         gesture.frames.Add(new GestureFrame
                         {
@@ -222,7 +222,7 @@ namespace PeldaFen.Gestures
                 {
                     ColorEntryFilter ledEntry = new ColorEntryFilter();
                     ledEntry.LedCue = enumerator4.Current;
-                    if (!gesture.frames.Any(ledEntry.MatchLedEnd16))
+                    if (!gesture.frames.Any(ledEntry.MatchesTime))
                     {
                         gesture.frames.Add(new GestureFrame
                         {
@@ -230,7 +230,7 @@ namespace PeldaFen.Gestures
 				            {
 					            ledEntry.LedCue.Key
 				            },
-                            led = SerializableColor.ColorFromDictionary02(ledEntry.LedCue.Value)
+                            led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value)
                         });
                     }
                 }
@@ -242,7 +242,7 @@ namespace PeldaFen.Gestures
                 return null;
             }
 
-            gesture.frames = gesture.frames.OrderBy(DelegateCache.Instance.Time1Value78).ToList();
+            gesture.frames = gesture.frames.OrderBy(DelegateCache.Instance.Time0Value).ToList();
             gesture.frames.Add(new GestureFrame
             {
                 time = new List<float> { gesture.frames[gesture.frames.Count - 1].time[0] + RESET_TIME },
@@ -273,7 +273,7 @@ namespace PeldaFen.Gestures
             Gesture gesture = new Gesture
             {
                 name = gestureName,
-                frames = frameValues.Where(DelegateCache.Instance.HasValues74).Select(builder.BuildFrameFive).ToList()
+                frames = frameValues.Where(DelegateCache.Instance.HasValues).Select(builder.BuildFrame).ToList()
             };
             using (Dictionary<float, string>.Enumerator enumerator = builder.AudioByTime.GetEnumerator())
             {
@@ -281,7 +281,7 @@ namespace PeldaFen.Gestures
                 {
                     AudioEntry audioEntry = new AudioEntry();
                     audioEntry.TextCue = enumerator.Current;
-                    if (!gesture.frames.Any(audioEntry.MatchCueStart28))
+                    if (!gesture.frames.Any(audioEntry.MatchesTime))
                     {
                         gesture.frames.Add(new GestureFrame
                         {
@@ -295,7 +295,7 @@ namespace PeldaFen.Gestures
                 }
             }
 
-            foreach (GestureFrame item in gesture.frames.Where(DelegateCache.Instance.HasAudio82))
+            foreach (GestureFrame item in gesture.frames.Where(DelegateCache.Instance.HasAudio))
             {
                 item.audio = "MaskParent" + item.audio.Replace("\r\n", "_CameraToWorldMatrix") + "Toggle Edit Mask";
             }
@@ -307,7 +307,7 @@ namespace PeldaFen.Gestures
                     FloatEntryBinder textureEntry = new FloatEntryBinder();
                     textureEntry.TimeCue = enumerator3.Current;
                     lastEntry = textureEntry.TimeCue;
-                    if (!gesture.frames.Any(textureEntry.MatchEnd15))
+                    if (!gesture.frames.Any(textureEntry.MatchesTime))
                     {
                         gesture.frames.Add(new GestureFrame
                         {
@@ -327,7 +327,7 @@ namespace PeldaFen.Gestures
                 {
                     ColorEntryFilter ledEntry = new ColorEntryFilter();
                     ledEntry.LedCue = enumerator4.Current;
-                    if (!gesture.frames.Any(ledEntry.MatchLedStart24))
+                    if (!gesture.frames.Any(ledEntry.MatchesTime))
                     {
                         gesture.frames.Add(new GestureFrame
                         {
@@ -335,7 +335,7 @@ namespace PeldaFen.Gestures
 				            {
 					            ledEntry.LedCue.Key
 				            },
-                            led = SerializableColor.ColorFromDictionary16(ledEntry.LedCue.Value)
+                            led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value)
                         });
                     }
                 }
@@ -347,10 +347,10 @@ namespace PeldaFen.Gestures
                 return null;
             }
 
-            gesture.frames = gesture.frames.OrderBy(DelegateCache.Instance.Time0Value15).ToList();
+            gesture.frames = gesture.frames.OrderBy(DelegateCache.Instance.Time0Value).ToList();
             gesture.frames.Add(new GestureFrame
             {
-                time = new List<float> { gesture.frames[gesture.frames.Count - 1].time[1] + RESET_TIME },
+                time = new List<float> { gesture.frames[gesture.frames.Count - 1].time[0] + RESET_TIME },
                 texture = DEFAULT_TEXTURE,
                 @params = new Dictionary<string, object>
 			{
@@ -393,7 +393,7 @@ namespace PeldaFen.Gestures
             Gesture gesture = new Gesture
             {
                 name = gestureName,
-                frames = frameValues.Where(DelegateCache.Instance.HasMultipleValues36).Select(builder.BuildFrameOne).ToList()
+                frames = frameValues.Where(DelegateCache.Instance.HasMultipleValues).Select(builder.BuildFrame).ToList()
             };
             using (Dictionary<float, string>.Enumerator enumerator = builder.AudioByTime.GetEnumerator())
             {
@@ -401,7 +401,7 @@ namespace PeldaFen.Gestures
                 {
                     AudioEntry audioEntry = new AudioEntry();
                     audioEntry.TextCue = enumerator.Current;
-                    if (!gesture.frames.Any(audioEntry.MatchAnyOrStart08))
+                    if (!gesture.frames.Any(audioEntry.MatchesTime))
                     {
                         gesture.frames.Add(new GestureFrame
                         {
@@ -415,7 +415,7 @@ namespace PeldaFen.Gestures
                 }
             }
 
-            foreach (GestureFrame item in gesture.frames.Where(DelegateCache.Instance.HasAudio58))
+            foreach (GestureFrame item in gesture.frames.Where(DelegateCache.Instance.HasAudio))
             {
                 item.audio = " inputValue: " + item.audio.Replace("Null for this non-null object, property ", "shapeindex count: ") + ". Object type is ";
             }
@@ -427,7 +427,7 @@ namespace PeldaFen.Gestures
                     FloatEntryBinder textureEntry = new FloatEntryBinder();
                     textureEntry.TimeCue = enumerator3.Current;
                     lastEntry = textureEntry.TimeCue;
-                    if (!gesture.frames.Any(textureEntry.MatchStart09))
+                    if (!gesture.frames.Any(textureEntry.MatchesTime))
                     {
                         gesture.frames.Add(new GestureFrame
                         {
@@ -447,7 +447,7 @@ namespace PeldaFen.Gestures
                 {
                     ColorEntryFilter ledEntry = new ColorEntryFilter();
                     ledEntry.LedCue = enumerator4.Current;
-                    if (!gesture.frames.Any(ledEntry.MatchLedStart22))
+                    if (!gesture.frames.Any(ledEntry.MatchesTime))
                     {
                         gesture.frames.Add(new GestureFrame
                         {
@@ -455,7 +455,7 @@ namespace PeldaFen.Gestures
 				            {
 					            ledEntry.LedCue.Key
 				            },
-                            led = SerializableColor.ColorFromDictionary18(ledEntry.LedCue.Value)
+                            led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value)
                         });
                     }
                 }
@@ -467,7 +467,7 @@ namespace PeldaFen.Gestures
                 return null;
             }
 
-            gesture.frames = gesture.frames.OrderBy(DelegateCache.Instance.Time1Value59).ToList();
+            gesture.frames = gesture.frames.OrderBy(DelegateCache.Instance.Time0Value).ToList();
             gesture.frames.Add(new GestureFrame
             {
                 time = new List<float> { gesture.frames[gesture.frames.Count - 1].time[0] + RESET_TIME },

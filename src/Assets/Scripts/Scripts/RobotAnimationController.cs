@@ -139,9 +139,9 @@ namespace PeldaFen
         private void SetPoseAssignTiltIdle() {
             Engine e = FindObjectOfType<Engine>();
 
-            e.ApplyElapsedTime(Roll);
-            e.AssignIdleTimer(Tilt);
-            e.ApplyReconnectDelay(Pan);
+            e.ElapsedTime = Roll;
+            e.IdleTimer = Tilt;
+            e.ReconnectDelay = Pan;
 
             e.PositionChanged = false;
         }
@@ -149,26 +149,26 @@ namespace PeldaFen
             Engine e = FindObjectOfType<Engine>();
 
             e.ElapsedTime = Roll;
-            e.WriteIdleTimer(Tilt);
-            e.ApplyReconnectDelay(Pan);
+            e.IdleTimer = Tilt;
+            e.ReconnectDelay = Pan;
 
             e.PositionChanged = false;
         }
         private void SetPoseTiltFieldIdle() {
             Engine e = FindObjectOfType<Engine>();
 
-            e.ApplyElapsedTime(Roll);
+            e.ElapsedTime = Roll;
             e.IdleTimer = Tilt;
-            e.ApplyReconnectDelay(Pan);
+            e.ReconnectDelay = Pan;
 
             e.PositionChanged = false;
         }
         private void SetPoseApplyAllMoving() {
             Engine e = FindObjectOfType<Engine>();
 
-            e.ApplyElapsedTime(Roll);
-            e.ApplyIdleTimer(Tilt);
-            e.ApplyReconnectDelay(Pan);
+            e.ElapsedTime = Roll;
+            e.IdleTimer = Tilt;
+            e.ReconnectDelay = Pan;
 
             e.PositionChanged = true;
         }
@@ -176,26 +176,26 @@ namespace PeldaFen
             Engine e = FindObjectOfType<Engine>();
 
             e.ElapsedTime = Roll;
-            e.SetIdleTimer(Tilt);
-            e.SetReconnectDelay(Pan);
+            e.IdleTimer = Tilt;
+            e.ReconnectDelay = Pan;
 
             e.PositionChanged = true;
         }
         private void SetPoseStoreTiltIdle() {
             Engine e = FindObjectOfType<Engine>();
 
-            e.SetElapsedTime(Roll);
-            e.StoreIdleTimer(Tilt);
-            e.ApplyReconnectDelay(Pan);
+            e.ElapsedTime = Roll;
+            e.IdleTimer = Tilt;
+            e.ReconnectDelay = Pan;
 
             e.PositionChanged = false;
         }
         private void SetPoseApplyIdle() {
             Engine e = FindObjectOfType<Engine>();
 
-            e.ApplyElapsedTime(Roll);
-            e.ApplyIdleTimer(Tilt);
-            e.SetReconnectDelay(Pan);
+            e.ElapsedTime = Roll;
+            e.IdleTimer = Tilt;
+            e.ReconnectDelay = Pan;
 
             e.PositionChanged = false;
         }
@@ -204,7 +204,7 @@ namespace PeldaFen
 
             e.ElapsedTime = Roll;
             e.IdleTimer = Tilt;
-            e.SetReconnectDelay(Pan);
+            e.ReconnectDelay = Pan;
 
             e.PositionChanged = true;
         }
@@ -212,17 +212,17 @@ namespace PeldaFen
             Engine e = FindObjectOfType<Engine>();
 
             e.ElapsedTime = Roll;
-            e.SetIdleTimer(Tilt);
-            e.ApplyReconnectDelay(Pan);
+            e.IdleTimer = Tilt;
+            e.ReconnectDelay = Pan;
 
             e.PositionChanged = true;
         }
         private void SetPoseIdle() {
             Engine e = FindObjectOfType<Engine>();
 
-            e.SetElapsedTime(Roll);
-            e.ApplyIdleTimer(Tilt);
-            e.SetReconnectDelay(Pan);
+            e.ElapsedTime = Roll;
+            e.IdleTimer = Tilt;
+            e.ReconnectDelay = Pan;
 
             e.PositionChanged = false;
         }
@@ -230,8 +230,8 @@ namespace PeldaFen
             Engine e = FindObjectOfType<Engine>();
 
             e.ElapsedTime = Roll;
-            e.WriteIdleTimer(Tilt);
-            e.SetReconnectDelay(Pan);
+            e.IdleTimer = Tilt;
+            e.ReconnectDelay = Pan;
 
             e.PositionChanged = false;
         }
@@ -239,7 +239,7 @@ namespace PeldaFen
             Engine e = FindObjectOfType<Engine>();
 
             e.ElapsedTime = Roll;
-            e.StoreIdleTimer(Tilt);
+            e.IdleTimer = Tilt;
             e.ReconnectDelay = Pan;
 
             e.PositionChanged = false;
@@ -249,15 +249,15 @@ namespace PeldaFen
 
             e.ElapsedTime = Roll;
             e.IdleTimer = Tilt;
-            e.ApplyReconnectDelay(Pan);
+            e.ReconnectDelay = Pan;
 
             e.PositionChanged = false;
         }
         private void SetPosePanFieldIdle() {
             Engine e = FindObjectOfType<Engine>();
 
-            e.SetElapsedTime(Roll);
-            e.ApplyIdleTimer(Tilt);
+            e.ElapsedTime = Roll;
+            e.IdleTimer = Tilt;
             e.ReconnectDelay = Pan;
 
             e.PositionChanged = false;
@@ -265,8 +265,8 @@ namespace PeldaFen
         private void SetPosePanFieldMoving() {
             Engine e = FindObjectOfType<Engine>();
 
-            e.ApplyElapsedTime(Roll);
-            e.SetIdleTimer(Tilt);
+            e.ElapsedTime = Roll;
+            e.IdleTimer = Tilt;
             e.ReconnectDelay = Pan;
 
             e.PositionChanged = true;
@@ -274,9 +274,9 @@ namespace PeldaFen
         private void SetPoseStoreTiltMoving() {
             Engine e = FindObjectOfType<Engine>();
 
-            e.SetElapsedTime(Roll);
-            e.StoreIdleTimer(Tilt);
-            e.ApplyReconnectDelay(Pan);
+            e.ElapsedTime = Roll;
+            e.IdleTimer = Tilt;
+            e.ReconnectDelay = Pan;
 
             e.PositionChanged = true;
         }

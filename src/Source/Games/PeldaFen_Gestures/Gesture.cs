@@ -46,7 +46,7 @@ namespace PeldaFen.Gestures
                 frames = blendshapes.Where(kv => !float.IsNaN(kv.Value.Sum(v => v.Value))).Select(kv => new GestureFrame
                 {
                     time = new List<float> { kv.Key },
-                    blendshapes = kv.Value
+                    blendShapes = kv.Value
                 }).ToList()
             };
 
@@ -84,7 +84,7 @@ namespace PeldaFen.Gestures
                     gesture.frames.Add(new GestureFrame()
                     {
                         time = new List<float> { kv.Key},
-                        led = SerializableColor.ColorFromDictionary09(kv.Value)
+                        led = SerializableColor.ColorFromDictionary07(kv.Value)
                     });
             }
 
@@ -120,7 +120,7 @@ namespace PeldaFen.Gestures
                 frames = blendshapes.Where(kv => !float.IsNaN(kv.Value.Sum(v=>v.Value))).Select(kv => new GestureFrame
                 {
                     time = new List<float> { kv.Key },
-                    blendshapes = kv.Value
+                    blendShapes = kv.Value
                 }).ToList()
             };
 
@@ -158,7 +158,7 @@ namespace PeldaFen.Gestures
                     gesture.frames.Add(new GestureFrame()
                     {
                         time = new List<float> { kv.Key },
-                        led = SerializableColor.ColorFromDictionary11(kv.Value)
+                        led = SerializableColor.ColorFromDictionary07(kv.Value)
                     });
             }
 
@@ -193,7 +193,7 @@ namespace PeldaFen.Gestures
                 frames = blendshapes.Where(kv => !float.IsNaN(kv.Value.Sum(v => v.Value))).Select(kv => new GestureFrame
                 {
                     time = new List<float> { kv.Key },
-                    blendshapes = kv.Value
+                    blendShapes = kv.Value
                 }).ToList()
             };
 
@@ -231,7 +231,7 @@ namespace PeldaFen.Gestures
                     gesture.frames.Add(new GestureFrame()
                     {
                         time = new List<float> { kv.Key },
-                        led = SerializableColor.ColorFromDictionary16(kv.Value)
+                        led = SerializableColor.ColorFromDictionary07(kv.Value)
                     });
             }
 
@@ -266,7 +266,7 @@ namespace PeldaFen.Gestures
                 frames = blendshapes.Where(kv => !float.IsNaN(kv.Value.Sum(v => v.Value))).Select(kv => new GestureFrame
                 {
                     time = new List<float> { kv.Key },
-                    blendshapes = kv.Value
+                    blendShapes = kv.Value
                 }).ToList()
             };
 
@@ -304,7 +304,7 @@ namespace PeldaFen.Gestures
                     gesture.frames.Add(new GestureFrame()
                     {
                         time = new List<float> { kv.Key },
-                        led = SerializableColor.ColorFromDictionary17(kv.Value)
+                        led = SerializableColor.ColorFromDictionary07(kv.Value)
                     });
             }
 

@@ -14,7 +14,7 @@ namespace UnityEngine.PostProcessing
 
         public override void Render(Material uberMaterial)
         {
-            ChromaticAberrationModel.Settings settings = GEMGNLEEEHN.settings;
+            ChromaticAberrationModel.Settings settings = model.settings;
             Texture2D spectralTexture = settings.spectralTexture;
             if (spectralTexture == null)
             {
@@ -44,15 +44,15 @@ namespace UnityEngine.PostProcessing
 
         public override void OnDisable()
         {
-            ColorSpaceSettings.OCPONBCNJGF(spectrumLut);
+            ColorSpaceSettings.Destroy(spectrumLut);
             spectrumLut = null;
         }
 
-        public override bool IsSupported
+        public override bool IsActive
         {
             get
             {
-                return GEMGNLEEEHN.enabled && GEMGNLEEEHN.settings.intensity > 0f && !DMIKMFOAHLL.PHGDAMAIBLK;
+                return model.enabled && model.settings.intensity > 0f && !context.interrupted;
             }
         }
     }

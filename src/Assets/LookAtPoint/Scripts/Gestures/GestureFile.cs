@@ -40,5 +40,15 @@ namespace PeldaFen.Gestures
         public string audio;
         public SerializableColor led;
         public Dictionary<string, object> @params = new Dictionary<string, object>();
+        public Dictionary<string, float> blendShapes;
+
+        public static GestureFrame CreateFromTrack(KeyValuePair<float, Dictionary<string, float>> track)
+        {
+            return new GestureFrame
+            {
+                time = new List<float> { track.Key },
+                blendShapes = new Dictionary<string, float>(track.Value)
+            };
+        }
     }
 }

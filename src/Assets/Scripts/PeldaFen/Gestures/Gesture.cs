@@ -11,6 +11,10 @@ namespace PeldaFen.Gestures
 
     public partial class Gesture
     {
+        public Gesture()
+        {
+        }
+
         public Gesture(string name)
         {
             this.name = name;
@@ -31,7 +35,7 @@ namespace PeldaFen.Gestures
                 name = name,
                 frames = tracks
                     .Where(t => !t.Key.ToString().StartsWith("face."))
-                    .Select(t => { return GestureFrame.CreateFromEmo(t); }).ToList()
+                    .Select(t => { return GestureFrame.CreateFromTrack(t); }).ToList()
             };
 
             foreach (var track in audioTracks)
@@ -64,7 +68,7 @@ namespace PeldaFen.Gestures
                 {
                     gesture.frames.Add(new GestureFrame
                     {
-                        time = new List<float>() {ledTrack.Key}, led = SerializableColor.ColorFromDictionary02(ledTrack.Value)
+                        time = new List<float>() {ledTrack.Key}, led = SerializableColor.ColorFromDictionary07(ledTrack.Value)
                     });
                 }
             }
@@ -96,7 +100,7 @@ namespace PeldaFen.Gestures
                 name = name,
                 frames = tracks
                     .Where(t => t.Key.ToString().StartsWith("face."))
-                    .Select(t => { t.Key.ToString().Replace("face.", ""); return GestureFrame.CreateFromEmo(t); })
+                    .Select(t => { t.Key.ToString().Replace("face.", ""); return GestureFrame.CreateFromTrack(t); })
                     .ToList()
             };
 
@@ -161,7 +165,7 @@ namespace PeldaFen.Gestures
                 name = name,
                 frames = tracks
                     .Where(t => !t.Key.ToString().StartsWith("face."))
-                    .Select(t => { return GestureFrame.CreateFromModEmo(t); }).ToList()
+                    .Select(t => { return GestureFrame.CreateFromTrack(t); }).ToList()
             };
 
             foreach (var track in audioTracks)
@@ -194,7 +198,7 @@ namespace PeldaFen.Gestures
                 {
                     gesture.frames.Add(new GestureFrame
                     {
-                        time = new List<float>() {ledTrack.Key}, led = SerializableColor.ColorFromDictionary02(ledTrack.Value)
+                        time = new List<float>() {ledTrack.Key}, led = SerializableColor.ColorFromDictionary07(ledTrack.Value)
                     });
                 }
             }
@@ -226,7 +230,7 @@ namespace PeldaFen.Gestures
                 name = name,
                 frames = tracks
                     .Where(t => !t.Key.ToString().StartsWith("face."))
-                    .Select(t => { return GestureFrame.CreateFromLaughEmo(t); }).ToList()
+                    .Select(t => { return GestureFrame.CreateFromTrack(t); }).ToList()
             };
 
             foreach (var track in audioTracks)
@@ -260,7 +264,7 @@ namespace PeldaFen.Gestures
                 {
                     gesture.frames.Add(new GestureFrame
                     {
-                        time = new List<float>() {ledTrack.Key}, led = SerializableColor.ColorFromDictionary12(ledTrack.Value)
+                        time = new List<float>() {ledTrack.Key}, led = SerializableColor.ColorFromDictionary07(ledTrack.Value)
                     });
                 }
             }

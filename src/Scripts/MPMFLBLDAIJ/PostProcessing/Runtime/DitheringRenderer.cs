@@ -22,7 +22,7 @@ namespace UnityEngine.PostProcessing
             }
         }
 
-        public override bool IsActive                  => GEMGNLEEEHN.enabled && !DMIKMFOAHLL.PHGDAMAIBLK;
+        public override bool IsActive                  => model.enabled && !context.interrupted;
 
         public override void OnDisable()
         {
@@ -51,7 +51,7 @@ namespace UnityEngine.PostProcessing
             uberMaterial.SetVector(ShaderIds.DitheringCoordsId,
                 new Vector4
                 (
-                    (float)DMIKMFOAHLL.CLNICLJBMNO / noiseTexture.width, (float)DMIKMFOAHLL.EKNMHBLCPFK / noiseTexture.height,
+                    (float)context.width / noiseTexture.width, (float)context.height / noiseTexture.height,
                     offsetX, offsetY
                 ));
         }

@@ -24,14 +24,14 @@ namespace PeldaFen.Gestures
             var g = new Gesture()
             {
                 name = gestureName,
-                frames = blendShapes.Where(entry => entry.Value.Count > 0).Select(builder.BuildFrameWithLed).ToList()
+                frames = blendShapes.Where(entry => entry.Value.Count > 0).Select(builder.BuildFrame).ToList()
             };
 
             // Audio
             foreach (var item in builder.AudioByTime)
             {
                 var audioEntry = new AudioEntry();                audioEntry.TextCue = item;
-                if (!g.frames.Any(audioEntry.MatchAnyOrStart32))
+                if (!g.frames.Any(audioEntry.MatchesTime))
                 {
                     g.frames.Add(new GestureFrame() { time = new List<float>() { audioEntry.TextCue.Key }, audio = audioEntry.TextCue.Value });
                 }
@@ -46,7 +46,7 @@ namespace PeldaFen.Gestures
             {
                 var textureEntry = new FloatEntryBinder();                textureEntry.TimeCue = item;
                 lastEntry = textureEntry.TimeCue;
-                if (!g.frames.Any(textureEntry.MatchEnd05))
+                if (!g.frames.Any(textureEntry.MatchesTime))
                 {
                     g.frames.Add(new GestureFrame() { time = new List<float>() { textureEntry.TimeCue.Key }, texture = ((FaceTexturePreset)(int)textureEntry.TimeCue.Value).ToString() });
                 }
@@ -56,9 +56,9 @@ namespace PeldaFen.Gestures
             foreach (var item in builder.LedByTime)
             {
                 var ledEntry = new ColorEntryFilter();                ledEntry.LedCue = item;
-                if (!g.frames.Any(ledEntry.MatchLedEnd16))
+                if (!g.frames.Any(ledEntry.MatchesTime))
                 {
-                    g.frames.Add(new GestureFrame() { time = new List<float>() { ledEntry.LedCue.Key }, led = SerializableColor.ColorFromDictionary09(ledEntry.LedCue.Value) });
+                    g.frames.Add(new GestureFrame() { time = new List<float>() { ledEntry.LedCue.Key }, led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value) });
                 }
             }
 
@@ -79,14 +79,14 @@ namespace PeldaFen.Gestures
             var g = new Gesture()
             {
                 name = gestureName,
-                frames = blendShapes.Where(entry => entry.Value.Count > 0).Select(builder.BuildFrameEleven).ToList()
+                frames = blendShapes.Where(entry => entry.Value.Count > 0).Select(builder.BuildFrame).ToList()
             };
 
             // Audio
             foreach (var item in builder.AudioByTime)
             {
                 var audioEntry = new AudioEntry();                audioEntry.TextCue = item;
-                if (!g.frames.Any(audioEntry.MatchAnyOrStart05))
+                if (!g.frames.Any(audioEntry.MatchesTime))
                 {
                     g.frames.Add(new GestureFrame() { time = new List<float>() { audioEntry.TextCue.Key }, audio = audioEntry.TextCue.Value });
                 }
@@ -101,7 +101,7 @@ namespace PeldaFen.Gestures
             {
                 var textureEntry = new FloatEntryBinder();                textureEntry.TimeCue = item;
                 lastEntry = textureEntry.TimeCue;
-                if (!g.frames.Any(textureEntry.MatchStart03))
+                if (!g.frames.Any(textureEntry.MatchesTime))
                 {
                     g.frames.Add(new GestureFrame() { time = new List<float>() { textureEntry.TimeCue.Key }, texture = ((FaceTexturePreset)(int)textureEntry.TimeCue.Value).ToString() });
                 }
@@ -111,9 +111,9 @@ namespace PeldaFen.Gestures
             foreach (var item in builder.LedByTime)
             {
                 var ledEntry = new ColorEntryFilter();                ledEntry.LedCue = item;
-                if (!g.frames.Any(ledEntry.MatchLedStart23))
+                if (!g.frames.Any(ledEntry.MatchesTime))
                 {
-                    g.frames.Add(new GestureFrame() { time = new List<float>() { ledEntry.LedCue.Key }, led = SerializableColor.ColorFromDictionary03(ledEntry.LedCue.Value) });
+                    g.frames.Add(new GestureFrame() { time = new List<float>() { ledEntry.LedCue.Key }, led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value) });
                 }
             }
 
@@ -125,7 +125,7 @@ namespace PeldaFen.Gestures
 
             g.frames = g.frames.OrderBy (frame => frame.time [0]).ToList();
 
-            g.frames.Add(new GestureFrame() { time = new List<float>() { g.frames[g.frames.Count - 1].time[1] + RESET_TIME }, texture = DEFAULT_TEXTURE, @params = new Dictionary<string, object>() { { PARAM_RESET, true } } });
+            g.frames.Add(new GestureFrame() { time = new List<float>() { g.frames[g.frames.Count - 1].time[0] + RESET_TIME }, texture = DEFAULT_TEXTURE, @params = new Dictionary<string, object>() { { PARAM_RESET, true } } });
             return g;
         }
         public bool HasFrameData()
@@ -144,14 +144,14 @@ namespace PeldaFen.Gestures
             var g = new Gesture()
             {
                 name = gestureName,
-                frames = blendShapes.Where(entry => entry.Value.Count > 0).Select(builder.BuildFrameFour).ToList()
+                frames = blendShapes.Where(entry => entry.Value.Count > 0).Select(builder.BuildFrame).ToList()
             };
 
             // Audio
             foreach (var item in builder.AudioByTime)
             {
                 var audioEntry = new AudioEntry();                audioEntry.TextCue = item;
-                if (!g.frames.Any(audioEntry.MatchAnyOrStart08))
+                if (!g.frames.Any(audioEntry.MatchesTime))
                 {
                     g.frames.Add(new GestureFrame() { time = new List<float>() { audioEntry.TextCue.Key }, audio = audioEntry.TextCue.Value });
                 }
@@ -166,7 +166,7 @@ namespace PeldaFen.Gestures
             {
                 var textureEntry = new FloatEntryBinder();                textureEntry.TimeCue = item;
                 lastEntry = textureEntry.TimeCue;
-                if (!g.frames.Any(textureEntry.MatchEnd23))
+                if (!g.frames.Any(textureEntry.MatchesTime))
                 {
                     g.frames.Add(new GestureFrame() { time = new List<float>() { textureEntry.TimeCue.Key }, texture = ((FaceTexturePreset)(int)textureEntry.TimeCue.Value).ToString() });
                 }
@@ -176,9 +176,9 @@ namespace PeldaFen.Gestures
             foreach (var item in builder.LedByTime)
             {
                 var ledEntry = new ColorEntryFilter();                ledEntry.LedCue = item;
-                if (!g.frames.Any(ledEntry.MatchesTime0Key7))
+                if (!g.frames.Any(ledEntry.MatchesTime))
                 {
-                    g.frames.Add(new GestureFrame() { time = new List<float>() { ledEntry.LedCue.Key }, led = SerializableColor.ColorFromDictionary18(ledEntry.LedCue.Value) });
+                    g.frames.Add(new GestureFrame() { time = new List<float>() { ledEntry.LedCue.Key }, led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value) });
                 }
             }
 
@@ -190,7 +190,7 @@ namespace PeldaFen.Gestures
 
             g.frames = g.frames.OrderBy (frame => frame.time [0]).ToList();
 
-            g.frames.Add(new GestureFrame() { time = new List<float>() { g.frames[g.frames.Count - 1].time[1] + RESET_TIME }, texture = DEFAULT_TEXTURE, @params = new Dictionary<string, object>() { { PARAM_RESET, true } } });
+            g.frames.Add(new GestureFrame() { time = new List<float>() { g.frames[g.frames.Count - 1].time[0] + RESET_TIME }, texture = DEFAULT_TEXTURE, @params = new Dictionary<string, object>() { { PARAM_RESET, true } } });
             return g;
         }
         public string @class { get { return CLASS; } }
@@ -221,14 +221,14 @@ namespace PeldaFen.Gestures
             var g = new Gesture()
             {
                 name = gestureName,
-                frames = blendShapes.Where(entry => entry.Value.Count > 0).Select(builder.BuildFrameWithLedColor).ToList()
+                frames = blendShapes.Where(entry => entry.Value.Count > 0).Select(builder.BuildFrame).ToList()
             };
 
             // Audio
             foreach (var item in builder.AudioByTime)
             {
                 var audioEntry = new AudioEntry();                audioEntry.TextCue = item;
-                if (!g.frames.Any(audioEntry.MatchCueStart23))
+                if (!g.frames.Any(audioEntry.MatchesTime))
                 {
                     g.frames.Add(new GestureFrame() { time = new List<float>() { audioEntry.TextCue.Key }, audio = audioEntry.TextCue.Value });
                 }
@@ -243,7 +243,7 @@ namespace PeldaFen.Gestures
             {
                 var textureEntry = new FloatEntryBinder();                textureEntry.TimeCue = item;
                 lastEntry = textureEntry.TimeCue;
-                if (!g.frames.Any(textureEntry.MatchStart17))
+                if (!g.frames.Any(textureEntry.MatchesTime))
                 {
                     g.frames.Add(new GestureFrame() { time = new List<float>() { textureEntry.TimeCue.Key }, texture = ((FaceTexturePreset)(int)textureEntry.TimeCue.Value).ToString() });
                 }
@@ -253,7 +253,7 @@ namespace PeldaFen.Gestures
             foreach (var item in builder.LedByTime)
             {
                 var ledEntry = new ColorEntryFilter();                ledEntry.LedCue = item;
-                if (!g.frames.Any(ledEntry.MatchesTime1Key1))
+                if (!g.frames.Any(ledEntry.MatchesTime))
                 {
                     g.frames.Add(new GestureFrame() { time = new List<float>() { ledEntry.LedCue.Key }, led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value) });
                 }
@@ -267,7 +267,7 @@ namespace PeldaFen.Gestures
 
             g.frames = g.frames.OrderBy (frame => frame.time [0]).ToList();
 
-            g.frames.Add(new GestureFrame() { time = new List<float>() { g.frames[g.frames.Count - 1].time[1] + RESET_TIME }, texture = DEFAULT_TEXTURE, @params = new Dictionary<string, object>() { { PARAM_RESET, false } } });
+            g.frames.Add(new GestureFrame() { time = new List<float>() { g.frames[g.frames.Count - 1].time[0] + RESET_TIME }, texture = DEFAULT_TEXTURE, @params = new Dictionary<string, object>() { { PARAM_RESET, false } } });
             return g;
         }
         public string GetClassLabel3()
