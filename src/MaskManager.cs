@@ -16,6 +16,15 @@ namespace PeldaFen
             Caching.ClearCache();
         }
 
+        private void Update()
+        {
+            if (Engine.ChangeMask != null)
+            {
+                SwitchToMask(Engine.ChangeMask);
+                Engine.ChangeMask = null;
+            }
+        }
+
         public void SwapMask()
         {
             maskIndex = (maskIndex + 1) % MaskNames.Count;

@@ -117,7 +117,8 @@ namespace UnityEngine
         internal override void OnDestroyed()
         {
             foreach (Transform child in transform.children.ToList()) Scene.DestroyNow(child.gameObject);
-            foreach (Component component in components.ToList()) Scene.DestroyNow(component);
+            foreach (Component component in components.Where(c => !(c is Transform)).ToList()) Scene.DestroyNow(component);
+            transform.destroyed = true;
             transform.SetParent(null);
             Scene.objects.Remove(this);
         }

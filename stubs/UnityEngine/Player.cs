@@ -115,6 +115,13 @@ namespace UnityEngine
             Application.QuitRequested = false;
         }
 
+        /// <summary>Loads a scene: its root objects become active together, then every component is awoken, in order.</summary>
+        public static void LoadScene(params GameObject[] roots)
+        {
+            foreach (GameObject root in roots) root.SetActiveSilently(true);
+            foreach (GameObject root in roots) Scene.Activate(root);
+        }
+
         /// <summary>Marks a GameObject hierarchy as an asset (a prefab): its scripts run only in the copies Instantiate makes.</summary>
         public static GameObject MakeAsset(GameObject prefab)
         {
@@ -211,8 +218,8 @@ namespace UnityEngine
 
         internal static void DestroyNow(Object obj)
         {
-            if (obj is null || obj.destroyed) return;
             if (obj is Transform t) obj = t.gameObject;
+            if (obj is null || obj.destroyed) return;
             obj.destroyed = true;
             obj.OnDestroyed();
         }
@@ -248,7 +255,7 @@ namespace UnityEngine
 
         private static GameObject CopyTree(GameObject source, Dictionary<Object, Object> map)
         {
-            var copy = new GameObject(source.name) { tag = source.tag, layer = source.layer };
+            var copy = new GameObject(map.Count == 0 ? source.name + "(Clone)" : source.name) { tag = source.tag, layer = source.layer };
             copy.SetActiveSilently(source.activeSelf);
             map[source] = copy;
             Transform st = source.transform, ct = copy.transform;

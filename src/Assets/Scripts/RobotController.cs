@@ -47,6 +47,11 @@ namespace PeldaFen
             {
                 InitializeReferences();
             }
+            if (!Application.isPlaying)
+            {
+                UpdatePositionEditor();
+                return;
+            }
             if (Engine.Instance.PositionChanged)
             {
                 UpdatePosition();

@@ -22,6 +22,8 @@ namespace PeldaFen
 
         private Engine cachedEngine;
 
+        private Color32 ringColor;
+
         private Engine CurrentEngine
         {
             get
@@ -48,6 +50,11 @@ namespace PeldaFen
                     SetLedColor(ledsChange.Key, ledsChange.Value);
                 }
                 engine.LedsChanges.Clear();
+            }
+            if (!Engine.ChangeLedColor.Equals(ringColor))
+            {
+                ringColor = Engine.ChangeLedColor;
+                SetAllLedsToColor(ringColor);
             }
         }
 

@@ -119,7 +119,7 @@ namespace PeldaFen
                             }
                             if (attrib.StartsWith("-model"))
                             {
-                                ChangeMask = attrib.Split(new char[] { '=' })[1];
+                                ChangeShapeName = ChangeMask = attrib.Split(new char[] { '=' })[1];
                                 Debug.Log("Was given a model name : " + ChangeMask);
                             }
                         }
