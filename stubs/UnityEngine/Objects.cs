@@ -232,6 +232,7 @@ namespace UnityEngine
 
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
+            if (newParent == parentTransform && !(newParent is null)) return;
             Vector3 worldPosition = position;
             Quaternion worldRotation = rotation;
             parentTransform?.children.Remove(this);
