@@ -69,7 +69,7 @@ namespace UnityEngine.PostProcessing
         public Camera camera;
         public bool interrupted;
         public bool isHdr;
-        public bool isGBufferAvailable;
+        public bool isGBufferAvailable => camera.actualRenderingPath == RenderingPath.DeferredShading;
         public int width => camera.pixelWidth;
         public int height => camera.pixelHeight;
     }

@@ -16,6 +16,7 @@ namespace UnityEngine
     public enum LightShadows { None, Hard, Soft }
     public enum FogMode { Linear = 1, Exponential = 2, ExponentialSquared = 3 }
     [Flags] public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
+    public enum RenderingPath { UsePlayerSettings = -1, VertexLit = 0, Forward = 1, DeferredLighting = 2, DeferredShading = 3 }
 
     public class Shader : Object
     {
@@ -260,6 +261,9 @@ namespace UnityEngine
         public float nearClipPlane { get; set; } = 0.3f;
         public RenderTexture targetTexture { get; set; }
         public DepthTextureMode depthTextureMode { get; set; }
+        public RenderingPath renderingPath { get; set; } = RenderingPath.UsePlayerSettings;
+        // The player settings' path is Forward, as in a new Unity project.
+        public RenderingPath actualRenderingPath => renderingPath == RenderingPath.UsePlayerSettings ? RenderingPath.Forward : renderingPath;
 
         public int pixelWidth => targetTexture?.width ?? Screen.width;
         public int pixelHeight => targetTexture?.height ?? Screen.height;

@@ -41,23 +41,47 @@ namespace PeldaFen.Tests
             for (int i = 0; i < count; i++) PlayerLoop.Frame();
         }
 
-        /// <summary>Runs frames until the condition holds; false if it never does within the frame budget.</summary>
+        /// <summary>
+        /// Runs frames until the condition holds; false if it never does within the frame budget. What the robot
+        /// server's thread hands to the player may take longer than the frames, so the budget is also 10 seconds.
+        /// </summary>
         public static bool FramesUntil(Func<bool> condition, int maxFrames = 300)
         {
-            for (int i = 0; i < maxFrames && !condition(); i++) PlayerLoop.Frame();
+            var watch = Stopwatch.StartNew();
+            for (int i = 0; !condition() && (i < maxFrames || watch.Elapsed.TotalSeconds < 10); i++) PlayerLoop.Frame();
             return condition();
+        }
+
+        /// <summary>Captures what the scripts log while the action runs, then while frames run until the text is logged.</summary>
+        public static string LogUntil(string expected, Action action)
+        {
+            var inner = new StringWriter();
+            TextWriter log = TextWriter.Synchronized(inner);
+            Func<string> text = () => { lock (log) return inner.ToString(); };
+            Capture(log, () =>
+            {
+                action();
+                FramesUntil(() => text().Contains(expected));
+            });
+            return text();
         }
 
         /// <summary>Captures what the scripts log while the action runs.</summary>
         public static string Log(Action action)
         {
+            var inner = new StringWriter();
+            TextWriter log = TextWriter.Synchronized(inner);
+            Capture(log, action);
+            lock (log) return inner.ToString();
+        }
+
+        private static void Capture(TextWriter log, Action action)
+        {
             TextWriter oldOut = Console.Out, oldError = Console.Error;
-            var log = new StringWriter();
             Console.SetOut(log);
             Console.SetError(log);
             try { action(); }
             finally { Console.SetOut(oldOut); Console.SetError(oldError); }
-            return log.ToString();
         }
 
         /// <summary>Runs the example program with arguments; its output once it exits.</summary>

@@ -87,9 +87,8 @@ namespace PeldaFen.Tests
             {
                 ConnectedRobot(server);
                 server.Send("B1,50");
-                Host.Frames(2);
 
-                Assert.Equal(50f, Face().GetComponent<SkinnedMeshRenderer>().GetBlendShapeWeight(1));
+                Assert.True(Host.FramesUntil(() => Face().GetComponent<SkinnedMeshRenderer>().GetBlendShapeWeight(1) == 50f));
             }
         }
 
@@ -99,15 +98,11 @@ namespace PeldaFen.Tests
             using (var server = new RobotServer())
             {
                 ConnectedRobot(server);
-                string log = Host.Log(() =>
-                {
-                    server.Send("Bx,1");
-                    server.Send("X5B2,30");
-                    Host.Frames(2);
-                });
+                string log = Host.LogUntil("FormatException", () => server.Send("Bx,1"));
+                server.Send("X5B2,30");
 
                 Assert.Contains("FormatException", log);
-                Assert.Equal(30f, Face().GetComponent<SkinnedMeshRenderer>().GetBlendShapeWeight(2));
+                Assert.True(Host.FramesUntil(() => Face().GetComponent<SkinnedMeshRenderer>().GetBlendShapeWeight(2) == 30f));
             }
         }
 
@@ -122,15 +117,13 @@ namespace PeldaFen.Tests
                 GameObject led5 = ring.GetChild(6).gameObject;
 
                 server.Send("L5,0,0,255");
-                Host.Frames(2);
-                Assert.True(led5.activeSelf);
+                Assert.True(Host.FramesUntil(() => led5.activeSelf));
                 Assert.Equal(new Color(0f, 0f, 1f), led5.GetComponent<Light>().color);
                 Assert.Equal(new Color(0f, 0f, 1f), led5.GetComponent<LensFlare>().color);
                 Assert.False(ring.GetChild(0).gameObject.activeSelf);
 
                 server.Send("L5,0,0,0");
-                Host.Frames(2);
-                Assert.False(led5.activeSelf);
+                Assert.True(Host.FramesUntil(() => !led5.activeSelf));
             }
         }
 
@@ -141,11 +134,10 @@ namespace PeldaFen.Tests
             {
                 ConnectedRobot(server);
                 server.Send("P10T5R3");
-                Host.Frames(12);
 
                 Transform pivot = GameObject.Find("2ndGenRobot").transform.Find("Neck").Find("PivotSphere");
                 Quaternion expected = Quaternion.Euler(0f, 0f, -10f + 90f) * Quaternion.Inverse(Quaternion.Euler(3f, 0f, 0f)) * Quaternion.Euler(0f, 5f, 0f);
-                Assert.True(pivot.localRotation == expected, pivot.localRotation + " != " + expected);
+                Assert.True(Host.FramesUntil(() => pivot.localRotation == expected), pivot.localRotation + " != " + expected);
             }
         }
 
@@ -182,15 +174,11 @@ namespace PeldaFen.Tests
                 Material[] materials = Face().GetComponent<SkinnedMeshRenderer>().materials;
                 Assert.All(materials, m => Assert.Null(m.mainTexture));
 
-                string log = Host.Log(() =>
-                {
-                    server.Send("Snobody?");
-                    Host.Frames(2);
-                });
-                Assert.Contains("No blendshape of name nobody", log);
+                Assert.Contains("No blendshape of name nobody", Host.LogUntil("No blendshape", () => server.Send("Snobody?")));
+                Assert.All(materials, m => Assert.Null(m.mainTexture));
 
                 server.Send("Sobama?");
-                Host.Frames(3);
+                Assert.True(Host.FramesUntil(() => materials.All(m => m.mainTexture != null)));
                 Assert.Equal("obama", Face().GetComponent<BlendShapeController>().CurrentName);
                 Assert.All(materials, m => Assert.Equal(256, m.mainTexture.width));
             }
@@ -221,11 +209,7 @@ namespace PeldaFen.Tests
             using (var server = new RobotServer())
             {
                 ConnectedRobot(server);
-                string log = Host.Log(() =>
-                {
-                    server.Send("Mnobody?");
-                    Host.Frames(5);
-                });
+                string log = Host.LogUntil("Attempt to download", () => server.Send("Mnobody?"));
 
                 Assert.Contains("Attempt to download model from [file:///", log);
                 Assert.True(FaceReady("alex"));
