@@ -21,8 +21,6 @@ namespace UnityEngine
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0f);
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
         public static implicit operator Vector4(Vector2 v) => new Vector4(v.x, v.y, 0f, 0f);
-        public static bool operator ==(Vector2 a, Vector2 b) => a.x == b.x && a.y == b.y;
-        public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
         public override string ToString() => $"({x:F2}, {y:F2})";
     }
 
@@ -221,8 +219,6 @@ namespace UnityEngine
         private Matrix4x4(float[] values) { m = values; }
 
         public float this[int row, int column] => m == null ? (row == column ? 1f : 0f) : m[row * 4 + column];
-
-        public static Matrix4x4 identity => TRS(Vector3.zero, Quaternion.identity, Vector3.one);
 
         public static Matrix4x4 TRS(Vector3 position, Quaternion rotation, Vector3 scale)
         {
