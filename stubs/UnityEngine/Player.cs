@@ -64,8 +64,9 @@ namespace UnityEngine
     {
         private static readonly ConcurrentQueue<Action> mainThreadWork = new ConcurrentQueue<Action>();
 
-        internal static int mainThreadId = Thread.CurrentThread.ManagedThreadId;
         internal static event Action tweens;
+
+        private static float FrameLength => 1f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 60);
 
         /// <summary>Runs frames at Application.targetFrameRate until Application.Quit, then ends the player.</summary>
         public static void Run()
@@ -73,10 +74,9 @@ namespace UnityEngine
             var watch = Stopwatch.StartNew();
             while (!Application.QuitRequested)
             {
-                double frameLength = 1.0 / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 60);
                 double start = watch.Elapsed.TotalSeconds;
                 Frame();
-                double rest = frameLength - (watch.Elapsed.TotalSeconds - start);
+                double rest = FrameLength - (watch.Elapsed.TotalSeconds - start);
                 if (rest > 0) Thread.Sleep(TimeSpan.FromSeconds(rest));
             }
             End();
@@ -85,8 +85,7 @@ namespace UnityEngine
         /// <summary>Runs one frame of Application.targetFrameRate's length.</summary>
         public static void Frame()
         {
-            mainThreadId = Thread.CurrentThread.ManagedThreadId;
-            Time.deltaTime = 1f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 60);
+            Time.deltaTime = FrameLength;
             Time.time += Time.deltaTime;
             Time.frameCount++;
             while (mainThreadWork.TryDequeue(out Action work)) Scene.Guard(work);
@@ -211,7 +210,6 @@ namespace UnityEngine
                     coroutine.waitingFor = top.Current;
                     if (!(top.Current is AsyncOperation)) return;
                 }
-                owner.coroutines.Remove(coroutine);
             });
             if (coroutine.routine.Count == 0) owner.coroutines.Remove(coroutine);
         }
