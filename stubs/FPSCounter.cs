@@ -1,5 +1,5 @@
 // Replacement for Standard Assets' FPSCounter (UnityStandardAssets.Utility): frames counted over half-second periods
-// of the player loop's clock.
+// of the real clock (Time.realtimeSinceStartup).
 using UnityEngine;
 
 namespace UnityStandardAssets.Utility
@@ -12,12 +12,12 @@ namespace UnityStandardAssets.Utility
 
         public int CurrentFps { get; private set; }
 
-        private void Start() => periodEnd = Time.time + MeasurePeriod;
+        private void Start() => periodEnd = Time.realtimeSinceStartup + MeasurePeriod;
 
         private void Update()
         {
             frames++;
-            if (Time.time < periodEnd) return;
+            if (Time.realtimeSinceStartup < periodEnd) return;
             CurrentFps = (int)(frames / MeasurePeriod);
             frames = 0;
             periodEnd += MeasurePeriod;

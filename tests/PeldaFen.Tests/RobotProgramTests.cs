@@ -2,6 +2,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
@@ -294,20 +295,32 @@ namespace PeldaFen.Tests
         [Fact]
         public void QualityManager_TurnsShadowsOffAfterFiveSecondsUnderFiftyFps()
         {
-            Host.NewScene();
-            var light = new GameObject("Key Light").AddComponent<Light>();
-            var quality = new GameObject("Quality").AddComponent<QualityManager>();
-            quality.KeyLight = light;
-            quality.fps = quality.gameObject.AddComponent<UnityStandardAssets.Utility.FPSCounter>();
+            Light Scene(int targetFrameRate)
+            {
+                Host.NewScene();
+                Application.targetFrameRate = targetFrameRate;
+                var light = new GameObject("Key Light").AddComponent<Light>();
+                var quality = new GameObject("Quality").AddComponent<QualityManager>();
+                quality.KeyLight = light;
+                quality.fps = quality.gameObject.AddComponent<UnityStandardAssets.Utility.FPSCounter>();
+                return light;
+            }
+            void Frames(int count, int pauseMilliseconds)
+            {
+                for (int i = 0; i < count; i++) { Thread.Sleep(pauseMilliseconds); PlayerLoop.Frame(); }
+            }
 
-            Application.targetFrameRate = 60;
-            Host.Frames(60 * 10);
+            // Real frames of about 8 ms (over 100 fps) for three half-second periods: 10 s of Time.time at a target of
+            // 20 fps, which a counter reading the target rate would call low.
+            Light light = Scene(20);
+            Frames(200, 8);
             Assert.Equal(LightShadows.Soft, light.shadows);
 
-            Application.targetFrameRate = 30;
-            Host.Frames(30 * 4);
+            // Real frames of 40 ms (under 25 fps), each 0.25 s of Time.time: the shadows go off after 5 s of them.
+            light = Scene(4);
+            Frames(16, 40);
             Assert.Equal(LightShadows.Soft, light.shadows);
-            Host.Frames(30 * 2);
+            Frames(8, 40);
             Assert.Equal(LightShadows.None, light.shadows);
         }
     }
