@@ -119,10 +119,10 @@ namespace PeldaFen.Tests
             Assert.True(Host.FramesUntil(() => engine.IsConnected), "the program did not register the connection");
         }
 
-        /// <summary>Sends one command line and reads the program's acknowledgement byte.</summary>
-        public void Send(string line)
+        /// <summary>Sends one command line (or, with no end, a piece of one) and reads the program's acknowledgement byte.</summary>
+        public void Send(string line, string end = "\n")
         {
-            byte[] bytes = Encoding.ASCII.GetBytes(line + "\n");
+            byte[] bytes = Encoding.ASCII.GetBytes(line + end);
             client.GetStream().Write(bytes, 0, bytes.Length);
             Assert.Equal(0, client.GetStream().ReadByte());
         }

@@ -34,7 +34,19 @@ namespace PeldaFen
                 workerThread = new Thread(() =>
                 {
                     Debug.LogFormat("Starting Communicator on new thread: [{0}]", Thread.CurrentThread.ManagedThreadId);
-                    using (var client = new TcpClient(host, port))
+                    TcpClient client;
+                    try
+                    {
+                        client = new TcpClient(host, port);
+                    }
+                    catch (Exception e)
+                    {
+                        Debug.LogError(e);
+                        messageSubject.OnError(e);
+                        Engine.Instance.HandleDisconnectNotify();
+                        return;
+                    }
+                    using (client)
                     {
                         bool failed = false;
                         NetworkStream stream = client.GetStream();
@@ -51,12 +63,13 @@ namespace PeldaFen
                                 buffer.Append(Encoding.ASCII.GetString(bytes, 0, count));
                                 if (buffer.Length > 0)
                                 {
-                                    foreach (string line in buffer.ToString().Split('\n'))
+                                    string[] lines = buffer.ToString().Split('\n');
+                                    foreach (string line in lines.Take(lines.Length - 1))
                                     {
                                         lastMessage = line;
                                         messageSubject.OnNext(line);
                                     }
-                                    buffer = new StringBuilder();
+                                    buffer = new StringBuilder(lines.Last());
                                 }
                             }
                             catch (Exception e)

@@ -90,6 +90,7 @@ namespace PeldaFen
 
             {
                 Robot = GetComponent<RobotManager>();
+                ComService = gameObject.GetComponentInChildren<CommunicationService>();
 
                 foreach (string attrib in attributes)
                 {
@@ -128,7 +129,6 @@ namespace PeldaFen
                     catch (Exception e) { Debug.Log("Invalid commandline argument"); Debug.LogException(e); }
 
                 }
-                ComService = gameObject.GetComponentInChildren<CommunicationService>();
             }
         }
 
@@ -152,10 +152,6 @@ namespace PeldaFen
         internal void ClearDisconnectFlag()
         {
             RecentlyDisconnected = false;
-            if (ShouldQuitOnDisconnect)
-            {
-                Application.Quit();
-            }
         }
         internal void HandleDisconnect()
         {
@@ -178,19 +174,11 @@ namespace PeldaFen
         internal void HandleReconnect()
         {
             RecentlyDisconnected = false;
-            if (ShouldQuitOnDisconnect)
-            {
-                Application.Quit();
-            }
         }
 
         internal void HandleReconnectNotify()
         {
             RecentlyDisconnected = false;
-            if (ShouldQuitOnDisconnect)
-            {
-                Application.Quit();
-            }
         }
 
         internal void SetConnectedFlag()
