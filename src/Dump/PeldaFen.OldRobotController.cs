@@ -40,7 +40,7 @@ namespace PeldaFen
                 headTween.Kill();
             }
 
-            UnityEngine.Quaternion neckRotation = UnityEngine.Quaternion.Euler(0f, Engine.Instance.ConnectionAttempts + 90f, 0f);
+            UnityEngine.Quaternion neckRotation = UnityEngine.Quaternion.Euler(0f, Engine.Instance.ConnectionAttempts + 90f, 0f) *
             UnityEngine.Quaternion.Inverse(UnityEngine.Quaternion.Euler(Engine.Instance.NeckAngle, 0f, 0f));
             UnityEngine.Quaternion headRotation = UnityEngine.Quaternion.Euler(0f, 90f, Engine.Instance.ServoSpeed + 90f);
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -82,6 +83,18 @@ namespace PeldaFen.Tests
         }
 
         [Fact]
+        public void RefusedConnection_IsLoggedAndReportedAsADisconnect()
+        {
+            Engine engine = Host.StartRobot();
+            engine.ConnectedImage.color = Color.green;
+
+            string log = Host.LogUntil("Connection refused", () => engine.ComService.StartCommunication("127.0.0.1"));
+
+            Assert.Contains("Connection refused", log);
+            Assert.True(Host.FramesUntil(() => engine.ConnectedImage.color == Color.red));
+        }
+
+        [Fact]
         public void BlendShapeCommand_SetsTheFaceWeight()
         {
             using (var server = new RobotServer())
@@ -90,6 +103,19 @@ namespace PeldaFen.Tests
                 server.Send("B1,50");
 
                 Assert.True(Host.FramesUntil(() => Face().GetComponent<SkinnedMeshRenderer>().GetBlendShapeWeight(1) == 50f));
+            }
+        }
+
+        [Fact]
+        public void CommandSplitAcrossTwoReads_IsDispatchedWhole()
+        {
+            using (var server = new RobotServer())
+            {
+                ConnectedRobot(server);
+                server.Send("B1,", "");
+                server.Send("60");
+
+                Assert.True(Host.FramesUntil(() => Face().GetComponent<SkinnedMeshRenderer>().GetBlendShapeWeight(1) == 60f));
             }
         }
 
@@ -122,6 +148,10 @@ namespace PeldaFen.Tests
                 Assert.Equal(new Color(0f, 0f, 1f), led5.GetComponent<Light>().color);
                 Assert.Equal(new Color(0f, 0f, 1f), led5.GetComponent<LensFlare>().color);
                 Assert.False(ring.GetChild(0).gameObject.activeSelf);
+
+                server.Send("L6,255,0,0");
+                Assert.True(Host.FramesUntil(() => ring.GetChild(7).gameObject.activeSelf));
+                Assert.Equal(new Color(0f, 0f, 1f), led5.transform.GetChild(0).GetComponent<MeshRenderer>().sharedMaterial.color);
 
                 server.Send("L5,0,0,0");
                 Assert.True(Host.FramesUntil(() => !led5.activeSelf));
@@ -156,10 +186,11 @@ namespace PeldaFen.Tests
 
             engine.ConnectionAttempts = -10;
             engine.ServoSpeed = 5;
+            engine.NeckAngle = 3;
             engine.PositionChanged = true;
             Host.Frames(12);
             Transform neck = robot.transform.Find("NeckController");
-            Assert.True(neck.localRotation == Quaternion.Euler(0f, 80f, 0f));
+            Assert.True(neck.localRotation == Quaternion.Euler(0f, 80f, 0f) * Quaternion.Inverse(Quaternion.Euler(3f, 0f, 0f)));
             Assert.True(neck.Find("Fillet27").Find("HeadController").localRotation == Quaternion.Euler(0f, 90f, 95f));
 
             engine.Robot.LoadRobot(3);
@@ -180,8 +211,10 @@ namespace PeldaFen.Tests
 
                 server.Send("Sobama?");
                 Assert.True(Host.FramesUntil(() => materials.All(m => m.mainTexture != null)));
-                Assert.Equal("obama", Face().GetComponent<BlendShapeController>().CurrentName);
+                BlendShapeController controller = Face().GetComponent<BlendShapeController>();
+                Assert.Equal("obama", controller.CurrentName);
                 Assert.All(materials, m => Assert.Equal(256, m.mainTexture.width));
+                Assert.True(controller.Initialize(controller.PrimaryPath, controller.SecondaryPath, new List<string> { "face", "eyes" }));
             }
         }
 
@@ -248,6 +281,21 @@ namespace PeldaFen.Tests
                 Host.Frames(1);
                 Assert.Equal("localhost", PlayerPrefs.GetString("IPADDRESS"));
                 Assert.False(settings.connectButton.gameObject.activeSelf);
+            }
+        }
+
+        [Fact]
+        public void SettingsConnect_ConnectsToTheEnteredAddress()
+        {
+            Host.StartRobot();
+            Settings settings = Object.FindObjectOfType<Settings>();
+            settings.inputField.text = "127.0.0.1";
+
+            using (var server = new RobotServer())
+            {
+                settings.connectButton.onClick.Invoke();
+                server.Accept();
+                Assert.Equal("127.0.0.1", PlayerPrefs.GetString("IPADDRESS"));
             }
         }
 

@@ -34,6 +34,7 @@ namespace PeldaFen
             SecondaryPath = string.Copy(pathToModifierTextures);
 
             texturePaths.Clear();
+            textures.Clear();
 
             foreach (var materialName in materialNames)
             {

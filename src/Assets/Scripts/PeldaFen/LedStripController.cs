@@ -123,7 +123,7 @@ namespace PeldaFen
                 ledObjects[i] = gameObject;
                 ledLights[i] = gameObject.GetComponent<Light>();
                 ledFlares[i] = gameObject.GetComponent<LensFlare>();
-                ledMaterials[i] = gameObject.transform.GetChild(0).GetComponent<MeshRenderer>().sharedMaterial;
+                ledMaterials[i] = gameObject.transform.GetChild(0).GetComponent<MeshRenderer>().material;
             }
             SetAllLedsToColor(Color.black);
             foreach (Light light in ledLights)

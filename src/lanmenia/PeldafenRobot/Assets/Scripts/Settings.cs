@@ -24,8 +24,9 @@ namespace PeldaFen
 
         public void connectButtonClick()
         {
-            PlayerPrefs.SetString("IPADDRESS", "localhost");
-            Engine.Instance.ComService.StartCommunication("localhost");
+            string address = string.IsNullOrEmpty(inputField.text) ? "localhost" : inputField.text;
+            PlayerPrefs.SetString("IPADDRESS", address);
+            Engine.Instance.ComService.StartCommunication(address);
         }
 
         public void settingsButtonClick()
