@@ -227,9 +227,10 @@ namespace PeldaFen.Tests
             var e = StartFaceEditor(withBones: true);
             GameObject.Find("MaskParent").transform.Find("Face").gameObject.AddComponent<ActivateMask>();
             Host.Frames(1);
-            Host.Log(() => Click(e.EditMask));
+            Assert.DoesNotContain("Exception", Host.Log(() => Click(e.EditMask)));
             Assert.False(e.EditMask.isOn);
             Assert.True(e.Face.GetComponent<SkinnedMeshRenderer>().enabled);
+            Assert.Same(e.Face, e.Modifier.ActiveMesh);
         }
 
         [Fact]

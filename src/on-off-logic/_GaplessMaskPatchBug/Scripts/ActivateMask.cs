@@ -29,6 +29,7 @@ public class ActivateMask : MonoBehaviour
 		if (GameObject.Find("MaskParent").GetComponentInChildren<SkinnedMeshRenderer>() == null)
 		{
 			GameObject.Find("Toggle Edit Mask").GetComponent<Toggle>().isOn = false;
+			return;
 		}
 
 		if (isActive)
