@@ -121,7 +121,7 @@ namespace PeldaFen
 
             for (int j = 0; j < coords.Length; j++)
             {
-                coords[j] = cam.WorldToViewportPoint(base.transform.localToWorldMatrix * base.GetComponent<SkinnedMeshRenderer>().sharedMesh.vertices[j]);
+                coords[j] = cam.WorldToViewportPoint(base.transform.localToWorldMatrix.MultiplyPoint(base.GetComponent<SkinnedMeshRenderer>().sharedMesh.vertices[j]));
             }
 
             _mesh.uv2 = coords;

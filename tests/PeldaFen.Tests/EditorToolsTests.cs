@@ -113,10 +113,13 @@ namespace PeldaFen.Tests
             }
         }
 
-        [Fact]
-        public void DeformableMask_LoadedMaskFollowsItsProjector()
+        [Theory]
+        [InlineData(0f)]
+        [InlineData(1.4f)]
+        public void DeformableMask_LoadedMaskFollowsItsProjector(float maskParentHeight)
         {
             Host.StartRobot();
+            GameObject.Find("MaskParent").transform.position = new Vector3(0f, maskParentHeight, 0f);
             GameObject mask = LoadMask();
             Host.Frames(1);
             Camera projector = mask.transform.Find("Projector").GetComponent<Camera>();
