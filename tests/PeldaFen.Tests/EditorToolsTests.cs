@@ -85,8 +85,10 @@ namespace PeldaFen.Tests
         }
 
         // Job 15: ProjectionMapping, ProjectionMapping_DeformableMask
-        [Fact]
-        public void ProjectionMapping_Uv2IsTheProjectorsView_RecomputedWhenItMoves()
+        [Theory]
+        [InlineData(0f)]
+        [InlineData(1.4f)]
+        public void ProjectionMapping_Uv2IsTheProjectorsView_RecomputedWhenItMoves(float rigHeight)
         {
             (ProjectionMapping projection, Camera projector, MeshRenderer mask, Mesh mesh) = ProjectionScene();
             Assert.False(projector.enabled);
@@ -94,6 +96,7 @@ namespace PeldaFen.Tests
             Assert.Equal(LayerMask.NameToLayer("Face"), projection.gameObject.layer);
             Assert.Equal(LayerMask.NameToLayer("Face"), mask.gameObject.layer);
             AssertNear(0.58660f, 0.67321f, mesh.uv2[1]);
+            projection.transform.position = new Vector3(0f, rigHeight, 0f);
             projector.transform.localPosition = new Vector3(0.1f, 0f, -0.5f);
             Host.Frames(1);
             AssertNear(0.5f, 0.67321f, mesh.uv2[1]);

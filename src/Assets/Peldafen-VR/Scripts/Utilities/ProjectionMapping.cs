@@ -72,7 +72,7 @@ namespace PeldaFen
 
             for (int v = 0; v < _originalUV2.Length; v++)
             {
-                _originalUV2[v] = _camera.WorldToViewportPoint(transform.localToWorldMatrix * _vertexsPositions[v]);
+                _originalUV2[v] = _camera.WorldToViewportPoint(transform.localToWorldMatrix.MultiplyPoint(_vertexsPositions[v]));
             }
             _projectorMesh.uv2 = _originalUV2;
 
