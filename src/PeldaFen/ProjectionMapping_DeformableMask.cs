@@ -9,6 +9,7 @@ namespace PeldaFen
 
         Vector3[] meshVertice;
 	    Mesh _mesh;
+        Mesh _bakedMesh;
         SkinnedMeshRenderer _skinnedmesh;
         static Vector2[] coords;
 
@@ -25,6 +26,7 @@ namespace PeldaFen
             cam.enabled = false;
             _mesh = GetComponent<SkinnedMeshRenderer>().sharedMesh;
             _skinnedmesh = GetComponent<SkinnedMeshRenderer>();
+            _bakedMesh = new Mesh();
             Debug.Log("_mesh: " + _mesh.name);
             meshVertice = _mesh.vertices;
             coords = new Vector2[meshVertice.Length];
@@ -114,14 +116,14 @@ namespace PeldaFen
         {
 
             cam.aspect = Aspect;
-            base.GetComponent<SkinnedMeshRenderer>().BakeMesh(base.GetComponent<SkinnedMeshRenderer>().sharedMesh);
+            base.GetComponent<SkinnedMeshRenderer>().BakeMesh(_bakedMesh);
 
             if (coords == null  )
                 return;
 
             for (int j = 0; j < coords.Length; j++)
             {
-                coords[j] = cam.WorldToViewportPoint(base.transform.localToWorldMatrix.MultiplyPoint(base.GetComponent<SkinnedMeshRenderer>().sharedMesh.vertices[j]));
+                coords[j] = cam.WorldToViewportPoint(base.transform.localToWorldMatrix.MultiplyPoint(_bakedMesh.vertices[j]));
             }
 
             _mesh.uv2 = coords;
