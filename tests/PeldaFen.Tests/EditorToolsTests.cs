@@ -32,6 +32,23 @@ namespace PeldaFen.Tests
             Assert.True(Vector3.Dot(camera.forward, (Focus - camera.position).normalized) > 0.99999f);
         }
 
+        [Fact]
+        public void MouseOrbit_StartsAndResetsToTheStartRotation()
+        {
+            Host.StartRobot();
+            Transform camera = GameObject.Find("Main Camera").transform;
+            Quaternion start = camera.rotation = Quaternion.Euler(10f, 30f, 0f);
+            Host.Frames(2);
+            Assert.True(Angle(start, camera.rotation) < 0.01f, camera.eulerAngles.ToString());
+            Input.SetMouseButton(0, true);
+            Input.SetAxis("Mouse X", 1f);
+            Host.Frames(10);
+            Input.SetMouseButton(0, false);
+            camera.GetComponent<MouseOrbit>().ResetToStart();
+            Host.Frames(2);
+            Assert.True(Angle(start, camera.rotation) < 0.01f, camera.eulerAngles.ToString());
+        }
+
         [Theory]
         [InlineData(3f, 0f, -20f)]
         [InlineData(-3f, 0f, 80f)]

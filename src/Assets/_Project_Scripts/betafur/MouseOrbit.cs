@@ -108,8 +108,8 @@ namespace PeldaFen
                 startMouseY = 0f;
                 endMouseX = 0f;
                 endMouseY = 0f;
-                mouse_x = startCamPosition.x;
-                mouse_y = startCamPosition.y;
+                mouse_x = startCamRotation.eulerAngles.y;
+                mouse_y = startCamRotation.eulerAngles.x;
                 distance = originalDistance;
                 freeze = false;
                 return;
