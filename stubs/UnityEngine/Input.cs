@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): input and physics. Input is a device stand-in: its state is what a
-// driver or a test sets; nothing is pressed otherwise. Physics is plain: sphere raycasts and a rigidbody's spin.
+// driver or a test sets; nothing is pressed otherwise. Physics is plain: sphere raycasts and a rigidbody's spin,
+// stepped at Time.fixedDeltaTime.
 using System;
 using System.Collections.Generic;
 
@@ -90,11 +91,11 @@ namespace UnityEngine
 
         internal void Step()
         {
-            Vector3 w = angularVelocity + pendingAcceleration * Time.deltaTime;
+            Vector3 w = angularVelocity + pendingAcceleration * Time.fixedDeltaTime;
             pendingAcceleration = Vector3.zero;
             if (w.magnitude > maxAngularVelocity) w = w.normalized * maxAngularVelocity;
             angularVelocity = w;
-            if (w.magnitude > 0f) transform.rotation = Quaternion.AngleAxis(w.magnitude * Time.deltaTime * Mathf.Rad2Deg, w) * transform.rotation;
+            if (w.magnitude > 0f) transform.rotation = Quaternion.AngleAxis(w.magnitude * Time.fixedDeltaTime * Mathf.Rad2Deg, w) * transform.rotation;
         }
     }
 }

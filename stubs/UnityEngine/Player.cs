@@ -35,6 +35,8 @@ namespace UnityEngine
         private static readonly Stopwatch clock = Stopwatch.StartNew();
 
         public static float deltaTime { get; internal set; }
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+        internal static float fixedTime { get; set; }
         public static float time { get; internal set; }
         public static int frameCount { get; internal set; }
         public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
@@ -89,7 +91,9 @@ namespace UnityEngine
             Time.time += Time.deltaTime;
             Time.frameCount++;
             while (mainThreadWork.TryDequeue(out Action work)) Scene.Guard(work);
-            foreach (Rigidbody body in Scene.LiveComponents().OfType<Rigidbody>().Where(r => r.gameObject.activeInHierarchy)) body.Step();
+            // Physics steps at its fixed rate: as many steps as fit in the time gone, none in some frames, several in others.
+            for (; Time.fixedTime + Time.fixedDeltaTime <= Time.time; Time.fixedTime += Time.fixedDeltaTime)
+                foreach (Rigidbody body in Scene.LiveComponents().OfType<Rigidbody>().Where(r => r.gameObject.activeInHierarchy)) body.Step();
             List<MonoBehaviour> behaviours = Scene.Running().ToList();
             foreach (MonoBehaviour b in behaviours.Where(b => !b.started && Scene.IsRunning(b)))
             {
