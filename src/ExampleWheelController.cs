@@ -23,11 +23,11 @@ public class ExampleWheelController : MonoBehaviour
 	{
 		if (Input.GetKey(KeyCode.UpArrow))
 		{
-			wheelRigidbody.AddRelativeTorque(new Vector3(-1f * acceleration, 0f, 0f), ForceMode.Acceleration);
+			wheelRigidbody.AddRelativeTorque(new Vector3(-1f * acceleration * Time.deltaTime / Time.fixedDeltaTime, 0f, 0f), ForceMode.Acceleration);
 		}
 		else if (Input.GetKey(KeyCode.DownArrow))
 		{
-			wheelRigidbody.AddRelativeTorque(new Vector3(1f * acceleration, 0f, 0f), ForceMode.Acceleration);
+			wheelRigidbody.AddRelativeTorque(new Vector3(1f * acceleration * Time.deltaTime / Time.fixedDeltaTime, 0f, 0f), ForceMode.Acceleration);
 		}
 		float a = (0f - wheelRigidbody.angularVelocity.x) / 100f;
 		if ((bool)motionVectorRenderer)

@@ -406,6 +406,18 @@ namespace PeldaFen.Tests
         }
 
         [Theory]
+        [InlineData(25)]
+        [InlineData(100)]
+        public void WheelController_SpinsUpAlikeAtAnyFrameRate(int frameRate)
+        {
+            (Rigidbody wheel, _) = WheelScene(30f);
+            Application.targetFrameRate = frameRate;
+            Input.SetKey(KeyCode.UpArrow, true);
+            Host.Frames(frameRate); // one second
+            Assert.InRange(-wheel.angularVelocity.x, 28f, 30.1f);
+        }
+
+        [Theory]
         [InlineData(KeyCode.UpArrow, 0.25f)]
         [InlineData(KeyCode.DownArrow, -0.25f)]
         public void WheelController_MotionAmountIsClamped(KeyCode key, float expected)
