@@ -358,6 +358,18 @@ namespace PeldaFen.Tests
             Assert.All(leds, led => Assert.True(led.gameObject.activeSelf && led.color == new Color32(255, 127, 0, 255), led.color.ToString()));
         }
 
+        [Fact]
+        public void LedAnimationController_PureColourTakesOverSlidersStandingAtOne()
+        {
+            Host.NewScene();
+            var controller = new GameObject("LedAnimation").AddComponent<LedAnimationController>();
+            (controller.Red, controller.Green, controller.Blue) = (1, 1, 1);
+            controller.LedColor = Color.white;
+            PlayerLoop.Validate(controller);
+            Assert.Equal((255, 255, 255), (controller.Red, controller.Green, controller.Blue));
+            Assert.Equal(new Color32(255, 255, 255, 255), Engine.ChangeLedColor);
+        }
+
         [Theory]
         [InlineData(255)]
         [InlineData(0)]

@@ -13,7 +13,7 @@ namespace PeldaFen
 		
 		void UpdateComponentsFromColor()
 		{
-			if (LedColor.r != Red || LedColor.g != Green || LedColor.b != Blue)
+			if ((byte)(LedColor.r * 255f) != Red || (byte)(LedColor.g * 255f) != Green || (byte)(LedColor.b * 255f) != Blue)
 			{
 				Red = (byte)(LedColor.r * 255f);
 				Green = (byte)(LedColor.g * 255f);
