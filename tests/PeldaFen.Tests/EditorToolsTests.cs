@@ -32,6 +32,23 @@ namespace PeldaFen.Tests
             Assert.True(Vector3.Dot(camera.forward, (Focus - camera.position).normalized) > 0.99999f);
         }
 
+        [Fact]
+        public void MouseOrbit_StartsAndResetsToTheStartRotation()
+        {
+            Host.StartRobot();
+            Transform camera = GameObject.Find("Main Camera").transform;
+            Quaternion start = camera.rotation = Quaternion.Euler(10f, 30f, 0f);
+            Host.Frames(2);
+            Assert.True(Angle(start, camera.rotation) < 0.01f, camera.eulerAngles.ToString());
+            Input.SetMouseButton(0, true);
+            Input.SetAxis("Mouse X", 1f);
+            Host.Frames(10);
+            Input.SetMouseButton(0, false);
+            camera.GetComponent<MouseOrbit>().ResetToStart();
+            Host.Frames(2);
+            Assert.True(Angle(start, camera.rotation) < 0.01f, camera.eulerAngles.ToString());
+        }
+
         [Theory]
         [InlineData(3f, 0f, -20f)]
         [InlineData(-3f, 0f, 80f)]
@@ -85,8 +102,10 @@ namespace PeldaFen.Tests
         }
 
         // Job 15: ProjectionMapping, ProjectionMapping_DeformableMask
-        [Fact]
-        public void ProjectionMapping_Uv2IsTheProjectorsView_RecomputedWhenItMoves()
+        [Theory]
+        [InlineData(0f)]
+        [InlineData(1.4f)]
+        public void ProjectionMapping_Uv2IsTheProjectorsView_RecomputedWhenItMoves(float rigHeight)
         {
             (ProjectionMapping projection, Camera projector, MeshRenderer mask, Mesh mesh) = ProjectionScene();
             Assert.False(projector.enabled);
@@ -94,6 +113,7 @@ namespace PeldaFen.Tests
             Assert.Equal(LayerMask.NameToLayer("Face"), projection.gameObject.layer);
             Assert.Equal(LayerMask.NameToLayer("Face"), mask.gameObject.layer);
             AssertNear(0.58660f, 0.67321f, mesh.uv2[1]);
+            projection.transform.position = new Vector3(0f, rigHeight, 0f);
             projector.transform.localPosition = new Vector3(0.1f, 0f, -0.5f);
             Host.Frames(1);
             AssertNear(0.5f, 0.67321f, mesh.uv2[1]);
@@ -113,10 +133,13 @@ namespace PeldaFen.Tests
             }
         }
 
-        [Fact]
-        public void DeformableMask_LoadedMaskFollowsItsProjector()
+        [Theory]
+        [InlineData(0f)]
+        [InlineData(1.4f)]
+        public void DeformableMask_LoadedMaskFollowsItsProjector(float maskParentHeight)
         {
             Host.StartRobot();
+            GameObject.Find("MaskParent").transform.position = new Vector3(0f, maskParentHeight, 0f);
             GameObject mask = LoadMask();
             Host.Frames(1);
             Camera projector = mask.transform.Find("Projector").GetComponent<Camera>();
@@ -227,9 +250,10 @@ namespace PeldaFen.Tests
             var e = StartFaceEditor(withBones: true);
             GameObject.Find("MaskParent").transform.Find("Face").gameObject.AddComponent<ActivateMask>();
             Host.Frames(1);
-            Host.Log(() => Click(e.EditMask));
+            Assert.DoesNotContain("Exception", Host.Log(() => Click(e.EditMask)));
             Assert.False(e.EditMask.isOn);
             Assert.True(e.Face.GetComponent<SkinnedMeshRenderer>().enabled);
+            Assert.Same(e.Face, e.Modifier.ActiveMesh);
         }
 
         [Fact]
@@ -334,6 +358,18 @@ namespace PeldaFen.Tests
             Assert.All(leds, led => Assert.True(led.gameObject.activeSelf && led.color == new Color32(255, 127, 0, 255), led.color.ToString()));
         }
 
+        [Fact]
+        public void LedAnimationController_PureColourTakesOverSlidersStandingAtOne()
+        {
+            Host.NewScene();
+            var controller = new GameObject("LedAnimation").AddComponent<LedAnimationController>();
+            (controller.Red, controller.Green, controller.Blue) = (1, 1, 1);
+            controller.LedColor = Color.white;
+            PlayerLoop.Validate(controller);
+            Assert.Equal((255, 255, 255), (controller.Red, controller.Green, controller.Blue));
+            Assert.Equal(new Color32(255, 255, 255, 255), Engine.ChangeLedColor);
+        }
+
         [Theory]
         [InlineData(255)]
         [InlineData(0)]
@@ -379,6 +415,18 @@ namespace PeldaFen.Tests
             Host.Frames(10);
             Assert.True(wheel.angularVelocity.x < -5f);
             Assert.Equal(-wheel.angularVelocity.x / 100f, motion.sharedMaterial.GetFloat("_MotionAmount"), 5);
+        }
+
+        [Theory]
+        [InlineData(25)]
+        [InlineData(100)]
+        public void WheelController_SpinsUpAlikeAtAnyFrameRate(int frameRate)
+        {
+            (Rigidbody wheel, _) = WheelScene(30f);
+            Application.targetFrameRate = frameRate;
+            Input.SetKey(KeyCode.UpArrow, true);
+            Host.Frames(frameRate); // one second
+            Assert.InRange(-wheel.angularVelocity.x, 28f, 30.1f);
         }
 
         [Theory]
