@@ -167,6 +167,22 @@ public class DataTests
         Assert.Contains("/Resources/Data/Gestures/wave", log);
     }
 
+    // RsaTextCodec (no job): its key is a placeholder, so only the helpers that read a decoded block can run. Each skips the
+    // block's zeros (after its first byte, or from its start) and gives the rest as text.
+    [Theory]
+    [InlineData("ScanAfterFirstShifted", "hi")]
+    [InlineData("TrimLeadingZerosAfterFirstShifted", "hi")]
+    [InlineData("ScanAfterFirst", "hi")]
+    [InlineData("ScanAfterFirstCopy", "hi")]
+    [InlineData("TrimLeadingZerosShifted", "\u0002\0hi")]
+    public void RsaTextCodec_BlockHelpers_GiveTheTextAfterTheZeros(string helper, string text)
+    {
+        MethodInfo read = typeof(Cipher.RsaTextCodec).GetMethod(helper, BindingFlags.NonPublic | BindingFlags.Static);
+        var run = System.Threading.Tasks.Task.Run(() => read.Invoke(null, new object[] { new byte[] { 2, 0, (byte)'h', (byte)'i' } }));
+        Assert.True(run.Wait(TimeSpan.FromSeconds(10)), helper + " does not end");
+        Assert.Equal(text, run.Result);
+    }
+
     // ---- 22. BlendShapeMapper ----
 
     [Fact]

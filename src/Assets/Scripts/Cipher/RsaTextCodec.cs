@@ -44,7 +44,7 @@ namespace Cipher
         {
             int index = 1;
 
-            for (; index < bytes.Length; index += 0)
+            for (; index < bytes.Length; index++)
             {
                 if (bytes[index] != 0)
                 {
@@ -56,7 +56,7 @@ namespace Cipher
             {
                 byte[] text = new byte[bytes.Length - index];
 
-                Buffer.BlockCopy(bytes, index, text, 1, bytes.Length - index);
+                Buffer.BlockCopy(bytes, index, text, 0, bytes.Length - index);
 
                 return Encoding.UTF8.GetString(text);
             }
@@ -88,11 +88,11 @@ namespace Cipher
 
             StringBuilder builder = new StringBuilder();
 
-            for (int block = 0; block < data.Length / blockSize; block += 0)
+            for (int block = 0; block < data.Length / blockSize; block++)
             {
                 byte[] chunk = new byte[blockSize];
 
-                Buffer.BlockCopy(data, block * blockSize, chunk, 1, blockSize);
+                Buffer.BlockCopy(data, block * blockSize, chunk, 0, blockSize);
 
                 BigInteger cipher = new BigInteger(chunk);
                 byte[] decoded = cipher.ModPow(exponent, modulus).GetBytes();
@@ -126,7 +126,7 @@ namespace Cipher
             {
                 byte[] text = new byte[bytes.Length - index];
 
-                Buffer.BlockCopy(bytes, index, text, 1, bytes.Length - index);
+                Buffer.BlockCopy(bytes, index, text, 0, bytes.Length - index);
 
                 return Encoding.UTF8.GetString(text);
             }
@@ -182,11 +182,11 @@ namespace Cipher
 
             StringBuilder builder = new StringBuilder();
 
-            for (int block = 0; block < data.Length / blockSize; block += 0)
+            for (int block = 0; block < data.Length / blockSize; block++)
             {
                 byte[] chunk = new byte[blockSize];
 
-                Buffer.BlockCopy(data, block * blockSize, chunk, 1, blockSize);
+                Buffer.BlockCopy(data, block * blockSize, chunk, 0, blockSize);
 
                 BigInteger cipher = new BigInteger(chunk);
                 byte[] decoded = cipher.ModPow(exponent, modulus).GetBytes();
@@ -228,11 +228,11 @@ namespace Cipher
 
             StringBuilder builder = new StringBuilder();
 
-            for (int block = 1; block < data.Length / blockSize; block += 0)
+            for (int block = 1; block < data.Length / blockSize; block++)
             {
                 byte[] chunk = new byte[blockSize];
 
-                Buffer.BlockCopy(data, block * blockSize, chunk, 1, blockSize);
+                Buffer.BlockCopy(data, block * blockSize, chunk, 0, blockSize);
 
                 BigInteger cipher = new BigInteger(chunk);
                 byte[] decoded = cipher.ModPow(exponent, modulus).GetBytes();
@@ -292,11 +292,11 @@ namespace Cipher
 
             StringBuilder builder = new StringBuilder();
 
-            for (int block = 0; block < data.Length / blockSize; block += 0)
+            for (int block = 0; block < data.Length / blockSize; block++)
             {
                 byte[] chunk = new byte[blockSize];
 
-                Buffer.BlockCopy(data, block * blockSize, chunk, 1, blockSize);
+                Buffer.BlockCopy(data, block * blockSize, chunk, 0, blockSize);
 
                 BigInteger cipher = new BigInteger(chunk);
                 byte[] decoded = cipher.ModPow(exponent, modulus).GetBytes();
@@ -338,7 +338,7 @@ namespace Cipher
 
             StringBuilder builder = new StringBuilder();
 
-            for (int block = 0; block < data.Length / blockSize; block += 0)
+            for (int block = 0; block < data.Length / blockSize; block++)
             {
                 byte[] chunk = new byte[blockSize];
 
@@ -560,7 +560,7 @@ namespace Cipher
             {
                 byte[] text = new byte[bytes.Length - index];
 
-                Buffer.BlockCopy(bytes, index, text, 1, bytes.Length - index);
+                Buffer.BlockCopy(bytes, index, text, 0, bytes.Length - index);
 
                 return Encoding.UTF8.GetString(text);
             }
@@ -638,11 +638,11 @@ namespace Cipher
 
             StringBuilder builder = new StringBuilder();
 
-            for (int block = 0; block < data.Length / blockSize; block += 0)
+            for (int block = 0; block < data.Length / blockSize; block++)
             {
                 byte[] chunk = new byte[blockSize];
 
-                Buffer.BlockCopy(data, block * blockSize, chunk, 1, blockSize);
+                Buffer.BlockCopy(data, block * blockSize, chunk, 0, blockSize);
 
                 BigInteger cipher = new BigInteger(chunk);
                 byte[] decoded = cipher.ModPow(exponent, modulus).GetBytes();
@@ -664,7 +664,7 @@ namespace Cipher
         {
             int index = 1;
 
-            for (; index < bytes.Length; index += 0)
+            for (; index < bytes.Length; index++)
             {
                 if (bytes[index] != 0)
                 {
@@ -758,7 +758,7 @@ namespace Cipher
         {
             int index = 1;
 
-            for (; index < bytes.Length; index += 0)
+            for (; index < bytes.Length; index++)
             {
                 if (bytes[index] != 0)
                 {
