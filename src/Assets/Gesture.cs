@@ -46,7 +46,8 @@ namespace PeldaFen.Gestures
             {
                 lastEntry = kvp;
                 // Don't parameterize texture
-                if (gesture.frames.Any(x => x.time[0] == kvp.Key)) continue;
+                GestureFrame existing = gesture.frames.FirstOrDefault(x => x.time[0] == kvp.Key);
+                if (existing != null) { existing.texture = ((FaceTexturePreset)(int)kvp.Value).ToString(); continue; }
                 gesture.frames.Add(new GestureFrame { time = new List<float> { kvp.Key }, texture = ((FaceTexturePreset)(int)kvp.Value).ToString() });
             }
 
@@ -54,7 +55,8 @@ namespace PeldaFen.Gestures
             foreach (KeyValuePair<float, IDictionary<string, float>> kvp in leds)
             {
                 // Don't parameterize led
-                if (gesture.frames.Any(x => x.time[0] == kvp.Key)) continue;
+                GestureFrame existing = gesture.frames.FirstOrDefault(x => x.time[0] == kvp.Key);
+                if (existing != null) { existing.led = SerializableColor.ColorFromDictionary07(kvp.Value); continue; }
                 gesture.frames.Add(new GestureFrame { time = new List<float> { kvp.Key }, led = SerializableColor.ColorFromDictionary07(kvp.Value) });
             }
 
@@ -108,7 +110,8 @@ namespace PeldaFen.Gestures
             {
                 lastEntry = kvp;
                 // Don't parameterize texture
-                if (gesture.frames.Any(x => x.time[0] == kvp.Key)) continue;
+                GestureFrame existing = gesture.frames.FirstOrDefault(x => x.time[0] == kvp.Key);
+                if (existing != null) { existing.texture = ((FaceTexturePreset)(int)kvp.Value).ToString(); continue; }
                 gesture.frames.Add(new GestureFrame { time = new List<float> { kvp.Key }, texture = ((FaceTexturePreset)(int)kvp.Value).ToString() });
             }
 
@@ -116,7 +119,8 @@ namespace PeldaFen.Gestures
             foreach (KeyValuePair<float, IDictionary<string, float>> kvp in leds)
             {
                 // Don't parameterize led
-                if (gesture.frames.Any(x => x.time[0] == kvp.Key)) continue;
+                GestureFrame existing = gesture.frames.FirstOrDefault(x => x.time[0] == kvp.Key);
+                if (existing != null) { existing.led = SerializableColor.ColorFromDictionary07(kvp.Value); continue; }
                 gesture.frames.Add(new GestureFrame { time = new List<float> { kvp.Key }, led = SerializableColor.ColorFromDictionary07(kvp.Value) });
             }
 
@@ -152,6 +156,7 @@ namespace PeldaFen.Gestures
                 {
                     time = new List<float> { kvp.Key },
                     @params = kvp.Value.ToDictionary(p => p.Key, p => (object)p.Value),
+                    audio = audio.ContainsKey(kvp.Key) ? audio[kvp.Key] : null,
                 }).ToList()
             };
 
@@ -171,7 +176,8 @@ namespace PeldaFen.Gestures
             {
                 lastEntry = kvp;
                 // Don't parameterize texture
-                if (gesture.frames.Any(x => x.time[0] == kvp.Key)) continue;
+                GestureFrame existing = gesture.frames.FirstOrDefault(x => x.time[0] == kvp.Key);
+                if (existing != null) { existing.texture = ((FaceTexturePreset)(int)kvp.Value).ToString(); continue; }
                 gesture.frames.Add(new GestureFrame { time = new List<float> { kvp.Key }, texture = ((FaceTexturePreset)(int)kvp.Value).ToString() });
             }
 
@@ -179,7 +185,8 @@ namespace PeldaFen.Gestures
             foreach (KeyValuePair<float, IDictionary<string, float>> kvp in leds)
             {
                 // Don't parameterize led
-                if (gesture.frames.Any(x => x.time[0] == kvp.Key)) continue;
+                GestureFrame existing = gesture.frames.FirstOrDefault(x => x.time[0] == kvp.Key);
+                if (existing != null) { existing.led = SerializableColor.ColorFromDictionary07(kvp.Value); continue; }
                 gesture.frames.Add(new GestureFrame { time = new List<float> { kvp.Key }, led = SerializableColor.ColorFromDictionary07(kvp.Value) });
             }
 

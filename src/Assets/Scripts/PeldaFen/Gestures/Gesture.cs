@@ -44,6 +44,10 @@ namespace PeldaFen.Gestures
                 {
                     gesture.frames.Add(new GestureFrame {time = new List<float>() {track.Key}, audio = track.Value});
                 }
+                else
+                {
+                    gesture.frames.First(g => g.time.Contains(track.Key)).audio = track.Value;
+                }
             }
 
             foreach (var frame in gesture.frames.Where(f => f.audio != null))
@@ -60,6 +64,10 @@ namespace PeldaFen.Gestures
                     gesture.frames.Add(new GestureFrame
                         {time = new List<float>() {item.Key}, texture = ((FaceTexturePreset) ((int) item.Value)).ToString()});
                 }
+                else
+                {
+                    gesture.frames.First(g => g.time.Contains(item.Key)).texture = ((FaceTexturePreset) ((int) item.Value)).ToString();
+                }
             }
 
             foreach (var ledTrack in ledTracks)
@@ -70,6 +78,10 @@ namespace PeldaFen.Gestures
                     {
                         time = new List<float>() {ledTrack.Key}, led = SerializableColor.ColorFromDictionary07(ledTrack.Value)
                     });
+                }
+                else
+                {
+                    gesture.frames.First(g => g.time.Contains(ledTrack.Key)).led = SerializableColor.ColorFromDictionary07(ledTrack.Value);
                 }
             }
 
@@ -110,6 +122,10 @@ namespace PeldaFen.Gestures
                 {
                     gesture.frames.Add(new GestureFrame {time = new List<float>() {track.Key}, audio = track.Value});
                 }
+                else
+                {
+                    gesture.frames.First(g => g.time.Contains(track.Key)).audio = track.Value;
+                }
             }
 
             foreach (var frame in gesture.frames.Where(f => f.audio != null))
@@ -125,6 +141,10 @@ namespace PeldaFen.Gestures
                     gesture.frames.Add(new GestureFrame
                         {time = new List<float>() {item.Key}, texture = ((FaceTexturePreset) ((int) item.Value)).ToString()});
                 }
+                else
+                {
+                    gesture.frames.First(g => g.time.Contains(item.Key)).texture = ((FaceTexturePreset) ((int) item.Value)).ToString();
+                }
             }
 
             foreach (var ledTrack in ledTracks)
@@ -135,6 +155,10 @@ namespace PeldaFen.Gestures
                     {
                         time = new List<float>() {ledTrack.Key}, led = SerializableColor.ColorFromDictionary07(ledTrack.Value)
                     });
+                }
+                else
+                {
+                    gesture.frames.First(g => g.time.Contains(ledTrack.Key)).led = SerializableColor.ColorFromDictionary07(ledTrack.Value);
                 }
             }
 
@@ -174,6 +198,10 @@ namespace PeldaFen.Gestures
                 {
                     gesture.frames.Add(new GestureFrame {time = new List<float>() {track.Key}, audio = track.Value});
                 }
+                else
+                {
+                    gesture.frames.First(g => g.time.Contains(track.Key)).audio = track.Value;
+                }
             }
 
             foreach (var frame in gesture.frames.Where(f => f.audio != null))
@@ -190,6 +218,10 @@ namespace PeldaFen.Gestures
                     gesture.frames.Add(new GestureFrame
                         {time = new List<float>() {item.Key}, texture = ((FaceTexturePreset) ((int) item.Value)).ToString()});
                 }
+                else
+                {
+                    gesture.frames.First(g => g.time.Contains(item.Key)).texture = ((FaceTexturePreset) ((int) item.Value)).ToString();
+                }
             }
 
             foreach (var ledTrack in ledTracks)
@@ -200,6 +232,10 @@ namespace PeldaFen.Gestures
                     {
                         time = new List<float>() {ledTrack.Key}, led = SerializableColor.ColorFromDictionary07(ledTrack.Value)
                     });
+                }
+                else
+                {
+                    gesture.frames.First(g => g.time.Contains(ledTrack.Key)).led = SerializableColor.ColorFromDictionary07(ledTrack.Value);
                 }
             }
 
@@ -239,6 +275,10 @@ namespace PeldaFen.Gestures
                 {
                     gesture.frames.Add(new GestureFrame {time = new List<float>() {track.Key}, audio = track.Value});
                 }
+                else
+                {
+                    gesture.frames.First(g => g.time.Contains(track.Key)).audio = track.Value;
+                }
             }
 
             foreach (var frame in gesture.frames.Where(f => f.audio != null))
@@ -256,6 +296,10 @@ namespace PeldaFen.Gestures
                     gesture.frames.Add(new GestureFrame
                         {time = new List<float>() {item.Key}, texture = ((FaceTexturePreset) ((int) item.Value)).ToString()});
                 }
+                else
+                {
+                    gesture.frames.First(g => g.time.Contains(item.Key)).texture = ((FaceTexturePreset) ((int) item.Value)).ToString();
+                }
             }
 
             foreach (var ledTrack in ledTracks)
@@ -266,6 +310,10 @@ namespace PeldaFen.Gestures
                     {
                         time = new List<float>() {ledTrack.Key}, led = SerializableColor.ColorFromDictionary07(ledTrack.Value)
                     });
+                }
+                else
+                {
+                    gesture.frames.First(g => g.time.Contains(ledTrack.Key)).led = SerializableColor.ColorFromDictionary07(ledTrack.Value);
                 }
             }
 
