@@ -68,7 +68,7 @@ public class DataTests
     public static IEnumerable<object[]> Factories() =>
         typeof(Gesture).GetMethods().Where(m => m.ReturnType == typeof(Gesture)).Select(m => new object[] { m.Name });
 
-    // Shapes at 0.75 (all but CreateAudioGesture keep them), audio at 0.5 and 1, textures at 1 (taken) and 1.25, LEDs at 1.25 (taken) and 1.5;
+    // Shapes at 0.75 (every factory keeps them), audio at 0.5 and 1, textures at 1 (taken) and 1.25, LEDs at 1.25 (taken) and 1.5;
     // a texture or LED at a taken time joins that frame in the Merging factories, and is left out in the others.
     [Theory]
     [MemberData(nameof(Factories))]
@@ -78,7 +78,7 @@ public class DataTests
         Gesture g = Build(factory, new Track { [0.75f] = Shapes("peldafen_BrowsUp=40;peldafen_Smile=50") }, new Audio { [1f] = "bye", [0.5f] = "hello" },
             new Textures { [1.25f] = 4, [1f] = 3 }, new Leds { [1.5f] = Shapes("Red=10;Green=20"), [1.25f] = Shapes("Red=1") });
 
-        Assert.Equal(new[] { 0.5f, 0.75f, 1f, 1.25f, 1.5f, 2f }.Where(t => t != 0.75f || factory != "CreateAudioGesture"), g.frames.Select(f => f.time.Single()));
+        Assert.Equal(new[] { 0.5f, 0.75f, 1f, 1.25f, 1.5f, 2f }, g.frames.Select(f => f.time.Single()));
         Assert.NotEqual("bye", At(g, 1f).audio); // audio is decorated, each the same way
         bool merges = Merging.Split(' ').Contains(factory);
         Assert.Equal((At(g, 1f).audio, merges ? "blush" : null), (At(g, 0.5f).audio.Replace("hello", "bye"), At(g, 1f).texture));
@@ -123,7 +123,7 @@ public class DataTests
     [InlineData("CreateGestureFromTimeline", "-0.5 0 0.75", "mapped")]
     [InlineData("BuildGesture2", "-0.5 0 0.25 0.5", "blendShapes")]
     [InlineData("CreateEyebrowGesture", "-0.5 0 0.25 0.5 0.75", "blendShapes")]
-    [InlineData("CreateAudioGesture", "", "")]
+    [InlineData("CreateAudioGesture", "-0.5 0 0.25 0.5 0.75", "blendShapes")]
     public void Gesture_FactoryFamilies_KeepTheirShapeTracks(string factory, string kept, string shapes)
     {
         Host.NewScene();

@@ -111,7 +111,7 @@ namespace PeldaFen.Gestures
             {
                 name = name,
                 frames = tracks
-                    .Where(t => t.Key.ToString().StartsWith("face."))
+                    .Where(t => !t.Key.ToString().StartsWith("face."))
                     .Select(t => { t.Key.ToString().Replace("face.", ""); return GestureFrame.CreateFromTrack(t); })
                     .ToList()
             };
