@@ -142,6 +142,14 @@ public class DataTests
         Assert.Equal(keptTimes.Contains(0.5f) && shapes != "mapped" && !Merging.Split(' ').Contains(factory), At(g, 0.5f).audio == null);
     }
 
+    [Fact]
+    public void Gesture_AudioGesture_AudioIsAWaveInTheUsersHome()
+    {
+        Host.NewScene();
+        Gesture g = Gesture.CreateAudioGesture("talk", new Track(), new Audio { [0.5f] = "hello (UnityEngine.AudioClip)" }, new Textures(), new Leds());
+        Assert.Equal(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + "/hello.wav", At(g, 0.5f).audio);
+    }
+
     private static Gesture SmallGesture() =>
         Gesture.CreateGesture("wave", new Track { [0.5f] = Shapes("peldafen_Smile=50") }, new Audio(), new Textures(), new Leds());
 

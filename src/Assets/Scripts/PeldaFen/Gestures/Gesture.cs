@@ -130,7 +130,7 @@ namespace PeldaFen.Gestures
 
             foreach (var frame in gesture.frames.Where(f => f.audio != null))
             {
-                frame.audio = "/home/galrevan/" + frame.audio.Replace(" (UnityEngine.AudioClip)", "") + ".wav";
+                frame.audio = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + "/" + frame.audio.Replace(" (UnityEngine.AudioClip)", "") + ".wav";
             }
 
             foreach (var item in textureTracks)
