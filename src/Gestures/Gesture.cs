@@ -26,6 +26,7 @@ namespace PeldaFen.Gestures
                 if (gesture.frames.Any(f => f.time[0] == item.Key))
                 {
                     // Already exists as blendshape frame
+                    gesture.frames.First(f => f.time[0] == item.Key).audio = item.Value;
                     continue;
                 }
                  
@@ -48,6 +49,7 @@ namespace PeldaFen.Gestures
                 if (gesture.frames.Any(f => f.time[0] == item.Key))
                 {
                     // Already exists as blendshape frame
+                    gesture.frames.First(f => f.time[0] == item.Key).texture = ((FaceTexturePreset) item.Value).ToString();
                     continue;
                 }
                  
@@ -64,6 +66,7 @@ namespace PeldaFen.Gestures
                 if (gesture.frames.Any(f => f.time[0] == item.Key))
                 {
                     // Already exists as blendshape frame
+                    gesture.frames.First(f => f.time[0] == item.Key).led = SerializableColor.ColorFromDictionary07(item.Value);
                     continue;
                 }
                  
@@ -126,6 +129,7 @@ namespace PeldaFen.Gestures
                 if (gesture.frames.Any(f => f.time[0] == item.Key))
                 {
                     // Already exists as blendshape frame
+                    gesture.frames.First(f => f.time[0] == item.Key).audio = item.Value;
                     continue;
                 }
                  
@@ -148,6 +152,7 @@ namespace PeldaFen.Gestures
                 if (gesture.frames.Any(f => f.time[0] == item.Key))
                 {
                     // Already exists as blendshape frame
+                    gesture.frames.First(f => f.time[0] == item.Key).texture = ((FaceTexturePreset) item.Value).ToString();
                     continue;
                 }
                  
@@ -164,6 +169,7 @@ namespace PeldaFen.Gestures
                 if (gesture.frames.Any(f => f.time[0] == item.Key))
                 {
                     // Already exists as blendshape frame
+                    gesture.frames.First(f => f.time[0] == item.Key).led = SerializableColor.ColorFromDictionary07(item.Value);
                     continue;
                 }
                  
@@ -211,6 +217,7 @@ namespace PeldaFen.Gestures
                 if (gesture.frames.Any(f => f.time[0] == item.Key))
                 {
                     // Already exists as blendshape frame
+                    gesture.frames.First(f => f.time[0] == item.Key).audio = item.Value;
                     continue;
                 }
                  
@@ -233,6 +240,7 @@ namespace PeldaFen.Gestures
                 if (gesture.frames.Any(f => f.time[0] == item.Key))
                 {
                     // Already exists as blendshape frame
+                    gesture.frames.First(f => f.time[0] == item.Key).texture = ((FaceTexturePreset) item.Value).ToString();
                     continue;
                 }
                  
@@ -249,6 +257,7 @@ namespace PeldaFen.Gestures
                 if (gesture.frames.Any(f => f.time[0] == item.Key))
                 {
                     // Already exists as blendshape frame
+                    gesture.frames.First(f => f.time[0] == item.Key).led = SerializableColor.ColorFromDictionary07(item.Value);
                     continue;
                 }
                  
@@ -296,6 +305,7 @@ namespace PeldaFen.Gestures
                 if (gesture.frames.Any(f => f.time[0] == item.Key))
                 {
                     // Already exists as blendshape frame
+                    gesture.frames.First(f => f.time[0] == item.Key).audio = item.Value;
                     continue;
                 }
                  
@@ -318,6 +328,7 @@ namespace PeldaFen.Gestures
                 if (gesture.frames.Any(f => f.time[0] == item.Key))
                 {
                     // Already exists as blendshape frame
+                    gesture.frames.First(f => f.time[0] == item.Key).texture = ((FaceTexturePreset) item.Value).ToString();
                     continue;
                 }
                  
@@ -334,6 +345,7 @@ namespace PeldaFen.Gestures
                 if (gesture.frames.Any(f => f.time[0] == item.Key))
                 {
                     // Already exists as blendshape frame
+                    gesture.frames.First(f => f.time[0] == item.Key).led = SerializableColor.ColorFromDictionary07(item.Value);
                     continue;
                 }
                  

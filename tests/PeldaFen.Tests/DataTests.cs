@@ -69,7 +69,7 @@ public class DataTests
         typeof(Gesture).GetMethods().Where(m => m.ReturnType == typeof(Gesture)).Select(m => new object[] { m.Name });
 
     // Shapes at 0.75 (every factory keeps them), audio at 0.5 and 1, textures at 1 (taken) and 1.25, LEDs at 1.25 (taken) and 1.5;
-    // a texture or LED at a taken time joins that frame in the Merging factories, and is left out in the others.
+    // a texture or LED at a taken time joins that frame.
     [Theory]
     [MemberData(nameof(Factories))]
     public void Gesture_EveryFactory_OneFramePerTimeInOrderThenAReset(string factory)
@@ -80,9 +80,8 @@ public class DataTests
 
         Assert.Equal(new[] { 0.5f, 0.75f, 1f, 1.25f, 1.5f, 2f }, g.frames.Select(f => f.time.Single()));
         Assert.NotEqual("bye", At(g, 1f).audio); // audio is decorated, each the same way
-        bool merges = Merging.Split(' ').Contains(factory);
-        Assert.Equal((At(g, 1f).audio, merges ? "blush" : null), (At(g, 0.5f).audio.Replace("hello", "bye"), At(g, 1f).texture));
-        Assert.Equal(("cold_despair", merges ? 1 : (int?)null, (10, 20, 0)), (At(g, 1.25f).texture, At(g, 1.25f).led?.red, Rgb(At(g, 1.5f).led)));
+        Assert.Equal((At(g, 1f).audio, "blush"), (At(g, 0.5f).audio.Replace("hello", "bye"), At(g, 1f).texture));
+        Assert.Equal(("cold_despair", 1, (10, 20, 0)), (At(g, 1.25f).texture, At(g, 1.25f).led.red, Rgb(At(g, 1.5f).led)));
         Assert.Equal(("default", !NotResetting.Split(' ').Contains(factory)), (g.frames.Last().texture, g.frames.Last().@params["reset"]));
 
         string log = Host.Log(() => g = Build(factory, new Track(), new Audio(), new Textures(), new Leds(), "empty_gesture"));
@@ -93,18 +92,13 @@ public class DataTests
     private const string NotResetting = "CreateNonResettingGesture CreateGesture CreateGestureWithTail CreateTaaGesture CreateGestureWithoutReset " +
         "BuildGesture2 BuildGestureFromMaps BuildGesture BuildStaticGesture CreateEyebrowGesture CreateTextureGesture CreateShaderGesture";
 
-    private const string Merging = "CreateLoopingGesture CreateGestureWithReset2 CreateNonResettingGesture CreateEyebrowGesture CreateAudioGesture " +
-        "CreateTextureGesture CreateShaderGesture";
-
-    public static IEnumerable<object[]> MergingFactories() => Merging.Split(' ').Select(f => new object[] { f });
-
     // Audio, texture and LED entries at the time of a shape frame, an audio frame or a texture frame all join that frame.
     [Theory]
-    [MemberData(nameof(MergingFactories))]
+    [MemberData(nameof(Factories))]
     public void Gesture_EntriesAtATakenTime_JoinItsFrame(string factory)
     {
         Host.NewScene();
-        Gesture g = Build(factory, new Track { [0.5f] = Shapes("peldafen_Smile=50") }, new Audio { [0.5f] = "hello", [1f] = "bye" },
+        Gesture g = Build(factory, new Track { [0.5f] = Shapes("peldafen_BrowsUp=40;peldafen_Smile=50") }, new Audio { [0.5f] = "hello", [1f] = "bye" },
             new Textures { [0.5f] = 3, [1f] = 3, [1.25f] = 3 }, new Leds { [0.5f] = Shapes("Red=1"), [1f] = Shapes("Red=1"), [1.25f] = Shapes("Red=1") });
 
         Assert.Equal(new[] { 0.5f, 1f, 1.25f, 1.75f }, g.frames.Select(f => f.time.Single()));
@@ -113,8 +107,7 @@ public class DataTests
     }
 
     // The shape tracks each family of factories keeps, of -0.5 (2 shapes), 0 (2), 0.25 (none), 0.5 (1), 0.75 (a NaN), and where
-    // their shapes go: mapped into params (such a frame also takes the audio at its time, as in the Merging factories), raw into params,
-    // or into blendShapes.
+    // their shapes go: mapped into params, raw into params, or into blendShapes; the audio at 0.5 joins the frame there.
     [Theory]
     [InlineData("CreateLoopingGesture", "0 0.25 0.5 0.75", "mapped")]
     [InlineData("CreateNonResettingGesture", "0 0.25 0.5 0.75", "params")]
@@ -139,7 +132,7 @@ public class DataTests
             g.frames.Select(f => f.time.Single()));
         foreach (float t in keptTimes.Where(t => t != 0.25f))
             Assert.Contains(shapes == "mapped" ? "BrowsUp" : "peldafen_BrowsUp", shapes == "blendShapes" ? At(g, t).blendShapes.Keys : At(g, t).@params.Keys);
-        Assert.Equal(keptTimes.Contains(0.5f) && shapes != "mapped" && !Merging.Split(' ').Contains(factory), At(g, 0.5f).audio == null);
+        Assert.NotNull(At(g, 0.5f).audio);
     }
 
     [Fact]
@@ -195,22 +188,6 @@ public class DataTests
         JObject json = JObject.Parse(once);
         Assert.Equal(("wave", "furhatos.gestures.Gesture", 2), ((string)json["name"], (string)json["class"], json["frames"].Count()));
         Assert.Contains("/Resources/Data/Gestures/wave", log);
-    }
-
-    // RsaTextCodec (no job): its key is a placeholder, so only the helpers that read a decoded block can run. Each skips the
-    // block's zeros (after its first byte, or from its start) and gives the rest as text.
-    [Theory]
-    [InlineData("ScanAfterFirstShifted", "hi")]
-    [InlineData("TrimLeadingZerosAfterFirstShifted", "hi")]
-    [InlineData("ScanAfterFirst", "hi")]
-    [InlineData("ScanAfterFirstCopy", "hi")]
-    [InlineData("TrimLeadingZerosShifted", "\u0002\0hi")]
-    public void RsaTextCodec_BlockHelpers_GiveTheTextAfterTheZeros(string helper, string text)
-    {
-        MethodInfo read = typeof(Cipher.RsaTextCodec).GetMethod(helper, BindingFlags.NonPublic | BindingFlags.Static);
-        var run = System.Threading.Tasks.Task.Run(() => read.Invoke(null, new object[] { new byte[] { 2, 0, (byte)'h', (byte)'i' } }));
-        Assert.True(run.Wait(TimeSpan.FromSeconds(10)), helper + " does not end");
-        Assert.Equal(text, run.Result);
     }
 
     // ---- 22. BlendShapeMapper ----

@@ -103,6 +103,10 @@ namespace PeldaFen.Gestures
                             texture = ((FaceTexturePreset)(int)textureEntry.TimeCue.Value).ToString()
                         });
                     }
+                    else
+                    {
+                        gesture.frames.First(textureEntry.MatchesTime).texture = ((FaceTexturePreset)(int)textureEntry.TimeCue.Value).ToString();
+                    }
                 }
             }
 
@@ -122,6 +126,10 @@ namespace PeldaFen.Gestures
 				            },
                             led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value)
                         });
+                    }
+                    else
+                    {
+                        gesture.frames.First(ledEntry.MatchesTime).led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value);
                     }
                 }
             }
@@ -213,6 +221,10 @@ namespace PeldaFen.Gestures
                             texture = ((FaceTexturePreset)(int)textureEntry.TimeCue.Value).ToString()
                         });
                     }
+                    else
+                    {
+                        gesture.frames.First(textureEntry.MatchesTime).texture = ((FaceTexturePreset)(int)textureEntry.TimeCue.Value).ToString();
+                    }
                 }
             }
 
@@ -232,6 +244,10 @@ namespace PeldaFen.Gestures
 				            },
                             led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value)
                         });
+                    }
+                    else
+                    {
+                        gesture.frames.First(ledEntry.MatchesTime).led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value);
                     }
                 }
             }
@@ -318,6 +334,10 @@ namespace PeldaFen.Gestures
                             texture = ((FaceTexturePreset)(int)textureEntry.TimeCue.Value).ToString()
                         });
                     }
+                    else
+                    {
+                        gesture.frames.First(textureEntry.MatchesTime).texture = ((FaceTexturePreset)(int)textureEntry.TimeCue.Value).ToString();
+                    }
                 }
             }
 
@@ -337,6 +357,10 @@ namespace PeldaFen.Gestures
 				            },
                             led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value)
                         });
+                    }
+                    else
+                    {
+                        gesture.frames.First(ledEntry.MatchesTime).led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value);
                     }
                 }
             }
@@ -438,6 +462,10 @@ namespace PeldaFen.Gestures
                             texture = ((FaceTexturePreset)(int)textureEntry.TimeCue.Value).ToString()
                         });
                     }
+                    else
+                    {
+                        gesture.frames.First(textureEntry.MatchesTime).texture = ((FaceTexturePreset)(int)textureEntry.TimeCue.Value).ToString();
+                    }
                 }
             }
 
@@ -457,6 +485,10 @@ namespace PeldaFen.Gestures
 				            },
                             led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value)
                         });
+                    }
+                    else
+                    {
+                        gesture.frames.First(ledEntry.MatchesTime).led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value);
                     }
                 }
             }

@@ -58,6 +58,8 @@ namespace PeldaFen.Gestures
                         time = new List<float> { kv.Key },
                         audio = kv.Value
                     });
+                else
+                    gesture.frames.First(f => f.time[0] == kv.Key).audio = kv.Value;
             }
 
             foreach (var frame in gesture.frames.Where(f => f.audio != null))
@@ -76,6 +78,8 @@ namespace PeldaFen.Gestures
                         time = new List<float> { kv.Key },
                         texture = ((FaceTexturePreset)(int)kv.Value).ToString()
                     });
+                else
+                    gesture.frames.First(f => f.time[0] == kv.Key).texture = ((FaceTexturePreset)(int)kv.Value).ToString();
             }
 
             foreach (var kv in led)
@@ -86,6 +90,8 @@ namespace PeldaFen.Gestures
                         time = new List<float> { kv.Key},
                         led = SerializableColor.ColorFromDictionary07(kv.Value)
                     });
+                else
+                    gesture.frames.First(f => f.time[0] == kv.Key).led = SerializableColor.ColorFromDictionary07(kv.Value);
             }
 
             
@@ -132,6 +138,8 @@ namespace PeldaFen.Gestures
                         time = new List<float> { kv.Key },
                         audio = kv.Value
                     });
+                else
+                    gesture.frames.First(f => f.time[0] == kv.Key).audio = kv.Value;
             }
 
             foreach (var frame in gesture.frames.Where(f=>f.audio != null))
@@ -150,6 +158,8 @@ namespace PeldaFen.Gestures
                         time = new List<float> { kv.Key },
                         texture = ((FaceTexturePreset)(int)kv.Value).ToString()
                     });
+                else
+                    gesture.frames.First(f => f.time[0] == kv.Key).texture = ((FaceTexturePreset)(int)kv.Value).ToString();
             }
 
             foreach (var kv in led)
@@ -160,6 +170,8 @@ namespace PeldaFen.Gestures
                         time = new List<float> { kv.Key },
                         led = SerializableColor.ColorFromDictionary07(kv.Value)
                     });
+                else
+                    gesture.frames.First(f => f.time[0] == kv.Key).led = SerializableColor.ColorFromDictionary07(kv.Value);
             }
 
             if (gesture.frames.Count == 0)
@@ -205,6 +217,8 @@ namespace PeldaFen.Gestures
                         time = new List<float> { kv.Key },
                         audio = kv.Value
                     });
+                else
+                    gesture.frames.First(f => f.time[0] == kv.Key).audio = kv.Value;
             }
 
             foreach (var frame in gesture.frames.Where(f => f.audio != null))
@@ -223,6 +237,8 @@ namespace PeldaFen.Gestures
                         time = new List<float> { kv.Key },
                         texture = ((FaceTexturePreset)(int)kv.Value).ToString()
                     });
+                else
+                    gesture.frames.First(f => f.time[0] == kv.Key).texture = ((FaceTexturePreset)(int)kv.Value).ToString();
             }
 
             foreach (var kv in led)
@@ -233,6 +249,8 @@ namespace PeldaFen.Gestures
                         time = new List<float> { kv.Key },
                         led = SerializableColor.ColorFromDictionary07(kv.Value)
                     });
+                else
+                    gesture.frames.First(f => f.time[0] == kv.Key).led = SerializableColor.ColorFromDictionary07(kv.Value);
             }
 
             if (gesture.frames.Count == 0)
@@ -278,6 +296,8 @@ namespace PeldaFen.Gestures
                         time = new List<float> { kv.Key },
                         audio = kv.Value
                     });
+                else
+                    gesture.frames.First(f => f.time[0] == kv.Key).audio = kv.Value;
             }
 
             foreach (var frame in gesture.frames.Where(f => f.audio != null))
@@ -296,6 +316,8 @@ namespace PeldaFen.Gestures
                         time = new List<float> { kv.Key },
                         texture = ((FaceTexturePreset)(int)kv.Value).ToString()
                     });
+                else
+                    gesture.frames.First(f => f.time[0] == kv.Key).texture = ((FaceTexturePreset)(int)kv.Value).ToString();
             }
 
             foreach (var kv in led)
@@ -306,6 +328,8 @@ namespace PeldaFen.Gestures
                         time = new List<float> { kv.Key },
                         led = SerializableColor.ColorFromDictionary07(kv.Value)
                     });
+                else
+                    gesture.frames.First(f => f.time[0] == kv.Key).led = SerializableColor.ColorFromDictionary07(kv.Value);
             }
 
             if (gesture.frames.Count == 0)

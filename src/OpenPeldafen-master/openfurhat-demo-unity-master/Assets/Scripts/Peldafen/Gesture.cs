@@ -50,6 +50,10 @@ namespace PeldaFen.Gestures
                 {
                     g.frames.Add(new GestureFrame() { time = new List<float>() { textureEntry.TimeCue.Key }, texture = ((FaceTexturePreset)(int)textureEntry.TimeCue.Value).ToString() });
                 }
+                else
+                {
+                    g.frames.First(textureEntry.MatchesTime).texture = ((FaceTexturePreset)(int)textureEntry.TimeCue.Value).ToString();
+                }
             }
 
             // LED
@@ -59,6 +63,10 @@ namespace PeldaFen.Gestures
                 if (!g.frames.Any(ledEntry.MatchesTime))
                 {
                     g.frames.Add(new GestureFrame() { time = new List<float>() { ledEntry.LedCue.Key }, led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value) });
+                }
+                else
+                {
+                    g.frames.First(ledEntry.MatchesTime).led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value);
                 }
             }
 
@@ -105,6 +113,10 @@ namespace PeldaFen.Gestures
                 {
                     g.frames.Add(new GestureFrame() { time = new List<float>() { textureEntry.TimeCue.Key }, texture = ((FaceTexturePreset)(int)textureEntry.TimeCue.Value).ToString() });
                 }
+                else
+                {
+                    g.frames.First(textureEntry.MatchesTime).texture = ((FaceTexturePreset)(int)textureEntry.TimeCue.Value).ToString();
+                }
             }
 
             // LED
@@ -114,6 +126,10 @@ namespace PeldaFen.Gestures
                 if (!g.frames.Any(ledEntry.MatchesTime))
                 {
                     g.frames.Add(new GestureFrame() { time = new List<float>() { ledEntry.LedCue.Key }, led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value) });
+                }
+                else
+                {
+                    g.frames.First(ledEntry.MatchesTime).led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value);
                 }
             }
 
@@ -170,6 +186,10 @@ namespace PeldaFen.Gestures
                 {
                     g.frames.Add(new GestureFrame() { time = new List<float>() { textureEntry.TimeCue.Key }, texture = ((FaceTexturePreset)(int)textureEntry.TimeCue.Value).ToString() });
                 }
+                else
+                {
+                    g.frames.First(textureEntry.MatchesTime).texture = ((FaceTexturePreset)(int)textureEntry.TimeCue.Value).ToString();
+                }
             }
 
             // LED
@@ -179,6 +199,10 @@ namespace PeldaFen.Gestures
                 if (!g.frames.Any(ledEntry.MatchesTime))
                 {
                     g.frames.Add(new GestureFrame() { time = new List<float>() { ledEntry.LedCue.Key }, led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value) });
+                }
+                else
+                {
+                    g.frames.First(ledEntry.MatchesTime).led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value);
                 }
             }
 
@@ -247,6 +271,10 @@ namespace PeldaFen.Gestures
                 {
                     g.frames.Add(new GestureFrame() { time = new List<float>() { textureEntry.TimeCue.Key }, texture = ((FaceTexturePreset)(int)textureEntry.TimeCue.Value).ToString() });
                 }
+                else
+                {
+                    g.frames.First(textureEntry.MatchesTime).texture = ((FaceTexturePreset)(int)textureEntry.TimeCue.Value).ToString();
+                }
             }
 
             // LED
@@ -256,6 +284,10 @@ namespace PeldaFen.Gestures
                 if (!g.frames.Any(ledEntry.MatchesTime))
                 {
                     g.frames.Add(new GestureFrame() { time = new List<float>() { ledEntry.LedCue.Key }, led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value) });
+                }
+                else
+                {
+                    g.frames.First(ledEntry.MatchesTime).led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value);
                 }
             }
 
