@@ -12,11 +12,11 @@ public partial class ValueEmitter
 		BAKED
 	}
 
-	private ValueKind LNNKFPBGOCK;
+	private ValueKind kind;
 
-	private string MNMBDJHNMIL;
+	private string bakedText;
 
-	private IEnumerable<string> PMHJNLDDPHD(bool compact)
+	private IEnumerable<string> RenderText(bool compact)
 	{
 		TextRenderEnumerator enumerator = new TextRenderEnumerator(-2);
 		enumerator.Owner = this;
@@ -26,38 +26,38 @@ public partial class ValueEmitter
 
 	private sealed partial class ObjectPieceEnumerator : IEnumerable<object>, IEnumerable, IEnumerator<object>, IEnumerator, IDisposable
 	{
-		private int PFGFGLCOJEJ;
+		private int state;
 
-		private object AEKKCIPNMED;
+		private object current;
 
-		private int KHMFBKDINEB;
+		private int initialThreadId;
 
 		public ValueEmitter Owner;
 
-		private IEnumerator<string> PFHLBJAAPHG;
+		private IEnumerator<string> textPieces;
 
 		[DebuggerHidden]
 		public ObjectPieceEnumerator(int state)
 		{
-			PFGFGLCOJEJ = state;
-			KHMFBKDINEB = Environment.CurrentManagedThreadId;
+			state = state;
+			initialThreadId = Environment.CurrentManagedThreadId;
 		}
 
 		[DebuggerHidden]
 		void IDisposable.Dispose()
 		{
-			if (PFGFGLCOJEJ == -3 || PFGFGLCOJEJ == 1)
+			if (state == -3 || state == 1)
 			{
-				IKGNHJGAMAA();
+				DisposeEnumerator();
 			}
 		}
 
-		private void IKGNHJGAMAA()
+		private void DisposeEnumerator()
 		{
-			PFGFGLCOJEJ = -1;
-			if (PFHLBJAAPHG != null)
+			state = -1;
+			if (textPieces != null)
 			{
-				PFHLBJAAPHG.Dispose();
+				textPieces.Dispose();
 			}
 		}
 
@@ -65,9 +65,9 @@ public partial class ValueEmitter
 		IEnumerator<object> IEnumerable<object>.GetEnumerator()
 		{
 			ObjectPieceEnumerator enumerator;
-			if (PFGFGLCOJEJ == -2 && KHMFBKDINEB == Environment.CurrentManagedThreadId)
+			if (state == -2 && initialThreadId == Environment.CurrentManagedThreadId)
 			{
-				PFGFGLCOJEJ = 0;
+				state = 0;
 				enumerator = this;
 			}
 			else
@@ -90,41 +90,41 @@ public partial class ValueEmitter
 			try
 			{
 				ValueEmitter owner = Owner;
-				if (PFGFGLCOJEJ == 0)
+				if (state == 0)
 				{
-					PFGFGLCOJEJ = -1;
-					if (owner.LNNKFPBGOCK == ValueKind.BAKED)
+					state = -1;
+					if (owner.kind == ValueKind.BAKED)
 					{
 						finished = true;
 						return false;
 					}
-					PFHLBJAAPHG = owner.PMHJNLDDPHD(false).GetEnumerator();
-					PFGFGLCOJEJ = -3;
+					textPieces = owner.RenderText(false).GetEnumerator();
+					state = -3;
 				}
-				else if (PFGFGLCOJEJ == 1)
+				else if (state == 1)
 				{
-					PFGFGLCOJEJ = -3;
+					state = -3;
 				}
 				else
 				{
 					finished = true;
 					return false;
 				}
-				while (PFHLBJAAPHG.MoveNext())
+				while (textPieces.MoveNext())
 				{
-					string piece = PFHLBJAAPHG.Current;
+					string piece = textPieces.Current;
 					if (piece == null)
 					{
-						AEKKCIPNMED = piece;
-						PFGFGLCOJEJ = 1;
+						current = piece;
+						state = 1;
 						finished = true;
 						return true;
 					}
-					owner.MNMBDJHNMIL = piece;
+					owner.bakedText = piece;
 				}
-				IKGNHJGAMAA();
-				PFHLBJAAPHG = null;
-				owner.LNNKFPBGOCK = ValueKind.BAKED;
+				DisposeEnumerator();
+				textPieces = null;
+				owner.kind = ValueKind.BAKED;
 				finished = true;
 				return false;
 			}
@@ -142,7 +142,7 @@ public partial class ValueEmitter
 			[DebuggerHidden]
 			get
 			{
-				return AEKKCIPNMED;
+				return current;
 			}
 		}
 
@@ -151,7 +151,7 @@ public partial class ValueEmitter
 			[DebuggerHidden]
 			get
 			{
-				return AEKKCIPNMED;
+				return current;
 			}
 		}
 
@@ -164,35 +164,35 @@ public partial class ValueEmitter
 
 	private sealed partial class TextRenderEnumerator : IEnumerable<string>, IEnumerable, IEnumerator<string>, IEnumerator, IDisposable
 	{
-		private int PFGFGLCOJEJ;
+		private int state;
 
-		private string AEKKCIPNMED;
+		private string current;
 
-		private int KHMFBKDINEB;
+		private int initialThreadId;
 
 		public ValueEmitter Owner;
 
-		private bool FPHOMNFHAFH;
+		private bool compact;
 
 		public bool Compact;
 
-		private StringBuilder ICAFIMOPPCO;
+		private StringBuilder builder;
 
-		private IEnumerator HGJBPJJNGNK;
+		private IEnumerator characters;
 
 		[DebuggerHidden]
 		public TextRenderEnumerator(int state)
 		{
-			PFGFGLCOJEJ = state;
-			KHMFBKDINEB = Environment.CurrentManagedThreadId;
+			state = state;
+			initialThreadId = Environment.CurrentManagedThreadId;
 		}
 
 		[DebuggerHidden]
 		void IDisposable.Dispose()
 		{
-			if (PFGFGLCOJEJ == -3 || PFGFGLCOJEJ == 1)
+			if (state == -3 || state == 1)
 			{
-				IKGNHJGAMAA();
+				DisposeEnumerator();
 			}
 		}
 
@@ -201,38 +201,38 @@ public partial class ValueEmitter
 			bool finished = false;
 			try
 			{
-				if (PFGFGLCOJEJ == 0)
+				if (state == 0)
 				{
-					PFGFGLCOJEJ = -1;
-					ICAFIMOPPCO = new StringBuilder();
-					HGJBPJJNGNK = ((IEnumerable)(Owner.MNMBDJHNMIL ?? string.Empty)).GetEnumerator();
-					PFGFGLCOJEJ = -3;
+					state = -1;
+					builder = new StringBuilder();
+					characters = ((IEnumerable)(Owner.bakedText ?? string.Empty)).GetEnumerator();
+					state = -3;
 				}
-				else if (PFGFGLCOJEJ == 1)
+				else if (state == 1)
 				{
-					PFGFGLCOJEJ = -3;
+					state = -3;
 				}
 				else
 				{
 					finished = true;
 					return false;
 				}
-				while (HGJBPJJNGNK.MoveNext())
+				while (characters.MoveNext())
 				{
-					char step = (char)HGJBPJJNGNK.Current;
-					if (!FPHOMNFHAFH || !char.IsWhiteSpace(step))
+					char step = (char)characters.Current;
+					if (!compact || !char.IsWhiteSpace(step))
 					{
-						ICAFIMOPPCO.Append(step);
+						builder.Append(step);
 					}
-					AEKKCIPNMED = null;
-					PFGFGLCOJEJ = 1;
+					current = null;
+					state = 1;
 					finished = true;
 					return true;
 				}
-				IKGNHJGAMAA();
-				HGJBPJJNGNK = null;
-				AEKKCIPNMED = ICAFIMOPPCO.ToString();
-				PFGFGLCOJEJ = 2;
+				DisposeEnumerator();
+				characters = null;
+				current = builder.ToString();
+				state = 2;
 				finished = true;
 				return true;
 			}
@@ -250,14 +250,14 @@ public partial class ValueEmitter
 			[DebuggerHidden]
 			get
 			{
-				return AEKKCIPNMED;
+				return current;
 			}
 		}
 
-		private void IKGNHJGAMAA()
+		private void DisposeEnumerator()
 		{
-			PFGFGLCOJEJ = -1;
-			IDisposable disposable = HGJBPJJNGNK as IDisposable;
+			state = -1;
+			IDisposable disposable = characters as IDisposable;
 			if (disposable != null)
 			{
 				disposable.Dispose();
@@ -274,9 +274,9 @@ public partial class ValueEmitter
 		IEnumerator<string> IEnumerable<string>.GetEnumerator()
 		{
 			TextRenderEnumerator enumerator;
-			if (PFGFGLCOJEJ == -2 && KHMFBKDINEB == Environment.CurrentManagedThreadId)
+			if (state == -2 && initialThreadId == Environment.CurrentManagedThreadId)
 			{
-				PFGFGLCOJEJ = 0;
+				state = 0;
 				enumerator = this;
 			}
 			else
@@ -284,7 +284,7 @@ public partial class ValueEmitter
 				enumerator = new TextRenderEnumerator(0);
 				enumerator.Owner = Owner;
 			}
-			enumerator.FPHOMNFHAFH = Compact;
+			enumerator.compact = Compact;
 			return enumerator;
 		}
 
@@ -299,7 +299,7 @@ public partial class ValueEmitter
 			[DebuggerHidden]
 			get
 			{
-				return AEKKCIPNMED;
+				return current;
 			}
 		}
 	}
