@@ -12,13 +12,13 @@ namespace UnityEngine.PostProcessing
     {
         public bool enabled { get; set; }
 
-        public abstract void ResetSettings();
+        public abstract void Reset();
     }
 
     [Serializable]
     public class DitheringModel : PostProcessingModel
     {
-        public override void ResetSettings() { }
+        public override void Reset() { }
     }
 
     [Serializable]
@@ -33,7 +33,7 @@ namespace UnityEngine.PostProcessing
 
         public Settings settings { get; set; }
 
-        public override void ResetSettings() => settings = new Settings { intensity = 0.1f };
+        public override void Reset() => settings = new Settings { intensity = 0.1f };
     }
 
     [Serializable]
@@ -47,7 +47,7 @@ namespace UnityEngine.PostProcessing
 
         public Settings settings { get; set; }
 
-        public override void ResetSettings() => settings = new Settings { excludeSkybox = true };
+        public override void Reset() => settings = new Settings { excludeSkybox = true };
     }
 
     /// <summary>Gives one material per shader name.</summary>
@@ -74,7 +74,7 @@ namespace UnityEngine.PostProcessing
         public int height => camera.pixelHeight;
     }
 
-    public static class ColorSpaceSettings
+    public static class GraphicsUtils
     {
         public static bool isLinearColorSpace { get; set; }
 
@@ -84,7 +84,7 @@ namespace UnityEngine.PostProcessing
         }
     }
 
-    public abstract class EffectRenderer<T> where T : PostProcessingModel
+    public abstract class PostProcessingComponent<T> where T : PostProcessingModel
     {
         public T model;
         public PostProcessingContext context;
@@ -92,35 +92,35 @@ namespace UnityEngine.PostProcessing
 
     internal interface IUberEffect
     {
-        bool IsActive { get; }
-        void Render(Material uberMaterial);
+        bool active { get; }
+        void Prepare(Material uberMaterial);
     }
 
     internal interface ICommandBufferEffect
     {
-        string GetFogName();
+        string GetName();
         CameraEvent GetCameraEvent();
-        DepthTextureMode TertiaryDepthMode();
-        void RenderFogPass(CommandBuffer commandBuffer);
-        bool IsFogActive { get; }
+        DepthTextureMode GetCameraFlags();
+        void PopulateCommandBuffer(CommandBuffer commandBuffer);
+        bool active { get; }
     }
 
     /// <summary>An effect that writes its keyword and parameters on the uber material.</summary>
-    public abstract class IEffectRenderer<T> : EffectRenderer<T>, IUberEffect where T : PostProcessingModel
+    public abstract class PostProcessingComponentRenderTexture<T> : PostProcessingComponent<T>, IUberEffect where T : PostProcessingModel
     {
-        public abstract bool IsActive { get; }
-        public abstract void Render(Material uberMaterial);
+        public abstract bool active { get; }
+        public abstract void Prepare(Material uberMaterial);
         public virtual void OnDisable() { }
     }
 
     /// <summary>An effect that fills a command buffer at its camera event.</summary>
-    public abstract class EffectRendererBase<T> : EffectRenderer<T>, ICommandBufferEffect where T : PostProcessingModel
+    public abstract class PostProcessingComponentCommandBuffer<T> : PostProcessingComponent<T>, ICommandBufferEffect where T : PostProcessingModel
     {
-        public abstract string GetFogName();
+        public abstract string GetName();
         public abstract CameraEvent GetCameraEvent();
-        public abstract DepthTextureMode TertiaryDepthMode();
-        public abstract void RenderFogPass(CommandBuffer commandBuffer);
-        public abstract bool IsFogActive { get; }
+        public abstract DepthTextureMode GetCameraFlags();
+        public abstract void PopulateCommandBuffer(CommandBuffer commandBuffer);
+        public abstract bool active { get; }
     }
 
     /// <summary>On a camera: each frame runs the effect renderer of every model it holds that is active.</summary>
@@ -142,27 +142,27 @@ namespace UnityEngine.PostProcessing
             foreach (PostProcessingModel model in models)
             {
                 object renderer = RendererFor(model);
-                if (renderer is IUberEffect uber && uber.IsActive) uber.Render(uberMaterial);
+                if (renderer is IUberEffect uber && uber.active) uber.Prepare(uberMaterial);
                 if (renderer is ICommandBufferEffect effect)
                 {
                     if (!buffers.TryGetValue(effect, out CommandBuffer buffer))
                     {
-                        buffers[effect] = buffer = new CommandBuffer { name = effect.GetFogName() };
+                        buffers[effect] = buffer = new CommandBuffer { name = effect.GetName() };
                         context.camera.AddCommandBuffer(effect.GetCameraEvent(), buffer);
                     }
                     buffer.Clear();
-                    if (!effect.IsFogActive) continue;
-                    context.camera.depthTextureMode |= effect.TertiaryDepthMode();
-                    effect.RenderFogPass(buffer);
+                    if (!effect.active) continue;
+                    context.camera.depthTextureMode |= effect.GetCameraFlags();
+                    effect.PopulateCommandBuffer(buffer);
                 }
             }
         }
 
-        // The renderer of a model is the project's class that derives from EffectRenderer<that model's type>.
+        // The renderer of a model is the project's class that derives from PostProcessingComponent<that model's type>.
         private object RendererFor(PostProcessingModel model)
         {
             if (renderers.TryGetValue(model, out object renderer)) return renderer;
-            Type baseType = typeof(EffectRenderer<>).MakeGenericType(model.GetType());
+            Type baseType = typeof(PostProcessingComponent<>).MakeGenericType(model.GetType());
             Type type = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes())
                 .FirstOrDefault(t => !t.IsAbstract && baseType.IsAssignableFrom(t));
             if (type != null)

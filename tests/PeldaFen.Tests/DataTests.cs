@@ -417,7 +417,7 @@ public class DataTests
 
     private static T On<T>(T model) where T : PostProcessingModel
     {
-        model.ResetSettings();
+        model.Reset();
         model.enabled = true;
         return model;
     }
@@ -534,7 +534,7 @@ public class DataTests
 
     [Theory]
     [MemberData(nameof(GrainPresets))]
-    [InlineData("ResetSettings", "get_defaultSettings")]
+    [InlineData("Reset", "get_defaultSettings")]
     public void GrainModel_PresetsSetItsSettings(string method, string preset)
     {
         var model = new GrainModel { settings = default };

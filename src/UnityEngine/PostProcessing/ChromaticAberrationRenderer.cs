@@ -2,7 +2,7 @@ using UnityEngine.Rendering;
 
 namespace UnityEngine.PostProcessing
 {
-    public sealed class ChromaticAberrationRenderer : IEffectRenderer<ChromaticAberrationModel>
+    public sealed class ChromaticAberrationRenderer : PostProcessingComponentRenderTexture<ChromaticAberrationModel>
     {
         private static class ShaderIds
         {
@@ -12,7 +12,7 @@ namespace UnityEngine.PostProcessing
 
         private Texture2D spectrumLut;
 
-        public override void Render(Material uberMaterial)
+        public override void Prepare(Material uberMaterial)
         {
             ChromaticAberrationModel.Settings settings = model.settings;
             Texture2D spectralTexture = settings.spectralTexture;
@@ -44,11 +44,11 @@ namespace UnityEngine.PostProcessing
 
         public override void OnDisable()
         {
-            ColorSpaceSettings.Destroy(spectrumLut);
+            GraphicsUtils.Destroy(spectrumLut);
             spectrumLut = null;
         }
 
-        public override bool IsActive
+        public override bool active
         {
             get
             {

@@ -1,6 +1,6 @@
 namespace UnityEngine.PostProcessing
 {
-    public sealed class DitheringRenderer                     : IEffectRenderer<DitheringModel>
+    public sealed class DitheringRenderer : PostProcessingComponentRenderTexture<DitheringModel>
     {
         private static class ShaderIds
         {
@@ -22,14 +22,14 @@ namespace UnityEngine.PostProcessing
             }
         }
 
-        public override bool IsActive                  => model.enabled && !context.interrupted;
+        public override bool active => model.enabled && !context.interrupted;
 
         public override void OnDisable()
         {
             noiseTextures = null;
         }
 
-        public override void Render(Material uberMaterial)
+        public override void Prepare(Material uberMaterial)
         {
             textureIndex = textureIndex + 1;
             if (textureIndex >= TextureCount)

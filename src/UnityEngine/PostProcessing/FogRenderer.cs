@@ -2,16 +2,16 @@ using UnityEngine.Rendering;
 
 namespace UnityEngine.PostProcessing
 {
-    public sealed class FogRenderer : EffectRendererBase<FogModel>
+    public sealed class FogRenderer : PostProcessingComponentCommandBuffer<FogModel>
     {
         const string ShaderName = "Hidden/Post FX/Fog";
 
-        public override DepthTextureMode TertiaryDepthMode()
+        public override DepthTextureMode GetCameraFlags()
         {
             return DepthTextureMode.Depth;
         }
 
-        public override string GetFogName()
+        public override string GetName()
         {
             return "Fog";
         }
@@ -21,12 +21,12 @@ namespace UnityEngine.PostProcessing
             return CameraEvent.AfterImageEffectsOpaque;
         }
 
-        public override void RenderFogPass(CommandBuffer commandBuffer)
+        public override void PopulateCommandBuffer(CommandBuffer commandBuffer)
         {
             FogModel.Settings settings = model.settings;
             Material material = context.materialFactory.Get(ShaderName);
             material.shaderKeywords = null;
-            Color fogColor = (ColorSpaceSettings.isLinearColorSpace) ? RenderSettings.fogColor.linear : RenderSettings.fogColor;
+            Color fogColor = (GraphicsUtils.isLinearColorSpace) ? RenderSettings.fogColor.linear : RenderSettings.fogColor;
             material.SetColor(ShaderIds.FogColorId, fogColor);
             material.SetFloat(ShaderIds.DensityId, RenderSettings.fogDensity);
             material.SetFloat(ShaderIds.StartId, RenderSettings.fogStartDistance);
@@ -51,7 +51,7 @@ namespace UnityEngine.PostProcessing
                 commandBuffer.ReleaseTemporaryRT(ShaderIds.TempRtId);
         }
 
-        public override bool IsFogActive
+        public override bool active
         {
             get
             {

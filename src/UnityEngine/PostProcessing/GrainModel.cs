@@ -110,7 +110,7 @@ namespace UnityEngine.PostProcessing
 			this.m_Settings = value;
 		}
 
-		public override void ResetSettings()
+		public override void Reset()
 		{
 			this.m_Settings = GrainModel.Settings.defaultSettings;
 		}

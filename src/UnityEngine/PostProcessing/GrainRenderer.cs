@@ -1,6 +1,6 @@
 namespace UnityEngine.PostProcessing
 {
-	public sealed class GrainRenderer : IEffectRenderer<GrainModel>
+	public sealed class GrainRenderer : PostProcessingComponentRenderTexture<GrainModel>
 	{
 		private static class ShaderIds
 		{
@@ -12,7 +12,7 @@ namespace UnityEngine.PostProcessing
 
 		private RenderTexture grainLookupTexture;
 
-		public override void Render(Material material)
+		public override void Prepare(Material material)
 		{
 			var settings = model.settings;
 			material.EnableKeyword("GRAIN");
@@ -23,7 +23,7 @@ namespace UnityEngine.PostProcessing
 			value2 = Random.value;
 			if (this.grainLookupTexture == null || !this.grainLookupTexture.IsCreated())
 			{
-				ColorSpaceSettings.Destroy(this.grainLookupTexture);
+				GraphicsUtils.Destroy(this.grainLookupTexture);
 				this.grainLookupTexture = new RenderTexture(192, 192, 0, RenderTextureFormat.ARGBHalf)
 				{
 					filterMode = FilterMode.Bilinear,
@@ -47,7 +47,7 @@ namespace UnityEngine.PostProcessing
 
 		public override void OnDisable()
 		{
-			ColorSpaceSettings.Destroy(grainLookupTexture);
+			GraphicsUtils.Destroy(grainLookupTexture);
 			grainLookupTexture = null;
 		}
 
@@ -55,7 +55,7 @@ namespace UnityEngine.PostProcessing
 		{
 		}
 
-		public override bool IsActive => model.enabled && model.settings.intensity > 0f &&
+		public override bool active => model.enabled && model.settings.intensity > 0f &&
 		                                    SystemInfo.SupportsRenderTextureFormat(RenderTextureFormat.ARGBHalf) &&
 		                                    !context.interrupted;
 	}
