@@ -29,10 +29,10 @@ public class ExampleWheelController : MonoBehaviour
 		{
 			wheelRigidbody.AddRelativeTorque(new Vector3(1f * acceleration * Time.deltaTime / Time.fixedDeltaTime, 0f, 0f), ForceMode.Acceleration);
 		}
-		float a = (0f - wheelRigidbody.angularVelocity.x) / 100f;
+		float motionAmount = (0f - wheelRigidbody.angularVelocity.x) / 100f;
 		if ((bool)motionVectorRenderer)
 		{
-			motionVectorRenderer.material.SetFloat(ShaderPropertyIds.MotionAmountId, Mathf.Clamp(a, -0.25f, 0.25f));
+			motionVectorRenderer.material.SetFloat(ShaderPropertyIds.MotionAmountId, Mathf.Clamp(motionAmount, -0.25f, 0.25f));
 		}
 	}
 }

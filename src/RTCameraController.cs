@@ -4,18 +4,18 @@ public class RTCameraController : MonoBehaviour
 {
     private Camera mcam;
     private RenderTexture newrt = null;
-    private GameObject ImageTargetObj;
+    private GameObject panel;
     private bool needNewrt;
 
     public GameObject Panel
     {
         get
         {
-            return ImageTargetObj;
+            return panel;
         }
         set
         {
-            ImageTargetObj = value;
+            panel = value;
         }
     }
 

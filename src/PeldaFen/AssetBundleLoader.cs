@@ -55,25 +55,25 @@ namespace PeldaFen
         private static System.Collections.IEnumerator DownloadBundle(string url, string bundleName, Action<GameObject, string, AssetBundle> onLoaded)
         {
             Caching.ClearCache();
-            UnityWebRequest assetBundle = UnityWebRequestAssetBundle.GetAssetBundle(url);
-            assetBundle.SetRequestHeader("Access-Control-Allow-Origin", "*");
-            yield return assetBundle.SendWebRequest();
-            if (assetBundle.isNetworkError || assetBundle.isHttpError)
+            UnityWebRequest request = UnityWebRequestAssetBundle.GetAssetBundle(url);
+            request.SetRequestHeader("Access-Control-Allow-Origin", "*");
+            yield return request.SendWebRequest();
+            if (request.isNetworkError || request.isHttpError)
             {
                 Debug.LogErrorFormat("Attempt to download model from [{0}] failed with exception {1}", new object[]
                 {
                     url,
-                    assetBundle.error
+                    request.error
                 });
             }
             else
             {
-                AssetBundle bundle = DownloadHandlerAssetBundle.GetContent(assetBundle);
+                AssetBundle bundle = DownloadHandlerAssetBundle.GetContent(request);
                 AssetBundleLoader.OnBundleDownloaded(url, bundleName, bundle, onLoaded);
             }
-            assetBundle.disposeDownloadHandlerOnDispose = true;
-            assetBundle.Dispose();
-            assetBundle = null;
+            request.disposeDownloadHandlerOnDispose = true;
+            request.Dispose();
+            request = null;
             yield break;
         }
 

@@ -17,21 +17,21 @@ namespace PeldaFen
 
         public AssetBundle Bundle { get; set; }
 
-        public string PrimaryPath { get; private set; }
+        public string ModelName { get; private set; }
 
         public string CurrentName { get; private set; }
 
-        public string SecondaryPath { get; set; }
+        public string TexturesPath { get; set; }
 
         private void Awake()
         {
             MeshRenderer = gameObject.GetComponent<SkinnedMeshRenderer>();
         }
 
-        public bool Initialize(string blendshapeName, string pathToModifierTextures, List<string> materialNames)
+        public bool Initialize(string modelName, string texturesPath, List<string> materialNames)
         {
-            PrimaryPath = string.Copy(blendshapeName);
-            SecondaryPath = string.Copy(pathToModifierTextures);
+            ModelName = string.Copy(modelName);
+            TexturesPath = string.Copy(texturesPath);
 
             texturePaths.Clear();
             textures.Clear();
@@ -98,12 +98,12 @@ namespace PeldaFen
             if (Engine.ChangeTextureName != null)
                 if (CurrentName != Engine.ChangeTextureName)
                 {
-                    if (Modifier_Blink(Engine.ChangeTextureName))
+                    if (LocateTextures(Engine.ChangeTextureName))
                     {
 
                         Debug.Log("Changing texture to " + Engine.ChangeTextureName);
 
-                        ModifierTextureAA();
+                        ApplyTextures();
                     }
                     else
                     {
@@ -115,7 +115,7 @@ namespace PeldaFen
                 }
         }
 
-        private void ModifierTextureAA()
+        private void ApplyTextures()
         {
             var materials = MeshRenderer.materials;
             foreach (var key in texturePaths.Keys)
@@ -135,12 +135,12 @@ namespace PeldaFen
             }
         }
 
-        private bool Modifier_Blink(string fileName)
+        private bool LocateTextures(string skinName)
         {
 
             try
             {
-                string path = SecondaryPath + fileName + ModelPaths.DirectorySeparator;
+                string path = TexturesPath + skinName + ModelPaths.DirectorySeparator;
 
 
                 if (!Helpers.DirectoryExists(path, true))
@@ -151,44 +151,44 @@ namespace PeldaFen
                 {
                     string[] fExts = ModelPaths.ImageExtensions;
 
-                    string direction = "";
+                    string texturePath = "";
 
                     foreach (string fExt in fExts)
                     {
-                        direction = path + key + "." + fExt;
-                        if (Helpers.FileExists(direction, false))
+                        texturePath = path + key + "." + fExt;
+                        if (Helpers.FileExists(texturePath, false))
                         {
                             break;
                         }
-                        direction = path + key + "." + fExt.ToUpper();
-                        if (Helpers.FileExists(direction, false))
+                        texturePath = path + key + "." + fExt.ToUpper();
+                        if (Helpers.FileExists(texturePath, false))
                         {
                             break;
                         }
 
-                        direction = path + key + "." + fExt.ToLower();
-                        if (Helpers.FileExists(direction, false))
+                        texturePath = path + key + "." + fExt.ToLower();
+                        if (Helpers.FileExists(texturePath, false))
                         {
                             break;
                         }
 
                         TextInfo textInfo = new CultureInfo("en-US", false).TextInfo;
-                        direction = path + key + "." + textInfo.ToTitleCase(fExt.ToLower());
-                        if (Helpers.FileExists(direction, false))
+                        texturePath = path + key + "." + textInfo.ToTitleCase(fExt.ToLower());
+                        if (Helpers.FileExists(texturePath, false))
                         {
                             break;
                         }
                     }
-                    if (!string.IsNullOrEmpty(direction) && !Helpers.FileExists(direction, false))
+                    if (!string.IsNullOrEmpty(texturePath) && !Helpers.FileExists(texturePath, false))
                     {
-                        direction = "";
+                        texturePath = "";
                     }
-                    if (string.IsNullOrEmpty(direction))
+                    if (string.IsNullOrEmpty(texturePath))
                     {
                         Debug.LogError("Texture not found for: " + key);
                     }
 
-                    texturePaths[key] = direction;
+                    texturePaths[key] = texturePath;
                 }
                 return true;
             }

@@ -34,7 +34,7 @@ namespace PeldaFen
 				if (cachedModel == null)
 				{
 					Debug.Log("no cached model found, loading new ... ");
-					cachedModel = GameObject.Find(ModelPaths.UserName);
+					cachedModel = GameObject.Find(ModelPaths.ModelName);
 				}
 				return cachedModel;
 			}
@@ -55,7 +55,7 @@ namespace PeldaFen
 			if (text != null)
 			{
 				BlendShapeController blendShapeController = null;
-				if (currentController == null || text != currentController.PrimaryPath)
+				if (currentController == null || text != currentController.ModelName)
 				{
 					if (controllers.ContainsKey(text))
 					{
@@ -83,11 +83,11 @@ namespace PeldaFen
 			// Check if the model is already present in the scene
 			if (Model != null)
 			{
-				AttachToExistingModel(ModelPaths.UserName);
+				AttachToExistingModel(ModelPaths.ModelName);
 			}
 			else
 			{
-				CreateBlendShape(ModelPaths.UserName);
+				CreateBlendShape(ModelPaths.ModelName);
 			}
 		}
 
@@ -118,7 +118,7 @@ namespace PeldaFen
 		{
 			if (currentController != null)
 			{
-				controllers.Remove(currentController.PrimaryPath);
+				controllers.Remove(currentController.ModelName);
 			}
 
 			Destroy(Model);
@@ -131,12 +131,12 @@ namespace PeldaFen
 				DestroyCurrentModel();
 
 				// creating a copy of the gameobject that we loaded
-				GameObject gameObject = Instantiate(loadedModel, new Vector3(8.203437f, 0.055f, 0.003f), Quaternion.Euler(-69.43401f, 0f, 0f));
-				gameObject.name = modelName ?? "";
-				BlendShapeController blendShapeController = CreateBlendShapeController(gameObject, modelName);
+				GameObject model = Instantiate(loadedModel, new Vector3(8.203437f, 0.055f, 0.003f), Quaternion.Euler(-69.43401f, 0f, 0f));
+				model.name = modelName ?? "";
+				BlendShapeController blendShapeController = CreateBlendShapeController(model, modelName);
 				if (blendShapeController != null)
 				{
-					Model = gameObject;
+					Model = model;
 					blendShapeController.Bundle = bundle;
 					controllers.Add(modelName, blendShapeController);
 					currentController = blendShapeController;
@@ -144,22 +144,22 @@ namespace PeldaFen
 					faceRenderTexture.Create();
 
 
-					Camera componentInChildren = gameObject.GetComponentInChildren<Camera>();
-					componentInChildren.targetTexture = faceRenderTexture;
+					Camera faceCamera = model.GetComponentInChildren<Camera>();
+					faceCamera.targetTexture = faceRenderTexture;
 					faceRenderTexture.Release();
-					componentInChildren.gameObject.AddComponent<RTCameraController>().Panel = mainCamera;
+					faceCamera.gameObject.AddComponent<RTCameraController>().Panel = mainCamera;
 				}
 				else
 				{
 					Debug.LogError("Failed to create blendshape controller. Exiting.");
-					Camera componentInChildren2 = gameObject.GetComponentInChildren<Camera>();
-					RenderTexture targetTexture = componentInChildren2.targetTexture;
+					Camera faceCamera = model.GetComponentInChildren<Camera>();
+					RenderTexture targetTexture = faceCamera.targetTexture;
 					if (targetTexture != null)
 					{
 						targetTexture.Release();
 					}
-					componentInChildren2.targetTexture = null;
-					DestroyImmediate(gameObject);
+					faceCamera.targetTexture = null;
+					DestroyImmediate(model);
 				}
 			}
 		}
@@ -190,24 +190,24 @@ namespace PeldaFen
 				}
 
 
-				string textFileNamesPathString = pathToFile + "textures.txt";
-				if (!Helpers.FileExists(textFileNamesPathString, true))
+				string textureListPath = pathToFile + "textures.txt";
+				if (!Helpers.FileExists(textureListPath, true))
 				{
 					return null;
 				}
 
-				List<string> blendShapeNames = ReadBlendShapeNames(textFileNamesPathString);
-				if (blendShapeNames == null || blendShapeNames.Count == 0)
+				List<string> materialNames = ReadMaterialNames(textureListPath);
+				if (materialNames == null || materialNames.Count == 0)
 				{
 					return null;
 				}
 
-				string numBlendShapesPathString = pathToFile + ModelPaths.TextureFolderPath + ModelPaths.DirectorySeparator;
-				if (!Helpers.DirectoryExists(numBlendShapesPathString, true))
+				string texturesPath = pathToFile + ModelPaths.TextureFolderPath + ModelPaths.DirectorySeparator;
+				if (!Helpers.DirectoryExists(texturesPath, true))
 				{
 					return null;
 				}
-				if (!blendShapeController.Initialize(modelName, numBlendShapesPathString, blendShapeNames))
+				if (!blendShapeController.Initialize(modelName, texturesPath, materialNames))
 				{
 					Destroy(model);
 					return null;
@@ -222,7 +222,7 @@ namespace PeldaFen
 			}
 		}
 
-		private List<string> ReadBlendShapeNames(string path)
+		private List<string> ReadMaterialNames(string path)
 		{
 			try
 			{

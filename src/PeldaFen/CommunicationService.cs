@@ -16,7 +16,7 @@ namespace PeldaFen
             Blendshape = 66,
             Led = 76,
             SetModel = 77,
-            Pitch = 80,
+            Pan = 80,
             Quit = 81,
             Roll = 82,
             SetSkin = 83,
@@ -108,7 +108,7 @@ namespace PeldaFen
                 { CommandType.Led, HandleLed },
                 { CommandType.Blendshape, HandleBlendshape },
                 { CommandType.Tilt, HandleTilt },
-                { CommandType.Pitch, HandlePitch },
+                { CommandType.Pan, HandlePan },
                 { CommandType.Roll, HandleRoll },
                 { CommandType.SetSkin, HandleSetSkin },
                 { CommandType.SetModel, HandleSetModel },
@@ -178,14 +178,14 @@ namespace PeldaFen
             //ORANGE
             //Tilt the engine’s 'head' either left or right
             var et = int.Parse(message.Substring(+1));
-            Engine.Instance.ServoSpeed = et;
+            Engine.Instance.Tilt = et;
             Engine.Instance.PositionChanged = true;
         }
 
-        private static void HandlePitch(string message)
+        private static void HandlePan(string message)
         {
             //ORANGE
-            Engine.Instance.ConnectionAttempts = -int.Parse(message.Substring(+1));
+            Engine.Instance.Pan = -int.Parse(message.Substring(+1));
             Engine.Instance.PositionChanged = true;
         }
 
@@ -193,7 +193,7 @@ namespace PeldaFen
         {
             //ORANGE
             var et = int.Parse(message.Substring(+1));
-            Engine.Instance.NeckAngle = et;
+            Engine.Instance.Roll = et;
             Engine.Instance.PositionChanged = true;
         }
 

@@ -10,13 +10,13 @@ namespace PeldaFen
 {
     public class Engine : MonoBehaviour
     {
-        private int blendshapeIndex = 0;
-        private int intMicIndex = 0;
-        private int intSlideIndex = 0;
+        private int pan = 0;
+        private int tilt = 0;
+        private int roll = 0;
         
-        private float floatMicIndex = 0.0f;
-        private float floatSpeedIndex = 0.0f;
-        private float floatSlideIndex = 0.0f;
+        private float editorPan = 0.0f;
+        private float editorTilt = 0.0f;
+        private float editorRoll = 0.0f;
         
         public Dictionary<int, int> BlendShapeChanges = new Dictionary<int, int>();
         public Dictionary<int, Color32> LedsChanges = new Dictionary<int, Color32>();
@@ -30,13 +30,13 @@ namespace PeldaFen
 
         
 
-        public int ConnectionAttempts { get => blendshapeIndex; set => blendshapeIndex = value; }
-        public int ServoSpeed { get => intMicIndex; set => intMicIndex = value; }
-        public int NeckAngle { get => intSlideIndex; set => intSlideIndex = value; }
+        public int Pan { get => pan; set => pan = value; }
+        public int Tilt { get => tilt; set => tilt = value; }
+        public int Roll { get => roll; set => roll = value; }
 
-        public float ReconnectDelay { get => floatMicIndex; set => floatMicIndex = value; }
-        public float IdleTimer { get => floatSpeedIndex; set => floatSpeedIndex = value; }
-        public float ElapsedTime { get => floatSlideIndex; set => floatSlideIndex = value; }
+        public float EditorPan { get => editorPan; set => editorPan = value; }
+        public float EditorTilt { get => editorTilt; set => editorTilt = value; }
+        public float EditorRoll { get => editorRoll; set => editorRoll = value; }
 
         void Awake()
         {
@@ -61,13 +61,13 @@ namespace PeldaFen
         public static Color32 ChangeLedColor = new Color32(0, 0, 0, 0);
 
 
-        private MaskManager Mask_Manager;
-        private RobotManager robo_man;
+        private MaskManager maskManager;
+        private RobotManager robotManager;
 
         private static Engine _instance;
 
-        public MaskManager ActiveMask { get => Mask_Manager; set => Mask_Manager = value; }
-        public RobotManager Robot { get => robo_man; set => robo_man = value; }
+        public MaskManager ActiveMask { get => maskManager; set => maskManager = value; }
+        public RobotManager Robot { get => robotManager; set => robotManager = value; }
 
         public static Engine Instance
         {

@@ -101,29 +101,29 @@ namespace PeldaFen
             ledMaterials = new Material[ledCount];
             ledFlares = new LensFlare[ledCount];
             ledObjects = new GameObject[ledCount];
-            Vector3 vector = LedInstance.transform.position;
-            float num = 360f / ledCount;
+            Vector3 ledPosition = LedInstance.transform.position;
+            float angleStep = 360f / ledCount;
             
             Vector3 vector3 = new Vector3(0, LedInstance.transform.position.y, 0);
             ledCenter = vector3;
             for (int i = 0; i < ledCount; i++)
             {
-                GameObject gameObject;
+                GameObject led;
                 if (i > 0)
                 {
-                    gameObject = Instantiate(LedInstance);
-                    gameObject.transform.position = vector;
-                    gameObject.transform.RotateAround(Vector3.zero, Vector3.up, num * (float)i);
+                    led = Instantiate(LedInstance);
+                    led.transform.position = ledPosition;
+                    led.transform.RotateAround(Vector3.zero, Vector3.up, angleStep * (float)i);
                 }
                 else
                 {
-                    gameObject = LedInstance;
+                    led = LedInstance;
                 }
-                gameObject.transform.SetParent(transform);
-                ledObjects[i] = gameObject;
-                ledLights[i] = gameObject.GetComponent<Light>();
-                ledFlares[i] = gameObject.GetComponent<LensFlare>();
-                ledMaterials[i] = gameObject.transform.GetChild(0).GetComponent<MeshRenderer>().material;
+                led.transform.SetParent(transform);
+                ledObjects[i] = led;
+                ledLights[i] = led.GetComponent<Light>();
+                ledFlares[i] = led.GetComponent<LensFlare>();
+                ledMaterials[i] = led.transform.GetChild(0).GetComponent<MeshRenderer>().material;
             }
             SetAllLedsToColor(Color.black);
             foreach (Light light in ledLights)

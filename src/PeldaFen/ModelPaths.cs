@@ -11,14 +11,14 @@ namespace PeldaFen
             private set { isModelReady = value; }
         }
 
-        public static string UserName = "alex";
+        public static string ModelName = "alex";
 
         //Whether the model folder has been located
         private static bool isModelReady = false;
 
         public const int FrameRate = 30;
 
-        public const int IndexLimit = 86;
+        public const int LedCount = 86;
 
         //Tag for the main camera gameobject
         public const string CameraTag = "MainCamera";
@@ -39,7 +39,7 @@ namespace PeldaFen
 
         public static readonly string[] ImageExtensions = { "jpg", "png" };
 
-        public static string DefaultModelName = "Face";
+        public static string FaceLayer = "Face";
 
         //Full path to the model folder
         private static string modelPath;

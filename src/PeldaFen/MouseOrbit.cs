@@ -22,7 +22,7 @@ namespace PeldaFen
 
         #region Private members
 
-        private GameObject robot1;
+        private GameObject robotRoot;
 
         private bool freeze = true;
 
@@ -52,8 +52,8 @@ namespace PeldaFen
 
         public GameObject RobotRoot
         {
-            get { return robot1; }
-            set { robot1 = value; }
+            get { return robotRoot; }
+            set { robotRoot = value; }
         }
 
         public void ResetToStart()
@@ -116,7 +116,7 @@ namespace PeldaFen
 
             }
 
-            if (robot1 && targetFocus)
+            if (robotRoot && targetFocus)
             {
                 if (Input.GetMouseButton(0) && !EventSystem.current.IsPointerOverGameObject())
                 {

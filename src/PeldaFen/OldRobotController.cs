@@ -40,9 +40,9 @@ namespace PeldaFen
                 headTween.Kill();
             }
 
-            UnityEngine.Quaternion neckRotation = UnityEngine.Quaternion.Euler(0f, Engine.Instance.ConnectionAttempts + 90f, 0f) *
-            UnityEngine.Quaternion.Inverse(UnityEngine.Quaternion.Euler(Engine.Instance.NeckAngle, 0f, 0f));
-            UnityEngine.Quaternion headRotation = UnityEngine.Quaternion.Euler(0f, 90f, Engine.Instance.ServoSpeed + 90f);
+            UnityEngine.Quaternion neckRotation = UnityEngine.Quaternion.Euler(0f, Engine.Instance.Pan + 90f, 0f) *
+            UnityEngine.Quaternion.Inverse(UnityEngine.Quaternion.Euler(Engine.Instance.Roll, 0f, 0f));
+            UnityEngine.Quaternion headRotation = UnityEngine.Quaternion.Euler(0f, 90f, Engine.Instance.Tilt + 90f);
 
             neckTween = neck.DOLocalRotate(neckRotation.eulerAngles, duration);
             headTween = head.DOLocalRotate(headRotation.eulerAngles, duration);

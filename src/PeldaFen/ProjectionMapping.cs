@@ -53,7 +53,7 @@ namespace PeldaFen
             MaskManager maskMan = FindObjectOfType<MaskManager>();
             _projectorMeshRenderer.material = maskMan.maskMaterial;
 
-            int maskLayer = LayerMask.NameToLayer(ModelPaths.DefaultModelName);
+            int maskLayer = LayerMask.NameToLayer(ModelPaths.FaceLayer);
             gameObject.layer = maskLayer;
             _projectorMeshRenderer.gameObject.layer = maskLayer;
 

@@ -33,7 +33,7 @@ namespace PeldaFen
 
             project_a_moving_target();
 
-            poseTracker.CheckPoseChangedEleven(cam.transform, cam.fieldOfView, Aspect);
+            poseTracker.CheckPoseChanged(cam.transform, cam.fieldOfView, Aspect);
 
         }
 
@@ -42,9 +42,9 @@ namespace PeldaFen
 
             MaskManager maskManager = GameObject.FindObjectOfType<MaskManager>();
             _skinnedmesh.material = maskManager.maskMaterial;
-            int num_1 = LayerMask.NameToLayer(ModelPaths.DefaultModelName);
-            this.gameObject.layer = num_1;
-            _skinnedmesh.gameObject.layer = num_1;
+            int maskLayer = LayerMask.NameToLayer(ModelPaths.FaceLayer);
+            this.gameObject.layer = maskLayer;
+            _skinnedmesh.gameObject.layer = maskLayer;
 
             started = true;
         }
@@ -52,7 +52,7 @@ namespace PeldaFen
         private void Update()
         {
 
-            if (started && poseTracker.CheckPoseChangedEleven(cam.transform, cam.fieldOfView, Aspect))
+            if (started && poseTracker.CheckPoseChanged(cam.transform, cam.fieldOfView, Aspect))
             {
 
                 project_a_moving_target();
@@ -69,7 +69,7 @@ namespace PeldaFen
             float lastFieldOfView;
             float lastAspect;
 
-            public bool CheckPoseChangedEleven(Transform target, float fieldOfView, float aspect)
+            public bool CheckPoseChanged(Transform target, float fieldOfView, float aspect)
             {
                 bool changed = false;
 

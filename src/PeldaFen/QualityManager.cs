@@ -17,14 +17,14 @@ namespace PeldaFen {
         // how long we had low fps
         private float lowFPSTimer;
         // set once we have switched to low quality mode
-        private bool quality;
+        private bool lowQuality;
 
         /// <summary>
         /// Low Quality Mode
         /// </summary>
         private void Update() {
             // if we already are in low quality mode, we don't need to do anything
-            if (quality) {
+            if (lowQuality) {
                 return;
             }
 
@@ -50,7 +50,7 @@ namespace PeldaFen {
         /// </summary>
         private void SwitchToLowResMode() {
             // set global quality mode
-            quality = true;
+            lowQuality = true;
 
             // No shadows
             KeyLight.shadows = LightShadows.None;

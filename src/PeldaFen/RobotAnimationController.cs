@@ -35,9 +35,9 @@ namespace PeldaFen
         private void SetPoseAllFieldsMoving() {
             Engine e = FindObjectOfType<Engine>();
 
-            e.ElapsedTime = Roll;
-            e.IdleTimer = Tilt;
-            e.ReconnectDelay = Pan;
+            e.EditorRoll = Roll;
+            e.EditorTilt = Tilt;
+            e.EditorPan = Pan;
 
             e.PositionChanged = true;
         }
@@ -139,144 +139,144 @@ namespace PeldaFen
         private void SetPoseAssignTiltIdle() {
             Engine e = FindObjectOfType<Engine>();
 
-            e.ElapsedTime = Roll;
-            e.IdleTimer = Tilt;
-            e.ReconnectDelay = Pan;
+            e.EditorRoll = Roll;
+            e.EditorTilt = Tilt;
+            e.EditorPan = Pan;
 
             e.PositionChanged = false;
         }
         private void SetPoseRollFieldWriteTiltIdle() {
             Engine e = FindObjectOfType<Engine>();
 
-            e.ElapsedTime = Roll;
-            e.IdleTimer = Tilt;
-            e.ReconnectDelay = Pan;
+            e.EditorRoll = Roll;
+            e.EditorTilt = Tilt;
+            e.EditorPan = Pan;
 
             e.PositionChanged = false;
         }
         private void SetPoseTiltFieldIdle() {
             Engine e = FindObjectOfType<Engine>();
 
-            e.ElapsedTime = Roll;
-            e.IdleTimer = Tilt;
-            e.ReconnectDelay = Pan;
+            e.EditorRoll = Roll;
+            e.EditorTilt = Tilt;
+            e.EditorPan = Pan;
 
             e.PositionChanged = false;
         }
         private void SetPoseApplyAllMoving() {
             Engine e = FindObjectOfType<Engine>();
 
-            e.ElapsedTime = Roll;
-            e.IdleTimer = Tilt;
-            e.ReconnectDelay = Pan;
+            e.EditorRoll = Roll;
+            e.EditorTilt = Tilt;
+            e.EditorPan = Pan;
 
             e.PositionChanged = true;
         }
         private void SetPoseRollFieldMoving() {
             Engine e = FindObjectOfType<Engine>();
 
-            e.ElapsedTime = Roll;
-            e.IdleTimer = Tilt;
-            e.ReconnectDelay = Pan;
+            e.EditorRoll = Roll;
+            e.EditorTilt = Tilt;
+            e.EditorPan = Pan;
 
             e.PositionChanged = true;
         }
         private void SetPoseStoreTiltIdle() {
             Engine e = FindObjectOfType<Engine>();
 
-            e.ElapsedTime = Roll;
-            e.IdleTimer = Tilt;
-            e.ReconnectDelay = Pan;
+            e.EditorRoll = Roll;
+            e.EditorTilt = Tilt;
+            e.EditorPan = Pan;
 
             e.PositionChanged = false;
         }
         private void SetPoseApplyIdle() {
             Engine e = FindObjectOfType<Engine>();
 
-            e.ElapsedTime = Roll;
-            e.IdleTimer = Tilt;
-            e.ReconnectDelay = Pan;
+            e.EditorRoll = Roll;
+            e.EditorTilt = Tilt;
+            e.EditorPan = Pan;
 
             e.PositionChanged = false;
         }
         private void SetPoseRollTiltFieldMoving() {
             Engine e = FindObjectOfType<Engine>();
 
-            e.ElapsedTime = Roll;
-            e.IdleTimer = Tilt;
-            e.ReconnectDelay = Pan;
+            e.EditorRoll = Roll;
+            e.EditorTilt = Tilt;
+            e.EditorPan = Pan;
 
             e.PositionChanged = true;
         }
         private void SetPoseRollFieldSetTiltMoving() {
             Engine e = FindObjectOfType<Engine>();
 
-            e.ElapsedTime = Roll;
-            e.IdleTimer = Tilt;
-            e.ReconnectDelay = Pan;
+            e.EditorRoll = Roll;
+            e.EditorTilt = Tilt;
+            e.EditorPan = Pan;
 
             e.PositionChanged = true;
         }
         private void SetPoseIdle() {
             Engine e = FindObjectOfType<Engine>();
 
-            e.ElapsedTime = Roll;
-            e.IdleTimer = Tilt;
-            e.ReconnectDelay = Pan;
+            e.EditorRoll = Roll;
+            e.EditorTilt = Tilt;
+            e.EditorPan = Pan;
 
             e.PositionChanged = false;
         }
         private void SetPoseRollFieldWriteTiltSetPanIdle() {
             Engine e = FindObjectOfType<Engine>();
 
-            e.ElapsedTime = Roll;
-            e.IdleTimer = Tilt;
-            e.ReconnectDelay = Pan;
+            e.EditorRoll = Roll;
+            e.EditorTilt = Tilt;
+            e.EditorPan = Pan;
 
             e.PositionChanged = false;
         }
         private void SetPoseRollPanFieldIdle() {
             Engine e = FindObjectOfType<Engine>();
 
-            e.ElapsedTime = Roll;
-            e.IdleTimer = Tilt;
-            e.ReconnectDelay = Pan;
+            e.EditorRoll = Roll;
+            e.EditorTilt = Tilt;
+            e.EditorPan = Pan;
 
             e.PositionChanged = false;
         }
         private void SetPoseRollTiltFieldIdle() {
             Engine e = FindObjectOfType<Engine>();
 
-            e.ElapsedTime = Roll;
-            e.IdleTimer = Tilt;
-            e.ReconnectDelay = Pan;
+            e.EditorRoll = Roll;
+            e.EditorTilt = Tilt;
+            e.EditorPan = Pan;
 
             e.PositionChanged = false;
         }
         private void SetPosePanFieldIdle() {
             Engine e = FindObjectOfType<Engine>();
 
-            e.ElapsedTime = Roll;
-            e.IdleTimer = Tilt;
-            e.ReconnectDelay = Pan;
+            e.EditorRoll = Roll;
+            e.EditorTilt = Tilt;
+            e.EditorPan = Pan;
 
             e.PositionChanged = false;
         }
         private void SetPosePanFieldMoving() {
             Engine e = FindObjectOfType<Engine>();
 
-            e.ElapsedTime = Roll;
-            e.IdleTimer = Tilt;
-            e.ReconnectDelay = Pan;
+            e.EditorRoll = Roll;
+            e.EditorTilt = Tilt;
+            e.EditorPan = Pan;
 
             e.PositionChanged = true;
         }
         private void SetPoseStoreTiltMoving() {
             Engine e = FindObjectOfType<Engine>();
 
-            e.ElapsedTime = Roll;
-            e.IdleTimer = Tilt;
-            e.ReconnectDelay = Pan;
+            e.EditorRoll = Roll;
+            e.EditorTilt = Tilt;
+            e.EditorPan = Pan;
 
             e.PositionChanged = true;
         }

@@ -9,7 +9,7 @@ namespace PeldaFen
 
         private void OnValidate()
         {
-            ModelPaths.UserName = CurrentRobot;
+            ModelPaths.ModelName = CurrentRobot;
             if (!ModelPaths.IsModelReady)
             {
                 ModelPaths.LocateModelPath();

@@ -6,20 +6,20 @@ namespace PeldaFen
     [ExecuteInEditMode]
     public class RobotController : IRobotController
     {
-        private Transform wheelstand_pivot;
+        private Transform neck;
         private Transform neck_pivot;
         private LedStripController lsc;
         private Tween tween;
-        private Engine motors_engine;
+        private Engine engine;
 
         private void InitializeReferences()
         {
-            wheelstand_pivot = transform.Find("Neck");
-            neck_pivot = wheelstand_pivot.Find("PivotSphere");
-            motors_engine = Engine.Instance;
-            if (motors_engine == null)
+            neck = transform.Find("Neck");
+            neck_pivot = neck.Find("PivotSphere");
+            engine = Engine.Instance;
+            if (engine == null)
             {
-                motors_engine = FindObjectOfType<Engine>();
+                engine = FindObjectOfType<Engine>();
             }
             lsc = GetComponentInChildren<LedStripController>();
         }
@@ -43,7 +43,7 @@ namespace PeldaFen
 
         public void Update()
         {
-            if (neck_pivot == null || motors_engine == null)
+            if (neck_pivot == null || engine == null)
             {
                 InitializeReferences();
             }
@@ -63,18 +63,18 @@ namespace PeldaFen
         {
             float timeToMove = 0.24f;
             if (tween != null) { tween.Kill(); }
-            Quaternion globalRotation = Quaternion.Euler(0, (0), (Engine.Instance.ConnectionAttempts + 90));
-            Quaternion offsetRotation = Quaternion.Inverse(Quaternion.Euler((Engine.Instance.NeckAngle), (0), (0)));
-            Quaternion normalizingRotation = Quaternion.Euler(0, (Engine.Instance.ServoSpeed), (0));
+            Quaternion globalRotation = Quaternion.Euler(0, (0), (Engine.Instance.Pan + 90));
+            Quaternion offsetRotation = Quaternion.Inverse(Quaternion.Euler((Engine.Instance.Roll), (0), (0)));
+            Quaternion normalizingRotation = Quaternion.Euler(0, (Engine.Instance.Tilt), (0));
             Quaternion localToGlobalRotation = globalRotation * offsetRotation * normalizingRotation;
             tween = neck_pivot.DOLocalRotate(localToGlobalRotation.eulerAngles, timeToMove);
         }
 
         public void UpdatePositionEditor()
         {
-            Quaternion globalRotation = Quaternion.Euler(0, 0, (motors_engine.ReconnectDelay + 90));
-            Quaternion offsetRotation = Quaternion.Inverse(Quaternion.Euler((motors_engine.ElapsedTime), (0), (0)));
-            Quaternion normalizingRotation = Quaternion.Euler(0, (motors_engine.IdleTimer), (0));
+            Quaternion globalRotation = Quaternion.Euler(0, 0, (engine.EditorPan + 90));
+            Quaternion offsetRotation = Quaternion.Inverse(Quaternion.Euler((engine.EditorRoll), (0), (0)));
+            Quaternion normalizingRotation = Quaternion.Euler(0, (engine.EditorTilt), (0));
             Quaternion netRotation = globalRotation * offsetRotation * normalizingRotation;
             neck_pivot.localRotation = netRotation;
         }

@@ -7,17 +7,17 @@ namespace PeldaFen{
         public GameObject FirstGenRobot;
         public GameObject SecondGenRobot;
         public GameObject ActiveRobot { 
-            get => currentRobot; 
-            set => currentRobot = value; 
+            get => activeRobot; 
+            set => activeRobot = value; 
         }
         public IRobotController ActiveRobotController { 
-            get => activateRobot; 
-            set => activateRobot = value; 
+            get => activeRobotController; 
+            set => activeRobotController = value; 
         }
 
-        private GameObject currentRobot;
+        private GameObject activeRobot;
 
-        private IRobotController activateRobot;
+        private IRobotController activeRobotController;
         private MouseOrbit mouseOrbit;
         
 

@@ -12,13 +12,13 @@ namespace PeldaFen
 
         public void panButtonClick()
         {
-            Engine.Instance.ConnectionAttempts += 10;
+            Engine.Instance.Pan += 10;
             Engine.Instance.PositionChanged = true;
         }
 
         public void tiltButtonClick()
         {
-            Engine.Instance.ServoSpeed += 10;
+            Engine.Instance.Tilt += 10;
             Engine.Instance.PositionChanged = true;
         }
 

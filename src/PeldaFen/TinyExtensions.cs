@@ -7,7 +7,7 @@ namespace PeldaFen
 {
 	public static class ListExtensions
 	{
-		public static void Resize<T>(this List<T> list, int sz, T msg)
+		public static void Resize<T>(this List<T> list, int sz, T element)
 		{
 			int cur = list.Count;
 			if(sz < cur)
@@ -18,7 +18,7 @@ namespace PeldaFen
 				{
 					list.Capacity = sz;
 				}
-				list.AddRange(Enumerable.Repeat(msg, sz - cur));
+				list.AddRange(Enumerable.Repeat(element, sz - cur));
 			}
 		}
 

@@ -339,7 +339,7 @@ namespace PeldaFen.Tests
             (controller.Tilt, controller.Roll, controller.Pan) = (10.7f, 5.2f, -14.5f);
             PlayerLoop.Validate(controller);
             Assert.Equal((10f, 5f, -15f), (controller.Tilt, controller.Roll, controller.Pan));
-            Assert.Equal((10f, 5f, -15f), (engine.IdleTimer, engine.ElapsedTime, engine.ReconnectDelay));
+            Assert.Equal((10f, 5f, -15f), (engine.EditorTilt, engine.EditorRoll, engine.EditorPan));
             Host.Frames(1);
             Quaternion expected = Quaternion.Euler(0f, 0f, 75f) * Quaternion.Inverse(Quaternion.Euler(5f, 0f, 0f)) * Quaternion.Euler(0f, 10f, 0f);
             Assert.True(Angle(expected, GameObject.Find("PivotSphere").transform.localRotation) < 0.01f);
@@ -401,7 +401,7 @@ namespace PeldaFen.Tests
             var configurer = new GameObject("RobotConfigurer").AddComponent<RobotConfigurer>();
             configurer.CurrentRobot = "torsen";
             PlayerLoop.Validate(configurer);
-            Assert.Equal("torsen", ModelPaths.UserName);
+            Assert.Equal("torsen", ModelPaths.ModelName);
             Example.RobotScene.Build();
             Assert.True(Host.FramesUntil(() => GameObject.Find("torsen")?.GetComponent<BlendShapeController>() != null));
         }

@@ -22,7 +22,7 @@ namespace PeldaFen.Tests
             PlayerLoop.End();
             Engine.ChangeTextureName = Engine.ChangeShapeName = Engine.ChangeMask = null;
             Engine.ChangeLedColor = new Color32(0, 0, 0, 0);
-            ModelPaths.UserName = "alex";
+            ModelPaths.ModelName = "alex";
             Application.dataPath = RobotScene.FindDataPath();
             Application.targetFrameRate = 30;
             Application.isPlaying = true;

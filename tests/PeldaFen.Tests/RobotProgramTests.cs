@@ -184,9 +184,9 @@ namespace PeldaFen.Tests
             Assert.Same(robot, Object.FindObjectOfType<MouseOrbit>().RobotRoot);
             Assert.IsType<OldRobotController>(engine.Robot.ActiveRobotController);
 
-            engine.ConnectionAttempts = -10;
-            engine.ServoSpeed = 5;
-            engine.NeckAngle = 3;
+            engine.Pan = -10;
+            engine.Tilt = 5;
+            engine.Roll = 3;
             engine.PositionChanged = true;
             Host.Frames(12);
             Transform neck = robot.transform.Find("NeckController");
@@ -214,7 +214,7 @@ namespace PeldaFen.Tests
                 BlendShapeController controller = Face().GetComponent<BlendShapeController>();
                 Assert.Equal("obama", controller.CurrentName);
                 Assert.All(materials, m => Assert.Equal(256, m.mainTexture.width));
-                Assert.True(controller.Initialize(controller.PrimaryPath, controller.SecondaryPath, new List<string> { "face", "eyes" }));
+                Assert.True(controller.Initialize(controller.ModelName, controller.TexturesPath, new List<string> { "face", "eyes" }));
             }
         }
 
@@ -259,7 +259,7 @@ namespace PeldaFen.Tests
 
             Find("PanButton").onClick.Invoke();
             Find("TiltButton").onClick.Invoke();
-            Assert.Equal((10, 10, true), (engine.ConnectionAttempts, engine.ServoSpeed, engine.PositionChanged));
+            Assert.Equal((10, 10, true), (engine.Pan, engine.Tilt, engine.PositionChanged));
             Find("ObamaButton").onClick.Invoke();
             Assert.Equal("obama", Engine.ChangeTextureName);
             Find("MilvianButton").onClick.Invoke();

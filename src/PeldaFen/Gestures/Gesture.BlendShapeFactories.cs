@@ -66,7 +66,7 @@ namespace PeldaFen.Gestures
                 if (gesture.frames.Any(f => f.time[0] == item.Key))
                 {
                     // Already exists as blendshape frame
-                    gesture.frames.First(f => f.time[0] == item.Key).led = SerializableColor.ColorFromDictionary07(item.Value);
+                    gesture.frames.First(f => f.time[0] == item.Key).led = SerializableColor.ColorFromDictionary(item.Value);
                     continue;
                 }
                  
@@ -74,7 +74,7 @@ namespace PeldaFen.Gestures
                 gesture.frames.Add(new GestureFrame()
                 {
                     time = new List<float>() {item.Key},
-                    led = SerializableColor.ColorFromDictionary07(item.Value)
+                    led = SerializableColor.ColorFromDictionary(item.Value)
                 });
             }
 
@@ -169,7 +169,7 @@ namespace PeldaFen.Gestures
                 if (gesture.frames.Any(f => f.time[0] == item.Key))
                 {
                     // Already exists as blendshape frame
-                    gesture.frames.First(f => f.time[0] == item.Key).led = SerializableColor.ColorFromDictionary07(item.Value);
+                    gesture.frames.First(f => f.time[0] == item.Key).led = SerializableColor.ColorFromDictionary(item.Value);
                     continue;
                 }
                  
@@ -177,7 +177,7 @@ namespace PeldaFen.Gestures
                 gesture.frames.Add(new GestureFrame()
                 {
                     time = new List<float>() {item.Key},
-                    led = SerializableColor.ColorFromDictionary07(item.Value)
+                    led = SerializableColor.ColorFromDictionary(item.Value)
                 });
             }
 
@@ -257,7 +257,7 @@ namespace PeldaFen.Gestures
                 if (gesture.frames.Any(f => f.time[0] == item.Key))
                 {
                     // Already exists as blendshape frame
-                    gesture.frames.First(f => f.time[0] == item.Key).led = SerializableColor.ColorFromDictionary07(item.Value);
+                    gesture.frames.First(f => f.time[0] == item.Key).led = SerializableColor.ColorFromDictionary(item.Value);
                     continue;
                 }
                  
@@ -265,7 +265,7 @@ namespace PeldaFen.Gestures
                 gesture.frames.Add(new GestureFrame()
                 {
                     time = new List<float>() {item.Key},
-                    led = SerializableColor.ColorFromDictionary07(item.Value)
+                    led = SerializableColor.ColorFromDictionary(item.Value)
                 });
             }
 
@@ -345,7 +345,7 @@ namespace PeldaFen.Gestures
                 if (gesture.frames.Any(f => f.time[0] == item.Key))
                 {
                     // Already exists as blendshape frame
-                    gesture.frames.First(f => f.time[0] == item.Key).led = SerializableColor.ColorFromDictionary07(item.Value);
+                    gesture.frames.First(f => f.time[0] == item.Key).led = SerializableColor.ColorFromDictionary(item.Value);
                     continue;
                 }
                  
@@ -353,7 +353,7 @@ namespace PeldaFen.Gestures
                 gesture.frames.Add(new GestureFrame()
                 {
                     time = new List<float>() {item.Key},
-                    led = SerializableColor.ColorFromDictionary07(item.Value)
+                    led = SerializableColor.ColorFromDictionary(item.Value)
                 });
             }
 

@@ -124,12 +124,12 @@ namespace PeldaFen.Gestures
 				            {
 					            ledEntry.LedCue.Key
 				            },
-                            led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value)
+                            led = SerializableColor.ColorFromDictionary(ledEntry.LedCue.Value)
                         });
                     }
                     else
                     {
-                        gesture.frames.First(ledEntry.MatchesTime).led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value);
+                        gesture.frames.First(ledEntry.MatchesTime).led = SerializableColor.ColorFromDictionary(ledEntry.LedCue.Value);
                     }
                 }
             }
@@ -242,12 +242,12 @@ namespace PeldaFen.Gestures
 				            {
 					            ledEntry.LedCue.Key
 				            },
-                            led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value)
+                            led = SerializableColor.ColorFromDictionary(ledEntry.LedCue.Value)
                         });
                     }
                     else
                     {
-                        gesture.frames.First(ledEntry.MatchesTime).led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value);
+                        gesture.frames.First(ledEntry.MatchesTime).led = SerializableColor.ColorFromDictionary(ledEntry.LedCue.Value);
                     }
                 }
             }
@@ -355,12 +355,12 @@ namespace PeldaFen.Gestures
 				            {
 					            ledEntry.LedCue.Key
 				            },
-                            led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value)
+                            led = SerializableColor.ColorFromDictionary(ledEntry.LedCue.Value)
                         });
                     }
                     else
                     {
-                        gesture.frames.First(ledEntry.MatchesTime).led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value);
+                        gesture.frames.First(ledEntry.MatchesTime).led = SerializableColor.ColorFromDictionary(ledEntry.LedCue.Value);
                     }
                 }
             }
@@ -483,12 +483,12 @@ namespace PeldaFen.Gestures
 				            {
 					            ledEntry.LedCue.Key
 				            },
-                            led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value)
+                            led = SerializableColor.ColorFromDictionary(ledEntry.LedCue.Value)
                         });
                     }
                     else
                     {
-                        gesture.frames.First(ledEntry.MatchesTime).led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value);
+                        gesture.frames.First(ledEntry.MatchesTime).led = SerializableColor.ColorFromDictionary(ledEntry.LedCue.Value);
                     }
                 }
             }

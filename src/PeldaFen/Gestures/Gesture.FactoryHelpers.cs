@@ -19,7 +19,7 @@ namespace PeldaFen.Gestures
                     @params = BlendShapeMapper.BuildBlendShapeDictionary(kvp.Value),
                     audio = AudioByTime.ContainsKey(kvp.Key) ? AudioByTime[kvp.Key] : null,
                     texture = TextureByTime.ContainsKey(kvp.Key) ? ((FaceTexturePreset)(int)TextureByTime[kvp.Key]).ToString() : null,
-                    led = LedByTime.ContainsKey(kvp.Key) ? SerializableColor.ColorFromDictionary07(LedByTime[kvp.Key]) : null,
+                    led = LedByTime.ContainsKey(kvp.Key) ? SerializableColor.ColorFromDictionary(LedByTime[kvp.Key]) : null,
                 };
             }
         }

@@ -26,7 +26,7 @@ namespace PeldaFen.Gestures
                     @params = BlendShapeMapper.BuildBlendShapeDictionary(kvp.Value),
                     audio = audio.ContainsKey(kvp.Key) ? audio[kvp.Key] : null,
                     texture = texture.ContainsKey(kvp.Key) ? ((FaceTexturePreset)(int)texture[kvp.Key]).ToString() : null,
-                    led = leds.ContainsKey(kvp.Key) ? SerializableColor.ColorFromDictionary07(leds[kvp.Key]) : null,
+                    led = leds.ContainsKey(kvp.Key) ? SerializableColor.ColorFromDictionary(leds[kvp.Key]) : null,
                 }).ToList()
             };
 
@@ -56,8 +56,8 @@ namespace PeldaFen.Gestures
             {
                 // Don't parameterize led
                 GestureFrame existing = gesture.frames.FirstOrDefault(x => x.time[0] == kvp.Key);
-                if (existing != null) { existing.led = SerializableColor.ColorFromDictionary07(kvp.Value); continue; }
-                gesture.frames.Add(new GestureFrame { time = new List<float> { kvp.Key }, led = SerializableColor.ColorFromDictionary07(kvp.Value) });
+                if (existing != null) { existing.led = SerializableColor.ColorFromDictionary(kvp.Value); continue; }
+                gesture.frames.Add(new GestureFrame { time = new List<float> { kvp.Key }, led = SerializableColor.ColorFromDictionary(kvp.Value) });
             }
 
             if (gesture.frames.Count == 0)
@@ -90,7 +90,7 @@ namespace PeldaFen.Gestures
                     @params = BlendShapeMapper.BuildBlendShapeDictionary(kvp.Value),
                     audio = audio.ContainsKey(kvp.Key) ? audio[kvp.Key] : null,
                     texture = texture.ContainsKey(kvp.Key) ? ((FaceTexturePreset)(int)texture[kvp.Key]).ToString() : null,
-                    led = leds.ContainsKey(kvp.Key) ? SerializableColor.ColorFromDictionary07(leds[kvp.Key]) : null,
+                    led = leds.ContainsKey(kvp.Key) ? SerializableColor.ColorFromDictionary(leds[kvp.Key]) : null,
                 }).ToList()
             };
 
@@ -120,8 +120,8 @@ namespace PeldaFen.Gestures
             {
                 // Don't parameterize led
                 GestureFrame existing = gesture.frames.FirstOrDefault(x => x.time[0] == kvp.Key);
-                if (existing != null) { existing.led = SerializableColor.ColorFromDictionary07(kvp.Value); continue; }
-                gesture.frames.Add(new GestureFrame { time = new List<float> { kvp.Key }, led = SerializableColor.ColorFromDictionary07(kvp.Value) });
+                if (existing != null) { existing.led = SerializableColor.ColorFromDictionary(kvp.Value); continue; }
+                gesture.frames.Add(new GestureFrame { time = new List<float> { kvp.Key }, led = SerializableColor.ColorFromDictionary(kvp.Value) });
             }
 
             if (gesture.frames.Count == 0)
@@ -186,8 +186,8 @@ namespace PeldaFen.Gestures
             {
                 // Don't parameterize led
                 GestureFrame existing = gesture.frames.FirstOrDefault(x => x.time[0] == kvp.Key);
-                if (existing != null) { existing.led = SerializableColor.ColorFromDictionary07(kvp.Value); continue; }
-                gesture.frames.Add(new GestureFrame { time = new List<float> { kvp.Key }, led = SerializableColor.ColorFromDictionary07(kvp.Value) });
+                if (existing != null) { existing.led = SerializableColor.ColorFromDictionary(kvp.Value); continue; }
+                gesture.frames.Add(new GestureFrame { time = new List<float> { kvp.Key }, led = SerializableColor.ColorFromDictionary(kvp.Value) });
             }
 
             if (gesture.frames.Count == 0)

@@ -88,10 +88,10 @@ namespace PeldaFen.Gestures
                     gesture.frames.Add(new GestureFrame()
                     {
                         time = new List<float> { kv.Key},
-                        led = SerializableColor.ColorFromDictionary07(kv.Value)
+                        led = SerializableColor.ColorFromDictionary(kv.Value)
                     });
                 else
-                    gesture.frames.First(f => f.time[0] == kv.Key).led = SerializableColor.ColorFromDictionary07(kv.Value);
+                    gesture.frames.First(f => f.time[0] == kv.Key).led = SerializableColor.ColorFromDictionary(kv.Value);
             }
 
             
@@ -168,10 +168,10 @@ namespace PeldaFen.Gestures
                     gesture.frames.Add(new GestureFrame()
                     {
                         time = new List<float> { kv.Key },
-                        led = SerializableColor.ColorFromDictionary07(kv.Value)
+                        led = SerializableColor.ColorFromDictionary(kv.Value)
                     });
                 else
-                    gesture.frames.First(f => f.time[0] == kv.Key).led = SerializableColor.ColorFromDictionary07(kv.Value);
+                    gesture.frames.First(f => f.time[0] == kv.Key).led = SerializableColor.ColorFromDictionary(kv.Value);
             }
 
             if (gesture.frames.Count == 0)
@@ -247,10 +247,10 @@ namespace PeldaFen.Gestures
                     gesture.frames.Add(new GestureFrame()
                     {
                         time = new List<float> { kv.Key },
-                        led = SerializableColor.ColorFromDictionary07(kv.Value)
+                        led = SerializableColor.ColorFromDictionary(kv.Value)
                     });
                 else
-                    gesture.frames.First(f => f.time[0] == kv.Key).led = SerializableColor.ColorFromDictionary07(kv.Value);
+                    gesture.frames.First(f => f.time[0] == kv.Key).led = SerializableColor.ColorFromDictionary(kv.Value);
             }
 
             if (gesture.frames.Count == 0)
@@ -326,10 +326,10 @@ namespace PeldaFen.Gestures
                     gesture.frames.Add(new GestureFrame()
                     {
                         time = new List<float> { kv.Key },
-                        led = SerializableColor.ColorFromDictionary07(kv.Value)
+                        led = SerializableColor.ColorFromDictionary(kv.Value)
                     });
                 else
-                    gesture.frames.First(f => f.time[0] == kv.Key).led = SerializableColor.ColorFromDictionary07(kv.Value);
+                    gesture.frames.First(f => f.time[0] == kv.Key).led = SerializableColor.ColorFromDictionary(kv.Value);
             }
 
             if (gesture.frames.Count == 0)

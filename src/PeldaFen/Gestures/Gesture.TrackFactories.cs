@@ -76,12 +76,12 @@ namespace PeldaFen.Gestures
                 {
                     gesture.frames.Add(new GestureFrame
                     {
-                        time = new List<float>() {ledTrack.Key}, led = SerializableColor.ColorFromDictionary07(ledTrack.Value)
+                        time = new List<float>() {ledTrack.Key}, led = SerializableColor.ColorFromDictionary(ledTrack.Value)
                     });
                 }
                 else
                 {
-                    gesture.frames.First(g => g.time.Contains(ledTrack.Key)).led = SerializableColor.ColorFromDictionary07(ledTrack.Value);
+                    gesture.frames.First(g => g.time.Contains(ledTrack.Key)).led = SerializableColor.ColorFromDictionary(ledTrack.Value);
                 }
             }
 
@@ -153,12 +153,12 @@ namespace PeldaFen.Gestures
                 {
                     gesture.frames.Add(new GestureFrame
                     {
-                        time = new List<float>() {ledTrack.Key}, led = SerializableColor.ColorFromDictionary07(ledTrack.Value)
+                        time = new List<float>() {ledTrack.Key}, led = SerializableColor.ColorFromDictionary(ledTrack.Value)
                     });
                 }
                 else
                 {
-                    gesture.frames.First(g => g.time.Contains(ledTrack.Key)).led = SerializableColor.ColorFromDictionary07(ledTrack.Value);
+                    gesture.frames.First(g => g.time.Contains(ledTrack.Key)).led = SerializableColor.ColorFromDictionary(ledTrack.Value);
                 }
             }
 
@@ -230,12 +230,12 @@ namespace PeldaFen.Gestures
                 {
                     gesture.frames.Add(new GestureFrame
                     {
-                        time = new List<float>() {ledTrack.Key}, led = SerializableColor.ColorFromDictionary07(ledTrack.Value)
+                        time = new List<float>() {ledTrack.Key}, led = SerializableColor.ColorFromDictionary(ledTrack.Value)
                     });
                 }
                 else
                 {
-                    gesture.frames.First(g => g.time.Contains(ledTrack.Key)).led = SerializableColor.ColorFromDictionary07(ledTrack.Value);
+                    gesture.frames.First(g => g.time.Contains(ledTrack.Key)).led = SerializableColor.ColorFromDictionary(ledTrack.Value);
                 }
             }
 
@@ -308,12 +308,12 @@ namespace PeldaFen.Gestures
                 {
                     gesture.frames.Add(new GestureFrame
                     {
-                        time = new List<float>() {ledTrack.Key}, led = SerializableColor.ColorFromDictionary07(ledTrack.Value)
+                        time = new List<float>() {ledTrack.Key}, led = SerializableColor.ColorFromDictionary(ledTrack.Value)
                     });
                 }
                 else
                 {
-                    gesture.frames.First(g => g.time.Contains(ledTrack.Key)).led = SerializableColor.ColorFromDictionary07(ledTrack.Value);
+                    gesture.frames.First(g => g.time.Contains(ledTrack.Key)).led = SerializableColor.ColorFromDictionary(ledTrack.Value);
                 }
             }
 

@@ -62,11 +62,11 @@ namespace PeldaFen.Gestures
                 var ledEntry = new ColorEntryFilter();                ledEntry.LedCue = item;
                 if (!g.frames.Any(ledEntry.MatchesTime))
                 {
-                    g.frames.Add(new GestureFrame() { time = new List<float>() { ledEntry.LedCue.Key }, led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value) });
+                    g.frames.Add(new GestureFrame() { time = new List<float>() { ledEntry.LedCue.Key }, led = SerializableColor.ColorFromDictionary(ledEntry.LedCue.Value) });
                 }
                 else
                 {
-                    g.frames.First(ledEntry.MatchesTime).led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value);
+                    g.frames.First(ledEntry.MatchesTime).led = SerializableColor.ColorFromDictionary(ledEntry.LedCue.Value);
                 }
             }
 
@@ -125,11 +125,11 @@ namespace PeldaFen.Gestures
                 var ledEntry = new ColorEntryFilter();                ledEntry.LedCue = item;
                 if (!g.frames.Any(ledEntry.MatchesTime))
                 {
-                    g.frames.Add(new GestureFrame() { time = new List<float>() { ledEntry.LedCue.Key }, led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value) });
+                    g.frames.Add(new GestureFrame() { time = new List<float>() { ledEntry.LedCue.Key }, led = SerializableColor.ColorFromDictionary(ledEntry.LedCue.Value) });
                 }
                 else
                 {
-                    g.frames.First(ledEntry.MatchesTime).led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value);
+                    g.frames.First(ledEntry.MatchesTime).led = SerializableColor.ColorFromDictionary(ledEntry.LedCue.Value);
                 }
             }
 
@@ -198,11 +198,11 @@ namespace PeldaFen.Gestures
                 var ledEntry = new ColorEntryFilter();                ledEntry.LedCue = item;
                 if (!g.frames.Any(ledEntry.MatchesTime))
                 {
-                    g.frames.Add(new GestureFrame() { time = new List<float>() { ledEntry.LedCue.Key }, led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value) });
+                    g.frames.Add(new GestureFrame() { time = new List<float>() { ledEntry.LedCue.Key }, led = SerializableColor.ColorFromDictionary(ledEntry.LedCue.Value) });
                 }
                 else
                 {
-                    g.frames.First(ledEntry.MatchesTime).led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value);
+                    g.frames.First(ledEntry.MatchesTime).led = SerializableColor.ColorFromDictionary(ledEntry.LedCue.Value);
                 }
             }
 
@@ -283,11 +283,11 @@ namespace PeldaFen.Gestures
                 var ledEntry = new ColorEntryFilter();                ledEntry.LedCue = item;
                 if (!g.frames.Any(ledEntry.MatchesTime))
                 {
-                    g.frames.Add(new GestureFrame() { time = new List<float>() { ledEntry.LedCue.Key }, led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value) });
+                    g.frames.Add(new GestureFrame() { time = new List<float>() { ledEntry.LedCue.Key }, led = SerializableColor.ColorFromDictionary(ledEntry.LedCue.Value) });
                 }
                 else
                 {
-                    g.frames.First(ledEntry.MatchesTime).led = SerializableColor.ColorFromDictionary07(ledEntry.LedCue.Value);
+                    g.frames.First(ledEntry.MatchesTime).led = SerializableColor.ColorFromDictionary(ledEntry.LedCue.Value);
                 }
             }
 

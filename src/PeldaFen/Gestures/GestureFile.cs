@@ -10,7 +10,7 @@ namespace PeldaFen.Gestures
         public int green;
         public int blue;
 
-        public static SerializableColor ColorFromColor32_01(Color32 color)
+        public static SerializableColor ColorFromColor32(Color32 color)
         {
             return new SerializableColor
             {
@@ -20,7 +20,7 @@ namespace PeldaFen.Gestures
             };
         }
 
-        public static SerializableColor ColorFromDictionary07(IDictionary<string, float> dictionary)
+        public static SerializableColor ColorFromDictionary(IDictionary<string, float> dictionary)
         {
             return new SerializableColor
             {
