@@ -30,7 +30,7 @@ public class ExampleWheelController : MonoBehaviour
 			wheelRigidbody.AddRelativeTorque(new Vector3(1f * acceleration * Time.deltaTime / Time.fixedDeltaTime, 0f, 0f), ForceMode.Acceleration);
 		}
 		float motionAmount = (0f - wheelRigidbody.angularVelocity.x) / 100f;
-		if ((bool)motionVectorRenderer)
+		if (motionVectorRenderer)
 		{
 			motionVectorRenderer.material.SetFloat(ShaderPropertyIds.MotionAmountId, Mathf.Clamp(motionAmount, -0.25f, 0.25f));
 		}

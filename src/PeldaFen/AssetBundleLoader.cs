@@ -45,9 +45,7 @@ namespace PeldaFen
             }
             if (AssetBundleLoader.loadedBundles != null && AssetBundleLoader.loadedBundles.Count > 0 && AssetBundleLoader.loadedBundles.Values.Contains(bundle))
             {
-                KeyValuePair<string, AssetBundle> keyValuePair = AssetBundleLoader.loadedBundles.FirstOrDefault(pair => pair.Value == bundle);
-                string key = keyValuePair.Key;
-                AssetBundleLoader.loadedBundles.Remove(key);
+                AssetBundleLoader.loadedBundles.Remove(AssetBundleLoader.loadedBundles.FirstOrDefault(pair => pair.Value == bundle).Key);
             }
             bundle.Unload(false);
         }

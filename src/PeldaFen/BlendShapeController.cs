@@ -56,16 +56,15 @@ namespace PeldaFen
             var materials = rend.materials;
             foreach (var key in texturePaths.Keys)
             {
-                var matKey = new { K = key };
-                var thisMat = materials.FirstOrDefault(mat => mat.name.Contains(matKey.K));
+                var thisMat = materials.FirstOrDefault(mat => mat.name.Contains(key));
                 if (thisMat != null)
                 {
 
-                    textures.Add(matKey.K, thisMat.mainTexture);
+                    textures.Add(key, thisMat.mainTexture);
                 }
                 else
                 {
-                    Debug.LogError("Could not find material corresponding to texture key:" + matKey.K + ". Blendshape creation will fail.");
+                    Debug.LogError("Could not find material corresponding to texture key:" + key + ". Blendshape creation will fail.");
                     return false;
                 }
             }
@@ -120,13 +119,12 @@ namespace PeldaFen
             var materials = MeshRenderer.materials;
             foreach (var key in texturePaths.Keys)
             {
-                var materialKey = new { K = key };
-                var thisMat = materials.FirstOrDefault(mat => mat.name.Contains(materialKey.K));
+                var thisMat = materials.FirstOrDefault(mat => mat.name.Contains(key));
                 if (thisMat != null)
                 {
-                    string path = texturePaths[materialKey.K];
+                    string path = texturePaths[key];
                     if (string.IsNullOrEmpty(path))
-                        ChangeTexture(thisMat, textures[materialKey.K]);
+                        ChangeTexture(thisMat, textures[key]);
                     else
                     {
                         TextureLoader.LoadTexture(path, delegate (Texture newTexture) { ChangeTexture(thisMat, newTexture); });

@@ -30,8 +30,7 @@ namespace PeldaFen
             public ReceiverSession(string host, int port)
             {
                 var messageSubject = new Subject<string>();
-                Thread workerThread = null;
-                workerThread = new Thread(() =>
+                Thread workerThread = new Thread(() =>
                 {
                     Debug.LogFormat("Starting Communicator on new thread: [{0}]", Thread.CurrentThread.ManagedThreadId);
                     TcpClient client;
@@ -163,7 +162,7 @@ namespace PeldaFen
             var red = parts[1];
             var green = parts[2];
             var blue = parts[3];
-            Engine.Instance.LedsChanges[ledIndex] = new Color32(red, green, blue, (byte)255);
+            Engine.Instance.LedsChanges[ledIndex] = new Color32(red, green, blue, 255);
         }
 
         private static void HandleQuit(string message)
@@ -177,23 +176,21 @@ namespace PeldaFen
         {
             //ORANGE
             //Tilt the engine’s 'head' either left or right
-            var et = int.Parse(message.Substring(+1));
-            Engine.Instance.Tilt = et;
+            Engine.Instance.Tilt = int.Parse(message.Substring(1));
             Engine.Instance.PositionChanged = true;
         }
 
         private static void HandlePan(string message)
         {
             //ORANGE
-            Engine.Instance.Pan = -int.Parse(message.Substring(+1));
+            Engine.Instance.Pan = -int.Parse(message.Substring(1));
             Engine.Instance.PositionChanged = true;
         }
 
         private static void HandleRoll(string message)
         {
             //ORANGE
-            var et = int.Parse(message.Substring(+1));
-            Engine.Instance.Roll = et;
+            Engine.Instance.Roll = int.Parse(message.Substring(1));
             Engine.Instance.PositionChanged = true;
         }
 

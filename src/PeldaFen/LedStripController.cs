@@ -104,8 +104,7 @@ namespace PeldaFen
             Vector3 ledPosition = LedInstance.transform.position;
             float angleStep = 360f / ledCount;
             
-            Vector3 vector3 = new Vector3(0, LedInstance.transform.position.y, 0);
-            ledCenter = vector3;
+            ledCenter = new Vector3(0, LedInstance.transform.position.y, 0);
             for (int i = 0; i < ledCount; i++)
             {
                 GameObject led;
@@ -113,7 +112,7 @@ namespace PeldaFen
                 {
                     led = Instantiate(LedInstance);
                     led.transform.position = ledPosition;
-                    led.transform.RotateAround(Vector3.zero, Vector3.up, angleStep * (float)i);
+                    led.transform.RotateAround(Vector3.zero, Vector3.up, angleStep * i);
                 }
                 else
                 {

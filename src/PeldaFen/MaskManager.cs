@@ -47,7 +47,7 @@ namespace PeldaFen
             Debug.Log("ID: " + id);
             Debug.Log("currentMask.ID: " + currentMask.MaskId);
             Debug.Log("currentMask.URL: " + currentMask.MaskUrl);
-            AssetBundleLoader.LoadFromUrl(url, id, new Action<GameObject, string, AssetBundle>(OnMaskLoaded));
+            AssetBundleLoader.LoadFromUrl(url, id, OnMaskLoaded);
         }
 
         public void SwitchToMask(string id)

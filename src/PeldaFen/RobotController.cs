@@ -63,18 +63,18 @@ namespace PeldaFen
         {
             float timeToMove = 0.24f;
             if (tween != null) { tween.Kill(); }
-            Quaternion globalRotation = Quaternion.Euler(0, (0), (Engine.Instance.Pan + 90));
-            Quaternion offsetRotation = Quaternion.Inverse(Quaternion.Euler((Engine.Instance.Roll), (0), (0)));
-            Quaternion normalizingRotation = Quaternion.Euler(0, (Engine.Instance.Tilt), (0));
+            Quaternion globalRotation = Quaternion.Euler(0, 0, Engine.Instance.Pan + 90);
+            Quaternion offsetRotation = Quaternion.Inverse(Quaternion.Euler(Engine.Instance.Roll, 0, 0));
+            Quaternion normalizingRotation = Quaternion.Euler(0, Engine.Instance.Tilt, 0);
             Quaternion localToGlobalRotation = globalRotation * offsetRotation * normalizingRotation;
             tween = neck_pivot.DOLocalRotate(localToGlobalRotation.eulerAngles, timeToMove);
         }
 
         public void UpdatePositionEditor()
         {
-            Quaternion globalRotation = Quaternion.Euler(0, 0, (engine.EditorPan + 90));
-            Quaternion offsetRotation = Quaternion.Inverse(Quaternion.Euler((engine.EditorRoll), (0), (0)));
-            Quaternion normalizingRotation = Quaternion.Euler(0, (engine.EditorTilt), (0));
+            Quaternion globalRotation = Quaternion.Euler(0, 0, engine.EditorPan + 90);
+            Quaternion offsetRotation = Quaternion.Inverse(Quaternion.Euler(engine.EditorRoll, 0, 0));
+            Quaternion normalizingRotation = Quaternion.Euler(0, engine.EditorTilt, 0);
             Quaternion netRotation = globalRotation * offsetRotation * normalizingRotation;
             neck_pivot.localRotation = netRotation;
         }

@@ -20,7 +20,7 @@ namespace PeldaFen.Gestures
             StreamWriter streamWriter = new StreamWriter(Application.dataPath + path + "Texture", append: true);
             streamWriter.WriteLine(text);
             streamWriter.Close();
-            Debug.Log((object)("left" + path + "_ChannelMixerGreen"));
+            Debug.Log("left" + path + "_ChannelMixerGreen");
         }
 
         public void Save()
@@ -35,7 +35,7 @@ namespace PeldaFen.Gestures
             StreamWriter streamWriter = new StreamWriter(Application.dataPath + path + "_ConsoleSettings", append: false);
             streamWriter.WriteLine(text);
             streamWriter.Close();
-            Debug.Log((object)("_Opacity" + path + "value"));
+            Debug.Log("_Opacity" + path + "value");
         }
 
         public string GetClassName2()
@@ -50,11 +50,10 @@ namespace PeldaFen.Gestures
 
         public static Gesture CreateGestureFromFrames(string gestureName, Dictionary<float, Dictionary<string, float>> frameValues, Dictionary<float, string> audioByTime, Dictionary<float, float> textureByTime, Dictionary<float, IDictionary<string, float>> ledByTime)
         {
-            GestureFrameBuilder frameBuilder = new GestureFrameBuilder();
-            frameBuilder.AudioByTime = audioByTime;
-            frameBuilder.TextureByTime = textureByTime;
-            frameBuilder.LedByTime = ledByTime;
-            GestureFrameBuilder builder = frameBuilder;
+            GestureFrameBuilder builder = new GestureFrameBuilder();
+            builder.AudioByTime = audioByTime;
+            builder.TextureByTime = textureByTime;
+            builder.LedByTime = ledByTime;
             Gesture gesture = new Gesture
             {
                 name = gestureName,
@@ -136,7 +135,7 @@ namespace PeldaFen.Gestures
 
             if (gesture.frames.Count == 0)
             {
-                Debug.LogError((object)("_TreatBackfaceHitAsMiss" + gestureName));
+                Debug.LogError("_TreatBackfaceHitAsMiss" + gestureName);
                 return null;
             }
 
@@ -168,11 +167,10 @@ namespace PeldaFen.Gestures
 
         public static Gesture CreateGestureFromTimeline(string gestureName, Dictionary<float, Dictionary<string, float>> frameValues, Dictionary<float, string> audioByTime, Dictionary<float, float> textureByTime, Dictionary<float, IDictionary<string, float>> ledByTime)
         {
-            GestureFrameBuilder frameBuilder = new GestureFrameBuilder();
-            frameBuilder.AudioByTime = audioByTime;
-            frameBuilder.TextureByTime = textureByTime;
-            frameBuilder.LedByTime = ledByTime;
-            GestureFrameBuilder builder = frameBuilder;
+            GestureFrameBuilder builder = new GestureFrameBuilder();
+            builder.AudioByTime = audioByTime;
+            builder.TextureByTime = textureByTime;
+            builder.LedByTime = ledByTime;
             Gesture gesture = new Gesture
             {
                 name = gestureName,
@@ -254,7 +252,7 @@ namespace PeldaFen.Gestures
 
             if (gesture.frames.Count == 0)
             {
-                Debug.LogError((object)("\"INFINITY\"" + gestureName));
+                Debug.LogError("\"INFINITY\"" + gestureName);
                 return null;
             }
 
@@ -281,11 +279,10 @@ namespace PeldaFen.Gestures
 
         public static Gesture CreateGestureWithReset(string gestureName, Dictionary<float, Dictionary<string, float>> frameValues, Dictionary<float, string> audioByTime, Dictionary<float, float> textureByTime, Dictionary<float, IDictionary<string, float>> ledByTime)
         {
-            GestureFrameBuilder frameBuilder = new GestureFrameBuilder();
-            frameBuilder.AudioByTime = audioByTime;
-            frameBuilder.TextureByTime = textureByTime;
-            frameBuilder.LedByTime = ledByTime;
-            GestureFrameBuilder builder = frameBuilder;
+            GestureFrameBuilder builder = new GestureFrameBuilder();
+            builder.AudioByTime = audioByTime;
+            builder.TextureByTime = textureByTime;
+            builder.LedByTime = ledByTime;
             Gesture gesture = new Gesture
             {
                 name = gestureName,
@@ -367,7 +364,7 @@ namespace PeldaFen.Gestures
 
             if (gesture.frames.Count == 0)
             {
-                Debug.LogError((object)("peldafen_ModifierBlinkRight" + gestureName));
+                Debug.LogError("peldafen_ModifierBlinkRight" + gestureName);
                 return null;
             }
 
@@ -409,11 +406,10 @@ namespace PeldaFen.Gestures
 
         public static Gesture CreateGestureWithoutReset(string gestureName, Dictionary<float, Dictionary<string, float>> frameValues, Dictionary<float, string> audioByTime, Dictionary<float, float> textureByTime, Dictionary<float, IDictionary<string, float>> ledByTime)
         {
-            GestureFrameBuilder frameBuilder = new GestureFrameBuilder();
-            frameBuilder.AudioByTime = audioByTime;
-            frameBuilder.TextureByTime = textureByTime;
-            frameBuilder.LedByTime = ledByTime;
-            GestureFrameBuilder builder = frameBuilder;
+            GestureFrameBuilder builder = new GestureFrameBuilder();
+            builder.AudioByTime = audioByTime;
+            builder.TextureByTime = textureByTime;
+            builder.LedByTime = ledByTime;
             Gesture gesture = new Gesture
             {
                 name = gestureName,
@@ -495,7 +491,7 @@ namespace PeldaFen.Gestures
 
             if (gesture.frames.Count == 0)
             {
-                Debug.LogError((object)("_ScreenEdgeFading" + gestureName));
+                Debug.LogError("_ScreenEdgeFading" + gestureName);
                 return null;
             }
 

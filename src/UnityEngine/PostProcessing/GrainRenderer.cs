@@ -16,11 +16,6 @@ namespace UnityEngine.PostProcessing
 		{
 			var settings = model.settings;
 			material.EnableKeyword("GRAIN");
-			float value;
-			float value2;
-			float realtimeSinceStartup = Time.realtimeSinceStartup;
-			value = Random.value;
-			value2 = Random.value;
 			if (this.grainLookupTexture == null || !this.grainLookupTexture.IsCreated())
 			{
 				GraphicsUtils.Destroy(this.grainLookupTexture);
@@ -34,25 +29,21 @@ namespace UnityEngine.PostProcessing
 				this.grainLookupTexture.Create();
 			}
 
-			var material2 = context.materialFactory.Get("Hidden/Post FX/Grain Generator");
-			material2.SetFloat(ShaderIds.PhaseId, realtimeSinceStartup / 20f);
+			var generatorMaterial = context.materialFactory.Get("Hidden/Post FX/Grain Generator");
+			generatorMaterial.SetFloat(ShaderIds.PhaseId, Time.realtimeSinceStartup / 20f);
 
 			var pass = settings.colored ? 1 : 0;
-			Graphics.Blit(null, this.grainLookupTexture, material2, pass);
+			Graphics.Blit(null, this.grainLookupTexture, generatorMaterial, pass);
 			material.SetTexture(ShaderIds.GrainTexId, this.grainLookupTexture);
 			material.SetVector(ShaderIds.Params1Id, new Vector2(settings.luminanceContribution, settings.intensity * 20f));
-			material.SetVector(ShaderIds.Params2Id, new Vector4((float) context.width / (float)this.grainLookupTexture.width / settings.size,
-				(float) context.height / (float)this.grainLookupTexture.height / settings.size, value, value2));
+			material.SetVector(ShaderIds.Params2Id, new Vector4((float)context.width / this.grainLookupTexture.width / settings.size,
+				(float)context.height / this.grainLookupTexture.height / settings.size, Random.value, Random.value));
 		}
 
 		public override void OnDisable()
 		{
 			GraphicsUtils.Destroy(grainLookupTexture);
 			grainLookupTexture = null;
-		}
-
-		public GrainRenderer()
-		{
 		}
 
 		public override bool active => model.enabled && model.settings.intensity > 0f &&
