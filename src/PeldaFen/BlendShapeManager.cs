@@ -77,7 +77,7 @@ namespace PeldaFen
 		private void InitializeModel()
 		{
 			// these objects should be available at bootup.
-			mainCamera = GameObject.FindGameObjectWithTag("MainCamera");
+			mainCamera = GameObject.FindGameObjectWithTag(ModelPaths.CameraTag);
 			faceRenderTexture = Resources.Load<RenderTexture>("FaceRT");
 
 			// Check if the model is already present in the scene
@@ -190,7 +190,7 @@ namespace PeldaFen
 				}
 
 
-				string textureListPath = pathToFile + "textures.txt";
+				string textureListPath = pathToFile + ModelPaths.TextureListFile;
 				if (!Helpers.FileExists(textureListPath, true))
 				{
 					return null;

@@ -40,7 +40,7 @@ namespace PeldaFen
 
         void Awake()
         {
-            Application.targetFrameRate = 30;
+            Application.targetFrameRate = ModelPaths.FrameRate;
             Application.runInBackground = true;
 
             getAttributes();

@@ -37,7 +37,7 @@ namespace PeldaFen
         public void Awake()
         {
             ClearChildren();
-            GenerateLeds(86);
+            GenerateLeds(ModelPaths.LedCount);
         }
 
         public void Update()

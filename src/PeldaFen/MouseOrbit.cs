@@ -200,7 +200,7 @@ namespace PeldaFen
 
         private void Awake()
         {
-            RobotRoot = GameObject.FindGameObjectWithTag("Robot");
+            RobotRoot = GameObject.FindGameObjectWithTag(ModelPaths.RobotTag);
         }
         #endregion
     }
