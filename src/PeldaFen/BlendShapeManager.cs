@@ -168,9 +168,9 @@ namespace PeldaFen
 		{
 			try
 			{
-				string pathToFile = ModelPaths.ModelPath + modelName + ModelPaths.DirectorySeparator;
+				string modelFolder = ModelPaths.ModelPath + modelName + ModelPaths.DirectorySeparator;
 
-				if (!Helpers.DirectoryExists(pathToFile, true))
+				if (!Helpers.DirectoryExists(modelFolder, true))
 				{
 					return null;
 				}
@@ -190,7 +190,7 @@ namespace PeldaFen
 				}
 
 
-				string textureListPath = pathToFile + ModelPaths.TextureListFile;
+				string textureListPath = modelFolder + ModelPaths.TextureListFile;
 				if (!Helpers.FileExists(textureListPath, true))
 				{
 					return null;
@@ -202,7 +202,7 @@ namespace PeldaFen
 					return null;
 				}
 
-				string texturesPath = pathToFile + ModelPaths.TextureFolderPath + ModelPaths.DirectorySeparator;
+				string texturesPath = modelFolder + ModelPaths.TextureFolderPath + ModelPaths.DirectorySeparator;
 				if (!Helpers.DirectoryExists(texturesPath, true))
 				{
 					return null;
@@ -226,20 +226,20 @@ namespace PeldaFen
 		{
 			try
 			{
-				List<string> l = new List<string>();
+				List<string> names = new List<string>();
 				using (StreamReader file = new StreamReader(path, Encoding.Default))
 				{
 					string line;
 					while ((line = file.ReadLine()) != null)
 					{
-						string lastS = line.Split('\t').Last();
-						if (!string.IsNullOrEmpty(lastS))
+						string materialName = line.Split('\t').Last();
+						if (!string.IsNullOrEmpty(materialName))
 						{
-							l.Add(lastS);
+							names.Add(materialName);
 						}
 					}
 					file.Close();
-					return l;
+					return names;
 				}
 			}
 			catch (Exception e)

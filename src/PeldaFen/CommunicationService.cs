@@ -114,7 +114,7 @@ namespace PeldaFen
                 { CommandType.Quit, HandleQuit },
             };
             print("Starting communication on ip: " + host);
-            const string singleCharCommands = "SM";
+            const string nameCommands = "SM";
             char[] terminators = new char[] { 'B', 'L', 'M', 'P', 'Q', 'R', 'T', 'S' };
             var session = new ReceiverSession(host, 8082);
             Helpers.WhereNot(session.Messages.TakeUntilDestroy(this), string.IsNullOrEmpty)
@@ -124,7 +124,7 @@ namespace PeldaFen
                 while (index < message.Length)
                 {
                     char command = message[index];
-                    int end = singleCharCommands.Contains(command) ? message.IndexOf('?', index + 1) : message.IndexOfAny(terminators, index + 1);
+                    int end = nameCommands.Contains(command) ? message.IndexOf('?', index + 1) : message.IndexOfAny(terminators, index + 1);
                     string argument;
                     if (end == -1)
                     {

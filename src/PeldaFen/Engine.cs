@@ -100,9 +100,9 @@ namespace PeldaFen
                             if (attrib.StartsWith("-ipaddress"))
                             {
                                 Debug.Log("Using given ipaddress and starting communication");
-                                string t = attrib.Split(new char[] { '=' })[1];
-                                PlayerPrefs.SetString("IPADDRESS", t);
-                                Engine.Instance.ComService.StartCommunication(t);
+                                string address = attrib.Split(new char[] { '=' })[1];
+                                PlayerPrefs.SetString("IPADDRESS", address);
+                                Engine.Instance.ComService.StartCommunication(address);
                             }
                             if (attrib.StartsWith("-quitondisconnect"))
                             {
