@@ -176,9 +176,9 @@ namespace PeldaFen
         /// <summary>
         /// Sets the offset added to the vertical angle limits
         /// </summary>
-        public void set_normal_angle(float tmp)
+        public void set_normal_angle(float angle)
         {
-            normal_angle = tmp;
+            normal_angle = angle;
         }
 
 
