@@ -63,6 +63,10 @@ namespace PeldaFen
                     url,
                     request.error
                 });
+                if (onLoaded != null)
+                {
+                    onLoaded(null, bundleName, null);
+                }
             }
             else
             {
@@ -94,7 +98,7 @@ namespace PeldaFen
         private static void OnBundleDownloaded(string url, string bundleName, AssetBundle bundle, Action<GameObject, string, AssetBundle> onLoaded)
         {
             Caching.ClearCache();
-            AssetBundleLoader.loadedBundles.Add(url, bundle);
+            AssetBundleLoader.loadedBundles[url] = bundle;
             AssetBundleLoader.LoadPrefab(bundleName, bundle, onLoaded);
         }
 

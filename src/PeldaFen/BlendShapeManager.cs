@@ -119,6 +119,7 @@ namespace PeldaFen
 			if (currentController != null)
 			{
 				controllers.Remove(currentController.ModelName);
+				AssetBundleLoader.Unload(currentController.Bundle);
 			}
 
 			Destroy(Model);
@@ -128,17 +129,16 @@ namespace PeldaFen
 		{
 			if (loadedModel != null)
 			{
-				DestroyCurrentModel();
-
 				// creating a copy of the gameobject that we loaded
 				GameObject model = Instantiate(loadedModel, new Vector3(8.203437f, 0.055f, 0.003f), Quaternion.Euler(-69.43401f, 0f, 0f));
-				model.name = modelName ?? "";
 				BlendShapeController blendShapeController = CreateBlendShapeController(model, modelName);
 				if (blendShapeController != null)
 				{
+					DestroyCurrentModel();
+					model.name = modelName ?? "";
 					Model = model;
 					blendShapeController.Bundle = bundle;
-					controllers.Add(modelName, blendShapeController);
+					controllers[modelName] = blendShapeController;
 					currentController = blendShapeController;
 
 					faceRenderTexture.Create();
@@ -160,6 +160,7 @@ namespace PeldaFen
 					}
 					faceCamera.targetTexture = null;
 					DestroyImmediate(model);
+					AssetBundleLoader.Unload(bundle);
 				}
 			}
 		}

@@ -73,7 +73,7 @@ namespace PeldaFen
                             }
                             catch (Exception e)
                             {
-                                if (e.InnerException is ThreadAbortException)
+                                if (e is ThreadAbortException || e.InnerException is ThreadAbortException)
                                 {
                                     Debug.Log("shutting down the communication thread");
                                     return;
@@ -199,14 +199,14 @@ namespace PeldaFen
             //GREEN
             //Update a skin
             Debug.Log("Received an updateSkin message : " + message);
-            Engine.ChangeTextureName = message.Trim('?', 'S');
+            Engine.ChangeTextureName = message.Substring(1).TrimEnd('?');
         }
 
         private static void HandleSetModel(string message)
         {
             //PURPLE
             //Receive a maskshape change, which updates the model
-            Engine.ChangeShapeName = Engine.ChangeMask = message.Trim('?', 'M');
+            Engine.ChangeShapeName = Engine.ChangeMask = message.Substring(1).TrimEnd('?');
         }
     }
 }

@@ -59,7 +59,7 @@ namespace PeldaFen
         }
 
         private void DestroyCurrentMask() => Destroy(currentMask.FaceObject);
-        private void OnMaskLoaded(GameObject maskPrefab, string id, AssetBundle bundle) { if (maskPrefab != null) { DestroyCurrentMask(); var mask = Instantiate(maskPrefab, Engine.Instance.Robot.ActiveRobotController.MaskParent.transform); mask.layer = LayerMask.NameToLayer(ModelPaths.FaceLayer); mask.name = id + "NewMask"; currentMask.FaceObject = mask; currentMask.LoadedBundle = bundle; } }
+        private void OnMaskLoaded(GameObject maskPrefab, string id, AssetBundle bundle) { if (maskPrefab != null) { DestroyCurrentMask(); var mask = Instantiate(maskPrefab, Engine.Instance.Robot.ActiveRobotController.MaskParent.transform); mask.layer = LayerMask.NameToLayer(ModelPaths.FaceLayer); mask.name = id + "NewMask"; currentMask.FaceObject = mask; if (currentMask.LoadedBundle != bundle) { AssetBundleLoader.Unload(currentMask.LoadedBundle); } currentMask.LoadedBundle = bundle; } }
 
         public class MaskState
         {

@@ -60,7 +60,7 @@ namespace PeldaFen
 
         private void Update()
         {
-            connectButton.gameObject.SetActive(Engine.Instance.IsConnected == false);
+            connectButton.gameObject.SetActive(settingsVisible && Engine.Instance.IsConnected == false);
         }
 
         private void HideSettingsControls()

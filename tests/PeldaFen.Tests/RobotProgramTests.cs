@@ -1,7 +1,9 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -17,6 +19,14 @@ namespace PeldaFen.Tests
         private static GameObject Face(string name = "alex") => GameObject.Find(name);
 
         private static bool FaceReady(string name = "alex") => Face(name)?.GetComponent<BlendShapeController>() != null;
+
+        private static AssetBundle LoadBundle(string path)
+        {
+            AssetBundle loaded = null;
+            AssetBundleLoader.LoadFromUrl(path, "bundle", (prefab, name, bundle) => loaded = bundle);
+            Assert.True(Host.FramesUntil(() => loaded != null));
+            return loaded;
+        }
 
         /// <summary>The robot scene, connected to the robot server, with its face loaded.</summary>
         private static Engine ConnectedRobot(RobotServer server)
@@ -214,6 +224,10 @@ namespace PeldaFen.Tests
                 BlendShapeController controller = Face().GetComponent<BlendShapeController>();
                 Assert.Equal("obama", controller.CurrentName);
                 Assert.All(materials, m => Assert.Equal(256, m.mainTexture.width));
+
+                server.Send("SobamaS?"); // a name's last letter S is its own
+                Assert.True(Host.FramesUntil(() => controller.CurrentName != "obama"));
+                Assert.Equal("obamaS", controller.CurrentName);
                 Assert.True(controller.Initialize(controller.ModelName, controller.TexturesPath, new List<string> { "face", "eyes" }));
             }
         }
@@ -234,6 +248,14 @@ namespace PeldaFen.Tests
                 GameObject mask = maskParent.Find("torsenNewMask").gameObject;
                 Assert.Equal(LayerMask.NameToLayer("Face"), mask.layer);
                 Assert.Equal("MaskMaterial", mask.GetComponent<SkinnedMeshRenderer>().sharedMaterial.name);
+
+                // The bundles of the model switched away from are released: loading them again reads them afresh.
+                AssetBundle face = Face("torsen").GetComponent<BlendShapeController>().Bundle;
+                AssetBundle maskBundle = LoadBundle(ModelPaths.ModelPath + "torsen/torsen/torsen_mask");
+                server.Send("Malex?");
+                Assert.True(Host.FramesUntil(() => FaceReady("alex") && GameObject.Find("alexNewMask") != null));
+                Assert.NotSame(face, LoadBundle(ModelPaths.ModelPath + "torsen/torsen/torsen_blendshape"));
+                Assert.NotSame(maskBundle, LoadBundle(ModelPaths.ModelPath + "torsen/torsen/torsen_mask"));
             }
         }
 
@@ -243,9 +265,10 @@ namespace PeldaFen.Tests
             using (var server = new RobotServer())
             {
                 ConnectedRobot(server);
-                string log = Host.LogUntil("Attempt to download", () => server.Send("Mnobody?"));
+                string log = Host.LogUntil("Attempt to download", () => server.Send("MnobodyM?"));
 
                 Assert.Contains("Attempt to download model from [file:///", log);
+                Assert.Contains("nobodyM/nobodyM/nobodyM_mask", log);
                 Assert.True(FaceReady("alex"));
             }
         }
@@ -270,7 +293,9 @@ namespace PeldaFen.Tests
             Find("SettingsButton").onClick.Invoke();
             Assert.True(settings.inputField.gameObject.activeSelf);
             Find("SettingsButton").onClick.Invoke();
-            Assert.False(settings.inputField.gameObject.activeSelf);
+            Host.Frames(1);
+            Assert.False(settings.inputField.gameObject.activeSelf || settings.connectButton.gameObject.activeSelf);
+            Find("SettingsButton").onClick.Invoke();
 
             using (var server = new RobotServer())
             {
@@ -338,6 +363,47 @@ namespace PeldaFen.Tests
             AssetBundleLoader.LoadFromUrl(path, "alex", (prefab, name, bundle) => second = bundle);
             Assert.True(Host.FramesUntil(() => second != null));
             Assert.NotSame(third, second);
+
+            // Two requests while the bundle still loads both get it; a missing bundle answers with nothing.
+            first = second = null;
+            AssetBundleLoader.LoadFromUrl(path, "alex", (prefab, name, bundle) => first = bundle);
+            AssetBundleLoader.LoadFromUrl(path, "alex", (prefab, name, bundle) => second = bundle);
+            Assert.True(Host.FramesUntil(() => first != null && second != null));
+            bool answered = false;
+            AssetBundleLoader.LoadFromUrl(ModelPaths.ModelPath + "nobody/nobody/nobody_mask", "nobody", (prefab, name, bundle) => answered = prefab == null && bundle == null);
+            Assert.True(Host.FramesUntil(() => answered));
+        }
+
+        [Fact]
+        public void FaceThatCannotBeSetUp_IsReplacedOrLeavesTheFaceWhole()
+        {
+            // A face in the scene with no SkinnedMeshRenderer is not attached; loading its model replaces it.
+            Host.NewScene();
+            new GameObject("alex");
+            PeldaFen.Example.RobotScene.Build();
+            Engine.ChangeShapeName = "alex";
+            Assert.True(Host.FramesUntil(() => Face()?.GetComponentInChildren<RTCameraController>() != null));
+
+            // A model with no textures.txt: the face stays, and the model's bundle is released.
+            PropertyInfo modelPath = typeof(ModelPaths).GetProperty(nameof(ModelPaths.ModelPath));
+            string models = ModelPaths.ModelPath, temp = Directory.CreateTempSubdirectory("peldafen-").FullName + "/";
+            string broken = temp + "broken/broken/broken_blendshape";
+            Directory.CreateDirectory(Path.GetDirectoryName(broken));
+            File.Copy(models + "alex/alex/alex_blendshape", broken);
+            try
+            {
+                modelPath.SetValue(null, temp);
+                AssetBundle bundle = LoadBundle(broken);
+                Host.LogUntil("Failed to create blendshape controller", () => Engine.ChangeShapeName = "broken");
+                Host.Frames(1);
+                Assert.True(FaceReady("alex"));
+                Assert.NotSame(bundle, LoadBundle(broken));
+            }
+            finally
+            {
+                modelPath.SetValue(null, models);
+                Directory.Delete(temp, true);
+            }
         }
 
         [Fact]
