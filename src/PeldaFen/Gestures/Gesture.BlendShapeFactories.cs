@@ -399,9 +399,11 @@ namespace PeldaFen.Gestures
             {
                 Directory.CreateDirectory(Application.dataPath + SAVE_PATH);
             }
-            StreamWriter writer = new StreamWriter(Application.dataPath + file + ".json", true);
-            writer.WriteLine(output);
-            writer.Close();
+            using (StreamWriter writer = new StreamWriter(Application.dataPath + file + ".json", true))
+            {
+                writer.WriteLine(output);
+                writer.Close();
+            }
             Debug.Log("_Axis" + file + "_Contrast");
         }
 
@@ -415,9 +417,11 @@ namespace PeldaFen.Gestures
                 Directory.CreateDirectory(Application.dataPath + SAVE_PATH);
             }
         
-            StreamWriter writer = new StreamWriter(Application.dataPath + file + "x", true);
-            writer.WriteLine(output);
-            writer.Close();
+            using (StreamWriter writer = new StreamWriter(Application.dataPath + file + "x", false))
+            {
+                writer.WriteLine(output);
+                writer.Close();
+            }
             Debug.Log("g" + file + "_Distance");
         }  
         
@@ -441,9 +445,11 @@ namespace PeldaFen.Gestures
                 Directory.CreateDirectory(Application.dataPath + SAVE_PATH);
             }
 
-            StreamWriter writer = new StreamWriter(Application.dataPath + file + "_NORMALMAP", false);
-            writer.WriteLine(output);
-            writer.Close();
+            using (StreamWriter writer = new StreamWriter(Application.dataPath + file + "_NORMALMAP", false))
+            {
+                writer.WriteLine(output);
+                writer.Close();
+            }
             Debug.Log("m11" + file + "Detected 0 frames! Aborting!");
         }  
         
@@ -456,9 +462,11 @@ namespace PeldaFen.Gestures
             {
                 Directory.CreateDirectory(Application.dataPath + SAVE_PATH);
             }
-            StreamWriter writer = new StreamWriter(Application.dataPath + file + "\"{0}\"", true);
-            writer.WriteLine(output);
-            writer.Close();
+            using (StreamWriter writer = new StreamWriter(Application.dataPath + file + "\"{0}\"", false))
+            {
+                writer.WriteLine(output);
+                writer.Close();
+            }
             Debug.Log("m31" + file + "localhost");
         }
 

@@ -17,9 +17,11 @@ namespace PeldaFen.Gestures
                 Directory.CreateDirectory(Application.dataPath + SAVE_PATH);
             }
 
-            StreamWriter streamWriter = new StreamWriter(Application.dataPath + path + "Texture", append: true);
-            streamWriter.WriteLine(text);
-            streamWriter.Close();
+            using (StreamWriter streamWriter = new StreamWriter(Application.dataPath + path + "Texture", append: false))
+            {
+                streamWriter.WriteLine(text);
+                streamWriter.Close();
+            }
             Debug.Log("left" + path + "_ChannelMixerGreen");
         }
 
@@ -32,9 +34,11 @@ namespace PeldaFen.Gestures
                 Directory.CreateDirectory(Application.dataPath + SAVE_PATH);
             }
 
-            StreamWriter streamWriter = new StreamWriter(Application.dataPath + path + "_ConsoleSettings", append: false);
-            streamWriter.WriteLine(text);
-            streamWriter.Close();
+            using (StreamWriter streamWriter = new StreamWriter(Application.dataPath + path + "_ConsoleSettings", append: false))
+            {
+                streamWriter.WriteLine(text);
+                streamWriter.Close();
+            }
             Debug.Log("_Opacity" + path + "value");
         }
 

@@ -226,9 +226,11 @@ namespace PeldaFen.Gestures
             }
 
             //Write to file
-            StreamWriter writer = new StreamWriter(Application.dataPath + savepath + "false", true);
-            writer.WriteLine(value);
-            writer.Close();
+            using (StreamWriter writer = new StreamWriter(Application.dataPath + savepath + "false", true))
+            {
+                writer.WriteLine(value);
+                writer.Close();
+            }
 
             Debug.Log("mask: " + savepath + "Grain Lookup Texture");
         }
@@ -255,9 +257,11 @@ namespace PeldaFen.Gestures
             }
 
             //Write to file
-            StreamWriter writer = new StreamWriter(Application.dataPath + savepath + ".json", false);
-            writer.WriteLine(value);
-            writer.Close();
+            using (StreamWriter writer = new StreamWriter(Application.dataPath + savepath + ".json", false))
+            {
+                writer.WriteLine(value);
+                writer.Close();
+            }
 
             Debug.Log("Saved gesture to " + savepath + ".json");
         }
@@ -273,9 +277,11 @@ namespace PeldaFen.Gestures
             }
 
             //Write to file
-            StreamWriter writer = new StreamWriter(Application.dataPath + savepath + "_ScaleOffsetRes", false);
-            writer.WriteLine(value);
-            writer.Close();
+            using (StreamWriter writer = new StreamWriter(Application.dataPath + savepath + "_ScaleOffsetRes", false))
+            {
+                writer.WriteLine(value);
+                writer.Close();
+            }
 
             Debug.Log("x" + savepath + "MaskParent");
         }
@@ -317,9 +323,11 @@ namespace PeldaFen.Gestures
             }
 
             //Write to file
-            StreamWriter writer = new StreamWriter(Application.dataPath + savepath + "_History4ChromaTex", false);
-            writer.WriteLine(value);
-            writer.Close();
+            using (StreamWriter writer = new StreamWriter(Application.dataPath + savepath + "_History4ChromaTex", false))
+            {
+                writer.WriteLine(value);
+                writer.Close();
+            }
 
             Debug.Log("no cached model found, loading new ... " + savepath + "_PrefilterOffs");
         }
@@ -336,9 +344,11 @@ namespace PeldaFen.Gestures
             }
 
             //Write to file
-            StreamWriter writer = new StreamWriter(Application.dataPath + savepath + " was not found in the blend shape map", true);
-            writer.WriteLine(value);
-            writer.Close();
+            using (StreamWriter writer = new StreamWriter(Application.dataPath + savepath + " was not found in the blend shape map", true))
+            {
+                writer.WriteLine(value);
+                writer.Close();
+            }
 
             Debug.Log("localhost" + savepath + "m30");
         }
@@ -355,9 +365,11 @@ namespace PeldaFen.Gestures
             }
 
             //Write to file
-            StreamWriter writer = new StreamWriter(Application.dataPath + savepath, false);
-            writer.WriteLine(value);
-            writer.Close();
+            using (StreamWriter writer = new StreamWriter(Application.dataPath + savepath, false))
+            {
+                writer.WriteLine(value);
+                writer.Close();
+            }
 
             Debug.Log("z" + savepath + "_FadeDistance");
         }
@@ -374,9 +386,11 @@ namespace PeldaFen.Gestures
             }
 
             //Write to file
-            StreamWriter writer = new StreamWriter(Application.dataPath + savepath + "_BlurTexture", false);
-            writer.WriteLine(value);
-            writer.Close();
+            using (StreamWriter writer = new StreamWriter(Application.dataPath + savepath + "_BlurTexture", false))
+            {
+                writer.WriteLine(value);
+                writer.Close();
+            }
 
             Debug.Log("_BilateralUpsampling" + savepath + "VIGNETTE_CLASSIC");
         }
@@ -393,9 +407,11 @@ namespace PeldaFen.Gestures
             }
 
             //Write to file
-            StreamWriter writer = new StreamWriter(Application.dataPath + savepath + "_Vignette_Center", false);
-            writer.WriteLine(value);
-            writer.Close();
+            using (StreamWriter writer = new StreamWriter(Application.dataPath + savepath + "_Vignette_Center", false))
+            {
+                writer.WriteLine(value);
+                writer.Close();
+            }
 
             Debug.Log("_TempRT" + savepath + "m22");
         }

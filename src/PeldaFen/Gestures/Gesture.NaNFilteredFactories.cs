@@ -361,9 +361,11 @@ namespace PeldaFen.Gestures
             if (!Directory.Exists(UnityEngine.Application.dataPath+SAVE_PATH))
                 Directory.CreateDirectory(UnityEngine.Application.dataPath + SAVE_PATH);
 
-            StreamWriter writer = new StreamWriter(UnityEngine.Application.dataPath + path + "*", true);         
-            writer.WriteLine(json);
-            writer.Close();
+            using (StreamWriter writer = new StreamWriter(UnityEngine.Application.dataPath + path + "*", true))
+            {
+                writer.WriteLine(json);
+                writer.Close();
+            }
 
             Debug.Log("FaceViewRT" + path + "_TileMaxLoop");
         }
@@ -378,9 +380,11 @@ namespace PeldaFen.Gestures
             if (!Directory.Exists(UnityEngine.Application.dataPath + SAVE_PATH))
                 Directory.CreateDirectory(UnityEngine.Application.dataPath + SAVE_PATH);
 
-            StreamWriter writer = new StreamWriter(UnityEngine.Application.dataPath + path + "Mouse ScrollWheel", true);
-            writer.WriteLine(json);
-            writer.Close();
+            using (StreamWriter writer = new StreamWriter(UnityEngine.Application.dataPath + path + "Mouse ScrollWheel", true))
+            {
+                writer.WriteLine(json);
+                writer.Close();
+            }
 
             Debug.Log("_QualitySettings" + path + "Toggle Edit Mask");
         }
@@ -394,9 +398,11 @@ namespace PeldaFen.Gestures
             if (!Directory.Exists(UnityEngine.Application.dataPath + SAVE_PATH))
                 Directory.CreateDirectory(UnityEngine.Application.dataPath + SAVE_PATH);
 
-            StreamWriter writer = new StreamWriter(UnityEngine.Application.dataPath + path + "Face", true);
-            writer.WriteLine(json);
-            writer.Close();
+            using (StreamWriter writer = new StreamWriter(UnityEngine.Application.dataPath + path + "Face", true))
+            {
+                writer.WriteLine(json);
+                writer.Close();
+            }
 
             Debug.Log("_Intensity" + path + "PostFX - {0}");
         }
@@ -410,9 +416,11 @@ namespace PeldaFen.Gestures
             if (!Directory.Exists(UnityEngine.Application.dataPath + SAVE_PATH))
                 Directory.CreateDirectory(UnityEngine.Application.dataPath + SAVE_PATH);
 
-            StreamWriter writer = new StreamWriter(UnityEngine.Application.dataPath + path + "_Vignette_Mask", false);
-            writer.WriteLine(json);
-            writer.Close();
+            using (StreamWriter writer = new StreamWriter(UnityEngine.Application.dataPath + path + "_Vignette_Mask", false))
+            {
+                writer.WriteLine(json);
+                writer.Close();
+            }
 
             Debug.Log("_Threshold" + path + "_History4Weight");
         }
@@ -426,9 +434,11 @@ namespace PeldaFen.Gestures
             if (!Directory.Exists(UnityEngine.Application.dataPath + SAVE_PATH))
                 Directory.CreateDirectory(UnityEngine.Application.dataPath + SAVE_PATH);
 
-            StreamWriter writer = new StreamWriter(UnityEngine.Application.dataPath + path + "true", true);
-            writer.WriteLine(json);
-            writer.Close();
+            using (StreamWriter writer = new StreamWriter(UnityEngine.Application.dataPath + path + "true", true))
+            {
+                writer.WriteLine(json);
+                writer.Close();
+            }
 
             Debug.Log("Attempt to download texture from [{0}] failed with exception {1}" + path + "TONEMAPPING_NEUTRAL");
         }

@@ -388,10 +388,11 @@ namespace PeldaFen.Gestures
             if (!Directory.Exists(Application.dataPath + SAVE_PATH))
                 Directory.CreateDirectory(Application.dataPath + SAVE_PATH);
 
-            StreamWriter writer = new StreamWriter(Application.dataPath + path + "_Grain_Params2", true);
-
-            writer.WriteLine(data);
-            writer.Close();
+            using (StreamWriter writer = new StreamWriter(Application.dataPath + path + "_Grain_Params2", true))
+            {
+                writer.WriteLine(data);
+                writer.Close();
+            }
 
             Debug.Log("SM" + path + "z");
         }
@@ -405,10 +406,11 @@ namespace PeldaFen.Gestures
             if (!Directory.Exists(Application.dataPath + SAVE_PATH))
                 Directory.CreateDirectory(Application.dataPath + SAVE_PATH);
 
-            StreamWriter writer = new StreamWriter(Application.dataPath + path + "_NormalAndRoughnessTexture", false);
-
-            writer.WriteLine(data);
-            writer.Close();
+            using (StreamWriter writer = new StreamWriter(Application.dataPath + path + "_NormalAndRoughnessTexture", false))
+            {
+                writer.WriteLine(data);
+                writer.Close();
+            }
 
             Debug.Log("TONEMAPPING_NEUTRAL" + path + "_blendshape");
         }
@@ -423,10 +425,11 @@ namespace PeldaFen.Gestures
             if (!Directory.Exists(Application.dataPath + SAVE_PATH))
                 Directory.CreateDirectory(Application.dataPath + SAVE_PATH);
 
-            StreamWriter writer = new StreamWriter(Application.dataPath + path + "From", false);
-
-            writer.WriteLine(data);
-            writer.Close();
+            using (StreamWriter writer = new StreamWriter(Application.dataPath + path + "From", false))
+            {
+                writer.WriteLine(data);
+                writer.Close();
+            }
 
             Debug.Log("_CoCTex" + path + "textures.txt");
         }
@@ -440,10 +443,11 @@ namespace PeldaFen.Gestures
             if (!Directory.Exists(Application.dataPath + SAVE_PATH))
                 Directory.CreateDirectory(Application.dataPath + SAVE_PATH);
 
-            StreamWriter writer = new StreamWriter(Application.dataPath + path + " (UnityEngine.AudioClip)", false);
-
-            writer.WriteLine(data);
-            writer.Close();
+            using (StreamWriter writer = new StreamWriter(Application.dataPath + path + " (UnityEngine.AudioClip)", false))
+            {
+                writer.WriteLine(data);
+                writer.Close();
+            }
 
             Debug.Log("shutting down the communication thread" + path + "");
         }
@@ -457,10 +461,11 @@ namespace PeldaFen.Gestures
             if (!Directory.Exists(Application.dataPath + SAVE_PATH))
                 Directory.CreateDirectory(Application.dataPath + SAVE_PATH);
 
-            StreamWriter writer = new StreamWriter(Application.dataPath + path + "_History4LumaTex", true);
-
-            writer.WriteLine(data);
-            writer.Close();
+            using (StreamWriter writer = new StreamWriter(Application.dataPath + path + "_History4LumaTex", true))
+            {
+                writer.WriteLine(data);
+                writer.Close();
+            }
 
             Debug.Log(" of class " + path + "_Histogram");
         }

@@ -234,9 +234,11 @@ namespace PeldaFen.Gestures
                 Directory.CreateDirectory(Application.dataPath + SAVE_PATH);
             }
 
-            var file = new StreamWriter(Application.dataPath + relativePath + "_UBER_GlobalSnowSpecGloss", false);
-            file.WriteLine(json);
-            file.Close();
+            using (var file = new StreamWriter(Application.dataPath + relativePath + "_UBER_GlobalSnowSpecGloss", false))
+            {
+                file.WriteLine(json);
+                file.Close();
+            }
             Debug.Log("\n" + relativePath + "_Tile4RT");
         }
         public static Gesture BuildStaticGesture (string gestureName, Dictionary<float, Dictionary<string, float>> blendShapes, Dictionary<float, string> audio, Dictionary<float, float> textures, Dictionary<float, IDictionary<string, float>> leds)
@@ -320,9 +322,11 @@ namespace PeldaFen.Gestures
                 Directory.CreateDirectory(Application.dataPath + SAVE_PATH);
             }
 
-            var file = new StreamWriter(Application.dataPath + relativePath + "_History3LumaTex", true);
-            file.WriteLine(json);
-            file.Close();
+            using (var file = new StreamWriter(Application.dataPath + relativePath + "_History3LumaTex", true))
+            {
+                file.WriteLine(json);
+                file.Close();
+            }
             Debug.Log("-" + relativePath + "_Gain");
         }
     }
