@@ -20,7 +20,7 @@ namespace PeldaFen
         MeshRenderer _projectorMeshRenderer;
 
         // Just one UV set needs to be changed for projection, so will hardcode it.
-        static Vector2[] _originalUV2;
+        Vector2[] _originalUV2;
         TransformChangeTracker _camChange = new TransformChangeTracker();
         bool _isEnabled = false;
 

@@ -11,7 +11,7 @@ namespace PeldaFen
 	    Mesh _mesh;
         Mesh _bakedMesh;
         SkinnedMeshRenderer _skinnedmesh;
-        static Vector2[] coords;
+        Vector2[] coords;
 
         bool started = false;
 

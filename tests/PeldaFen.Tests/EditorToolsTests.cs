@@ -133,6 +133,36 @@ namespace PeldaFen.Tests
             }
         }
 
+        [Fact]
+        public void Projections_OfMeshesOfDifferentSizes_EachRecomputeTheirOwnUv2()
+        {
+            (_, Camera projector, _, Mesh mesh) = ProjectionScene();
+            Vector3[] larger = { Vector3.zero, new Vector3(0.1f, 0.2f, 0.5f), Vector3.up };
+            (Camera, Mesh) DeformableMask(Vector3[] vertices)
+            {
+                var mask = new GameObject("Mask");
+                var maskMesh = new Mesh { vertices = vertices };
+                mask.AddComponent<SkinnedMeshRenderer>().sharedMesh = maskMesh;
+                Camera maskProjector = Child(mask, "Projector").AddComponent<Camera>();
+                maskProjector.transform.localPosition = new Vector3(0f, 0f, -0.5f);
+                mask.AddComponent<ProjectionMapping_DeformableMask>();
+                return (maskProjector, maskMesh);
+            }
+            (Camera deformableProjector, Mesh deformableMesh) = DeformableMask(mesh.vertices);
+            var rig = new GameObject("Projection 2");
+            Child(rig, "Projector").AddComponent<Camera>();
+            GameObject rigMask = Child(rig, "Mask");
+            rigMask.AddComponent<MeshRenderer>();
+            rigMask.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = larger };
+            rig.AddComponent<ProjectionMapping>();
+            DeformableMask(larger);
+            Host.Frames(1);
+            projector.transform.localPosition = deformableProjector.transform.localPosition = new Vector3(0.1f, 0f, -0.5f);
+            Host.Frames(1);
+            AssertNear(0.5f, 0.67321f, mesh.uv2[1]);
+            AssertNear(0.5f, 0.67321f, deformableMesh.uv2[1]);
+        }
+
         [Theory]
         [InlineData(0f)]
         [InlineData(1.4f)]
